@@ -1,0 +1,10 @@
+namespace Commons.Foundation
+{
+	/// <summary>
+	/// Minimal logging contract that Logger forwards to.
+	/// </summary>
+	public interface ILoggerAdapter
+	{
+		void Debug(string message);
+	}
+}

@@ -1,0 +1,83 @@
+namespace Forooshgah.CustomControl
+{
+    using System;
+    using System.Linq;
+    using System.Text.RegularExpressions;
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Price text box. When App.RialToToman is true it converts the amount on focus and appends a
+    /// zero on leaving. Otherwise it only rounds.
+    /// </summary>
+    public class CustomMaskedInput : TextBox
+    {
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            try
+            {
+                // Only the text before the first '.' is checked. A Latin letter there drops every
+                // non-digit, including the dot. The assignment re-enters this handler, which then
+                // finds no letter and stops.
+                var regex = new Regex("[A-Za-z]+");
+                if (regex.IsMatch(this.Text.Split('.')[0]))
+                {
+                    Text = new string(this.Text.Where(char.IsDigit).ToArray());
+                }
+            }
+            catch (Exception exception)
+            {
+                Console.Write(exception);
+            }
+        }
+        protected override void OnGotFocus(RoutedEventArgs e)
+        {
+            base.OnGotFocus(e);
+            try
+            {
+                // base runs first, so GotFocus listeners see the text before conversion. The
+                // decimal part is discarded and the whole part is rounded.
+                if (App.RialToToman != null && App.RialToToman.Value)
+                {
+                    var regex = new Regex("[0-9]");
+                    if (regex.IsMatch(Text.Split('.')[0]))
+                    {
+                        var unitPriceConverter = new Converter.UnitPriceConverter();
+                        var price = unitPriceConverter.Convert(Text.Split('.')[0], null, true, null);
+                        Text = Math.Round((double)price, 0).ToString();
+                    }
+                }
+                else
+                {
+                    var price = Convert.ToDouble(Text.Split('.')[0]);
+                    Text = Math.Round(price, 0).ToString();
+                }
+            }
+            catch (Exception)
+            {
+                // This repeats the same parse, so a whole part that is empty or not numeric throws
+                // out of the handler.
+                var price = Convert.ToDouble(Text.Split('.')[0]);
+                Text = Math.Round(price, 0).ToString();
+            }
+        }
+        protected override void OnLostFocus(RoutedEventArgs e)
+        {
+            try
+            {
+                if (App.RialToToman != null && App.RialToToman.Value)
+                {
+                    // Adding a digit makes the amount ten times larger, e.g. "1250" becomes
+                    // "12500". It runs before base, so LostFocus listeners see the new text.
+                    Text += "0";
+                }
+            }
+            catch (Exception)
+            {
+            }
+            base.OnLostFocus(e);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Windows.Controls;
+using Forooshgah.ViewModel;
+using Telerik.Windows.Controls.GridView;
+
+namespace Forooshgah.View.BaseTable
+{
+    /// <summary>
+    ///     Interaction logic for KalaListControl.xaml
+    /// </summary>
+    public partial class KalaListControl : UserControl
+    {
+        public KalaListControl()
+        {
+            InitializeComponent();
+        }
+
+        private void GridViewDataControl_OnRowLoaded(object sender, RowLoadedEventArgs e)
+        {
+            var row = e.Row as GridViewRow;
+            // Header and footer rows also raise RowLoaded, and only data rows get the handler.
+            if (row == null) return;
+            // The item is read from the row when it is clicked, so the selection is whatever the
+            // row shows at that moment.
+            row.MouseDoubleClick += (s, _) =>
+            {
+                (DataContext as ViewModel.ViewModel)?.Execute("Select", ((GridViewRow) s).DataContext);
+            };
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using Forooshgah.ViewModel.DaryaftPardakht.Enteghal.Payment;
+
+namespace Forooshgah.View.DaryaftPardakht.Enteghal.Payment
+{
+    /// <summary>
+    /// Interaction logic for ChekControl.xaml
+    /// </summary>
+    public partial class ChekControl : UserControl
+    {
+        /// <summary>
+        /// Only loads the cheque XAML; the code-behind holds no logic.
+        /// </summary>
+        public ChekControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

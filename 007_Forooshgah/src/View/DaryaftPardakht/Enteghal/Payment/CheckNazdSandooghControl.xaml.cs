@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using Forooshgah.ViewModel.DaryaftPardakht.Enteghal.Payment;
+
+namespace Forooshgah.View.DaryaftPardakht.Enteghal.Payment
+{
+    /// <summary>
+    /// Interaction logic for ChekNazdSandooghControl.xaml
+    /// </summary>
+    public partial class ChekNazdSandooghControl : UserControl
+    {
+        /// <summary>
+        /// Only loads the cheque XAML; the code-behind holds no logic.
+        /// </summary>
+        public ChekNazdSandooghControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Forooshgah.View.KharidForoosh
+{
+    public partial class FactorListControl : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML only; this view has no code-behind logic.
+        /// </summary>
+        public FactorListControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Selvaren.Model.ReportModel;
+using Forooshgah.Business.ReportBLL.GridControlViewModel;
+using Microsoft.Win32;
+
+using System.Windows;
+using System.Windows.Controls;
+using Telerik.Windows.Controls;
+using TableDependency.SqlClient.Base.Enums;
+
+namespace Forooshgah.View.Report
+{
+    /// <summary>
+    /// Interaction logic for MoroorGardeshMaliHesabBankiControl.xaml
+    /// </summary>
+    public partial class MoroorGardeshMaliHesabBankiControl : UserControl
+    {
+        public MoroorGardeshMaliHesabBankiControl()
+        {
+            // Builds the control from its XAML markup; any later setup using named elements
+            // belongs after this call.
+            InitializeComponent();
+        }
+
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace Forooshgah.ViewModel.Common
+{
+    /// <summary>
+    /// Daryaft is 0 and Pardakht is 1, by declaration order.
+    /// </summary>
+    public enum PaymentKind
+    {
+        Daryaft,
+        Pardakht
+    }
+}

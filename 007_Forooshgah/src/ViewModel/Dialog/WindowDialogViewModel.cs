@@ -1,0 +1,13 @@
+namespace Forooshgah.ViewModel.Dialog
+{
+    /// <summary>
+    /// Holds no state or behaviour; its constructor does nothing.
+    /// </summary>
+    class WindowDialogViewModel
+    {
+        public WindowDialogViewModel()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using AltaDex.Interfaces;
+
+namespace AltaDex.Classes
+{
+    /// <summary>
+    /// Length field of one TLV item, one or two bytes wide.
+    /// </summary>
+    public class LEN : Serializable
+    {
+        public byte[] Data { get; private set; }
+
+        public int DataLen
+        {
+            get
+            {
+                return Data.Length;
+            }
+        }
+
+        public LEN(byte[] L)
+        {
+            Data = L;
+        }
+
+        public LEN(byte L)
+        {
+            Data = new byte[] { L };
+        }
+
+        /// <summary>
+        /// Writes the low byte first, for example 300 gives 0x2C then 0x01.
+        /// </summary>
+        public LEN(short L)
+        {
+            Data = new byte[2];
+
+            Data[0] = (byte)(L - (L / 256) * 256);
+            Data[1] = (byte)(L / 256);
+        }
+
+        public byte[] Serialize()
+        {
+            return Data;
+        }
+
+        /// <summary>
+        /// Treats the first byte as the high one, while LEN(short) puts the low byte first.
+        /// </summary>
+        public int GetDataValue()
+        {
+            int r = 0;
+            for (int i = 0; i < DataLen; i++)
+            {
+                r = (r * 256) + Data[i];
+            }
+            return r;
+        }
+    }
+}

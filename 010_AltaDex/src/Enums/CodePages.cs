@@ -1,0 +1,14 @@
+namespace AltaDex.Enums
+{
+    /// <summary>
+    /// Values sent in the code page field.
+    /// </summary>
+    public enum CodePages
+    {
+        /// <summary>
+        /// Starts at 1, so 0 is not a defined code page.
+        /// </summary>
+        Ansi256 = 1,
+        Pars = 2
+    }
+}
