@@ -32,6 +32,10 @@ namespace Commons.Foundation
             MethodCallExpression methodCallExpression = GetMethodCallExpression(getMethod);
             return methodCallExpression.Method.Name;
         }
+        public static MethodCallExpression GetMethodCallExpression<T>(this Expression<Action<T>> action)
+        {
+            return GetMethodCallExpression((Expression)action);
+        }
         public static MethodCallExpression GetMethodCallExpression(this Expression expression)
         {
             if (expression is MethodCallExpression)

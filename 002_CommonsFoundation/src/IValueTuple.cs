@@ -17,4 +17,11 @@ namespace Commons.Foundation
 			set;
 		}
 	}
+
+	/// <summary>
+	/// Pair of settable values of the same type.
+	/// </summary>
+	public interface IValueTuple<T> : IValueTuple<T, T>
+	{
+	}
 }
