@@ -32,6 +32,8 @@ namespace Commons.Foundation
                         }
                     ).ToList();
                 if (indices.Count == 0) return new List<string> { part };
+                // A leading lowercase run is a word too.
+                if (indices[0] != 0) indices.Insert(0, 0);
 
                 return indices.Combine((startIndex, endIndex) => part.Substring(startIndex, endIndex - startIndex), part.Length).ToList();
             }).ToList();
