@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using NHibernate;
+using NHibernate.Cfg;
+using NHibernate.Event;
+using NHibernate.Mapping.ByCode;
+using NHibernate.Tool.hbm2ddl;
+
+namespace Mercury.Framework
+{
+    /// <summary>
+    /// Maps every EntityObject of this assembly by convention: a table per root class named after
+    /// it (subclasses share it, told apart by a Discriminator column), a column per stored
+    /// property, "PropertyID" columns for references, collections as bags keyed by the child's
+    /// back reference. The schema is created or completed from the mappings on first use.
+    /// </summary>
+    static class Mapping
+    {
+        public static ISessionFactory BuildSessionFactory((string ConnectionString, string Provider) connection)
+        {
+            var postgres = connection.Provider.IndexOf("Npgsql", StringComparison.OrdinalIgnoreCase) >= 0;
+            var cfg = new Configuration().DataBaseIntegration(db =>
+            {
+                db.ConnectionString = connection.ConnectionString;
+                if (postgres) { db.Dialect<NHibernate.Dialect.PostgreSQL83Dialect>(); db.Driver<NHibernate.Driver.NpgsqlDriver>(); }
+                else { db.Dialect<NHibernate.Dialect.MsSql2012Dialect>(); db.Driver<NHibernate.Driver.SqlClientDriver>(); }
+                db.KeywordsAutoImport = Hbm2DDLKeyWords.AutoQuote;
+            });
+            var types = typeof(Mapping).Assembly.GetTypes().Where(IsEntity).ToList();
+            cfg.AddMapping(BuildMapper(types).CompileMappingFor(types));
+            cfg.AppendListeners(ListenerType.PostLoad, new IPostLoadEventListener[] { new SnapshotListener() });
+            new SchemaUpdate(cfg).Execute(false, true);
+            return cfg.BuildSessionFactory();
+        }
+
+        static bool IsEntity(Type t) => typeof(EntityObject).IsAssignableFrom(t) && t != typeof(EntityObject);
+
+        static Type Root(Type t)
+        {
+            while (t.BaseType != typeof(EntityObject)) t = t.BaseType;
+            return t;
+        }
+
+        static Type ElementType(Type t) =>
+            t.IsGenericType && typeof(System.Collections.IEnumerable).IsAssignableFrom(t) ? t.GetGenericArguments()[0] : null;
+
+        static ModelMapper BuildMapper(List<Type> types)
+        {
+            var mapper = new ConventionModelMapper();
+            mapper.IsEntity((t, declared) => IsEntity(t));
+            mapper.IsRootEntity((t, declared) => t.BaseType == typeof(EntityObject));
+            mapper.IsTablePerClassHierarchy((t, declared) => true);
+            mapper.IsPersistentProperty((m, declared) => m is PropertyInfo p && IsStored(p));
+            mapper.BeforeMapClass += (i, t, c) =>
+            {
+                c.Table(t.Name);
+                c.Lazy(false);
+                c.Id(t.GetProperty("ID"), id => { id.Column("ID"); id.Generator(Generators.Native); });
+                if (types.Any(o => o != t && t.IsAssignableFrom(o)))
+                {
+                    c.Discriminator(d => d.Column("Discriminator"));
+                    c.DiscriminatorValue(t.Name);
+                }
+            };
+            mapper.BeforeMapSubclass += (i, t, c) => { c.Lazy(false); c.DiscriminatorValue(t.Name); };
+            mapper.BeforeMapProperty += (i, m, p) =>
+            {
+                p.Column(m.ToColumnName());
+                if (m.LocalMember.GetPropertyOrFieldType() == typeof(string)) p.Length(4000);
+            };
+            mapper.BeforeMapManyToOne += (i, m, p) =>
+            {
+                p.Column(m.ToColumnName() + "ID");
+                p.Lazy(LazyRelation.NoLazy);
+                p.Fetch(FetchKind.Select);
+                p.Cascade(Cascade.None);
+            };
+            mapper.BeforeMapBag += (i, m, p) =>
+            {
+                var owner = m.GetContainerEntity(i);
+                var child = ElementType(m.LocalMember.GetPropertyOrFieldType());
+                var back = StoredProperties(child).FirstOrDefault(c => c.PropertyType.IsAssignableFrom(owner));
+                p.Key(k => k.Column(back != null ? back.Name + "ID" : Root(owner).Name + "ID"));
+                p.Inverse(back != null);
+                p.Cascade(Cascade.All | Cascade.DeleteOrphans);
+                p.Lazy(CollectionLazy.Lazy);
+            };
+            return mapper;
+        }
+
+        static IEnumerable<PropertyInfo> StoredProperties(Type t) => t.GetProperties().Where(IsStored);
+
+        static bool IsStored(PropertyInfo p)
+        {
+            if (!p.CanRead || !p.CanWrite || p.IsDefined(typeof(TransientAttribute), true) || p.GetIndexParameters().Length > 0) return false;
+            if (p.GetSetMethod() == null) return false;
+            var el = ElementType(p.PropertyType);
+            return p.PropertyType == typeof(string) || el == null ? true : IsEntity(el);
+        }
+
+        class SnapshotListener : IPostLoadEventListener
+        {
+            public void OnPostLoad(PostLoadEvent @event) => (@event.Entity as EntityObject)?.TakeSnapshot();
+        }
+    }
+}
