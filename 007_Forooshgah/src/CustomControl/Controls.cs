@@ -6,6 +6,7 @@ namespace Forooshgah.CustomControl
     using System.Windows.Controls;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.GridView;
+    using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
 
     class RowNumberColumn: GridViewColumn
     {

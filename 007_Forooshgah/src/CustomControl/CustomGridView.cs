@@ -1,4 +1,3 @@
-using PersianDate;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,8 +9,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using Telerik.Windows.Persistence;
-using Telerik.Windows.Persistence.Services;
-using InternetPublicHelpers;
 using System.Security.Cryptography;
 using System.Reflection;
 

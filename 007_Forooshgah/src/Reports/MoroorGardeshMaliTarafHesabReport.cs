@@ -1,7 +1,5 @@
 using Arash;
 using Commons.Foundation;
-using Forooshgah.Business;
-using Forooshgah.Business.Contracts;
 using Forooshgah.Common;
 using Forooshgah.Converter;
 using Forooshgah.Helper;
@@ -15,7 +13,6 @@ using Mercury.Framework;
 using NHibernate.Linq;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
-using Stimulsoft.Report.Wpf;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -13,19 +13,9 @@ using Stimulsoft.Report;
 using Forooshgah.ClientInfo;
 using Forooshgah.AppWindow;
 using Commons.Reactive;
-using Customer.Naghsh.Print;
 using Spire.Pdf;
 using Arvin.Model;
-using DNet;
-using Device.CustomerDisplay;
-using Device.CustomerDisplay.Service;
 using System.Windows.Resources;
-using FactoryNewMedia.ViewApp;
-using ViewService.Foroosh;
-using ServiceObject.ParametrEzafi;
-using Forooshgah.Business;
-using MKII.Model;
-using MKII.Model.Helpers;
 namespace Forooshgah.Service
 {
     public partial class FactorService

@@ -16,7 +16,6 @@ using System.IO.Ports;
 using PAX.PCPOS;
 using System.Printing;
 using Commons.Reactive;
-using FastMember;
 using System.Windows.Resources;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
@@ -25,7 +24,6 @@ using Path = System.IO.Path;
 using Forooshgah.Pos;
 using CustomerDisplay;
 using System.Security.Cryptography;
-using Stimulsoft.Base;
 
 namespace Forooshgah.Service
 {

@@ -1,6 +1,5 @@
 using Commons.Foundation;
 using Commons.Reactive;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;

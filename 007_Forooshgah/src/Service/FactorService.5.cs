@@ -1,6 +1,4 @@
-using Commons.Linq;
 using Forooshgah.Log.Logger;
-using MahakScale;
 using Mercury.Framework;
 using Stimulsoft.Report;
 using Stimulsoft.Report.BarCodes;

@@ -1,5 +1,4 @@
 using Commons.Reactive;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;

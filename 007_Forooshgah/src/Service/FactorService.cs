@@ -15,11 +15,6 @@ using Forooshgah.ViewModel.KharidForoosh;
 using Stimulsoft.Report;
 using Forooshgah.Converter;
 using Forooshgah.Log.Logger;
-using IPE_SDK.Printer.Enum;
-using IPE_SDK.Printer.Model;
-using MKII.Model.AllZoobinFactors;
-using MKII.Model.AllZoobinFactors.Enums;
-using MKII.Model.AllZoobinFactors.Models;
 
 namespace Forooshgah.Service
 {

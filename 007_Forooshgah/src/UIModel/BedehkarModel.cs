@@ -1,5 +1,4 @@
 using Mercury.Framework;
-using PersianDate;
 
 namespace Forooshgah.UIModel
 {

@@ -1,4 +1,3 @@
-using PersianDate;
 
 namespace Forooshgah.UIModel
 {

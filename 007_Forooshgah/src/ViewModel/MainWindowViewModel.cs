@@ -28,7 +28,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using static Forooshgah.ViewModel.MainWindowViewModel.TabChangeEventClass;
-using Forooshgah.Business;
 
 namespace Forooshgah.ViewModel
 {

@@ -6,6 +6,7 @@ using log4net.Core;
 using log4net.Layout;
 using log4net.Repository.Hierarchy;
 using System.Text;
+using ILogger = Forooshgah.Log.Logger.ILogger;
 
 namespace Forooshgah.Log.LogActivity
 {

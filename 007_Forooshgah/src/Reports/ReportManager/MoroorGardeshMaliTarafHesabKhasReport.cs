@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.IO;
-using Stimulsoft.Report.Wpf;
 using System.Data.SqlClient;
 using System.Windows;
 using Forooshgah.UIModel;

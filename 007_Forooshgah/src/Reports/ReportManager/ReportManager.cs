@@ -1,7 +1,5 @@
-using CEWorld.Convert;
 using Forooshgah.Helper;
 using Spire.Pdf;
-using Stimulsoft.Base;
 using Stimulsoft.Report;
 using System;
 using System.IO;

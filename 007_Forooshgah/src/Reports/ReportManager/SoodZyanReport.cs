@@ -1,6 +1,4 @@
 using Commons.Foundation;
-using Forooshgah.Business.Contracts;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.Converter;
 using Forooshgah.Helper;
@@ -11,7 +9,6 @@ using Mercury.Framework;
 using NHibernate.Linq;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
-using Stimulsoft.Report.Wpf;
 using System;
 using System.Collections.Generic;
 using System.IO;

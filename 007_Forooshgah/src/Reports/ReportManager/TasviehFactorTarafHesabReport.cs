@@ -1,10 +1,7 @@
 using Arash;
 using Arvin.Model.Entity;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.ViewModel.Report;
-using MKII.Model;
-using MKII.Model.Entity.Forms;
 using Newtonsoft.Json;
 using Stimulsoft.Report;
 using System;

@@ -5,7 +5,6 @@ using System.Windows.Threading;
 using Forooshgah.CustomControl;
 using Forooshgah.ViewModel.KharidForoosh;
 using Telerik.Windows.Controls;
-using Forooshgah.Utility;
 
 namespace Forooshgah.View.KharidForoosh
 {

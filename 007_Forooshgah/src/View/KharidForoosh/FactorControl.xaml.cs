@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Forooshgah.Business;
 using Telerik.Windows.Controls;
 
 namespace Forooshgah.View.KharidForoosh

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using Forooshgah.CustomControl;
 using Forooshgah.ViewModel.KharidForoosh;
 using Telerik.Windows.Controls;
-using Forooshgah.Utility;
 using Forooshgah.View.KharidForoosh;
 
 namespace Forooshgah.View.KharidForoosh

@@ -1,6 +1,4 @@
 using Forooshgah.ElementsController;
-using Forooshgah.Model;
-using Forooshgah.Utility;
 using System.Windows;
 using System.Windows.Controls;
 using Forooshgah.ViewModel.SetControl;

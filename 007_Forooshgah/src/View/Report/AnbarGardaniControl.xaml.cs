@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Forooshgah.Review;
-using Forooshgah.Business;
-using Forooshgah.Business.ReportBLL;
 using Telerik.Windows.Controls;
 
 namespace Forooshgah.View.Report

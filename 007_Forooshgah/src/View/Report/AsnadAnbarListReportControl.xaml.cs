@@ -1,5 +1,3 @@
-using Selvaren.Model.ReportModel;
-using Forooshgah.Business.ReportBLL.GridControlViewModel;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Selvaren.Model.ReportModel;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,3 @@
-using Forooshgah.Business;
-using Forooshgah.Business.ReportBLL;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;

@@ -1,10 +1,7 @@
-using Selvaren.Model.ReportModel;
-using Forooshgah.Business.ReportBLL.GridControlViewModel;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Forooshgah.Business.ReportBLL;
 using Telerik.Windows.Data;
 
 namespace Forooshgah.View.Report

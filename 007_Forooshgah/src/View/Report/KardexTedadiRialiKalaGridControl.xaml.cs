@@ -1,5 +1,3 @@
-using Forooshgah.Business.ReportBLL;
-using Forooshgah.Business.ReportBLL.GridControlViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;

@@ -1,9 +1,7 @@
-using Selvaren.Model.ReportModel;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Forooshgah.Business.ReportBLL;
 
 namespace Forooshgah.View.Report
 {

@@ -1,6 +1,3 @@
-using Forooshgah.ServiceConsumer.Report;
-using Forooshgah.ServiceConsumer.Utility;
-using Forooshgah.Utility;
 using Forooshgah.ViewModel.Report;
 using System.Windows;
 using System.Windows.Controls;

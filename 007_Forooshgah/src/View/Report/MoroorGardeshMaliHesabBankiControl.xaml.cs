@@ -1,11 +1,8 @@
-using Selvaren.Model.ReportModel;
-using Forooshgah.Business.ReportBLL.GridControlViewModel;
 using Microsoft.Win32;
 
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using TableDependency.SqlClient.Base.Enums;
 
 namespace Forooshgah.View.Report
 {

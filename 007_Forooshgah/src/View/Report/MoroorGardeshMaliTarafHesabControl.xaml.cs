@@ -1,10 +1,5 @@
-using Forooshgah.Model;
-using Forooshgah.ServiceConsumer.Report;
-using Forooshgah.ServiceConsumer.Utility;
-using Forooshgah.Utility;
 using Forooshgah.ViewModel.Report;
 using Newtonsoft.Json;
-using NewDLL;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using System.IO.Compression;

@@ -1,7 +1,5 @@
-using Forooshgah.Model;
 using Forooshgah.ViewModel.Report;
 using MKII.Net;
-using NewDLL;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using Forooshgah.ViewModel.Report;
-using NewDLL;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using System.IO.Compression;

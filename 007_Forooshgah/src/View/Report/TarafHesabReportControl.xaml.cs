@@ -1,8 +1,4 @@
-using Forooshgah.ServiceConsumer.Report;
-using Forooshgah.ServiceConsumer.Utility;
-using Forooshgah.Utility;
 using Forooshgah.ViewModel.Report;
-using NewDLL;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using System.IO.Compression;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Forooshgah.ViewModel.Core;
 using Mercury.Framework;
-using PersianDate;
 
 namespace Forooshgah.ViewModel.BaseTable
 {

@@ -2,7 +2,6 @@ using MKII.Net;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using MKII.Model;
 using Mercury.Framework;
 using System.Linq;
 using Forooshgah.UIModel;

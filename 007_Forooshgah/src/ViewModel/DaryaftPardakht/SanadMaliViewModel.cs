@@ -1,4 +1,3 @@
-using Common;
 
 namespace Forooshgah.ViewModel.DaryaftPardakht
 {

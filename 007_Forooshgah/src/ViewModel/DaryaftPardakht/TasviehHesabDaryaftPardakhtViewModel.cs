@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Commons.Reactive;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.Converter;
 using Forooshgah.Helper;

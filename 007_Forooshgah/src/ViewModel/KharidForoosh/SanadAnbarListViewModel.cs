@@ -6,13 +6,11 @@ using System.Windows;
 using Arvin.Model;
 using Commons.Reactive;
 using Commons.Reflection;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
 using GalaSoft.MvvmLight.Messaging;
 using Mercury.Framework;
-using PersianDateControls;
 using Telerik.Windows.Controls;
 using Enum = System.Enum;
 

@@ -9,7 +9,6 @@ using Forooshgah.ViewModel.Dialog;
 using Mercury.Framework;
 using Stimulsoft.Report;
 
-using Stimulsoft.Report.Viewer;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -9,7 +9,6 @@ using System.Windows;
 using Arash;
 using Commons.Foundation;
 using Commons.Reactive;
-using Forooshgah.Business;
 using Forooshgah.Common;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;

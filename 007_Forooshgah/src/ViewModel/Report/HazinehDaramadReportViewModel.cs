@@ -5,7 +5,6 @@ using Forooshgah.Common;
 using Forooshgah.Converter;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;
-using Forooshgah.Model;
 using Forooshgah.Service;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Dialog;

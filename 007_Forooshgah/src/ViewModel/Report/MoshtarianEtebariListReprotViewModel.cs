@@ -1,5 +1,4 @@
 using Commons.Reactive;
-using Forooshgah.Business.CustomExceptions;
 using Forooshgah.UIModel;
 using Forooshgah.Helper;
 using Mercury.Framework;

@@ -2,7 +2,6 @@ using Commons.Reactive;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
 using Mercury.Framework;
-using PersianDate;
 using System;
 
 namespace Forooshgah.ViewModel.Report

@@ -6,7 +6,6 @@ using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Setting;
 using GalaSoft.MvvmLight;
 using Mercury.Framework;
-using PersianDate;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using System;

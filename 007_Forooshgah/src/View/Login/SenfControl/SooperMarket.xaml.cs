@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Forooshgah.ViewModel;
 using Forooshgah.CustomControl;
-using Forooshgah.Utility;
-using Forooshgah.Model;
 
 namespace Forooshgah.View.Login.SenfControl
 {
