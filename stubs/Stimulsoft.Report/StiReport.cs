@@ -19,7 +19,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
-using Stimulsoft.Report.BarCodes;
 using Stimulsoft.Report.Components;
 using Stimulsoft.Report.Dictionary;
 

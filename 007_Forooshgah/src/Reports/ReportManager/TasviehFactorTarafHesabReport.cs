@@ -1,5 +1,4 @@
 using Arash;
-using Arvin.Model.Entity;
 using Forooshgah.Common;
 using Forooshgah.ViewModel.Report;
 using Newtonsoft.Json;
