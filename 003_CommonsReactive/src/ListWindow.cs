@@ -55,7 +55,7 @@ namespace Commons.Reactive {
       };
 
       source.ItemRemovedFrom += delegate(T item, EList<T> list, int index) {
-        int endIndex = toIndex ?? source.Count;
+        int endIndex = toIndex ?? source.Count + 1; // Count no longer holds the removed item
         bool inRange = index >= fromIndex && index < endIndex;
         bool isOutOfReach = index < fromIndex;
         int targetIndex = index - fromIndex;

@@ -100,7 +100,7 @@ namespace Commons.Reactive.Tests
         }
 
         [Fact]
-        public void Skip_window_shifts_when_the_source_changes_before_it()
+        public void Skip_window_shifts_when_the_source_changes_before_it_and_loses_its_last_item()
         {
             var source = new List<int> { 1, 2, 3, 4 }.ToEList();
             var rest = source.Skip(2);
@@ -108,9 +108,11 @@ namespace Commons.Reactive.Tests
             source.Insert(0, 0);
             Assert.Equal(new[] { 2, 3, 4 }, rest);
 
+            source.RemoveAt(source.Count - 1);
+            Assert.Equal(new[] { 2, 3 }, rest);
+
             source.RemoveAt(0);
-            source.RemoveAt(0);
-            Assert.Equal(new[] { 4 }, rest);
+            Assert.Equal(new[] { 3 }, rest);
         }
 
         [Fact]
