@@ -265,8 +265,8 @@ namespace AltaDex
                 Array.Copy(RawData, index, LenTMP, 0, LenTMP.Length);
                 LEN Len = new LEN(LenTMP);
 
-                // GetDataValue reads the length bytes with the first byte as the high one, for
-                // example 0x01 0x02 gives 258.
+                // GetDataValue reads the length bytes with the first byte as the low one, for
+                // example 0x01 0x02 gives 513.
                 index += Len.DataLen;
 
                 int ValueSize = Len.GetDataValue();

@@ -45,14 +45,14 @@ namespace AltaDex.Classes
         }
 
         /// <summary>
-        /// Treats the first byte as the high one, while LEN(short) puts the low byte first.
+        /// Reads the first byte as the low one, as LEN(short) writes it.
         /// </summary>
         public int GetDataValue()
         {
             int r = 0;
             for (int i = 0; i < DataLen; i++)
             {
-                r = (r * 256) + Data[i];
+                r = (r * 256) + Data[DataLen - 1 - i];
             }
             return r;
         }

@@ -50,7 +50,7 @@ namespace AltaDex.Classes
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return TagUtility.Encode(this).GetHashCode();
 		}
 		public override string ToString()
 		{
