@@ -4,7 +4,7 @@ using System.Net.Sockets;
 
 namespace PosManager
 {
-	public class BankEghtesadNovin
+	public class BankEghtesadNovin : IPos
 	{
 		private bool initialized = false;
 		string IP;
@@ -81,7 +81,7 @@ namespace PosManager
 		private void ResponseReady(string res)
 		{
 			Response response = new Response();
-			response.PosType = PosType.BankSaderat;
+			response.PosType = PosType.BankEghtesadNovin;
 			string[] a = pos.Response.GetParsedResp(res).Split(new string[] { "\r\n" }, StringSplitOptions.None);
 			// Starts at "0", so if no RS line arrives, Success stays false and ErrorCode becomes
 			// 0.
@@ -148,6 +148,7 @@ namespace PosManager
 					pos.ConnectionType = PCPOS.cnType.Serial;
 				}
 
+				pos.GetResponse -= new PCPOS.ResponseEventHandler(ResponseReady);
 				pos.GetResponse += new PCPOS.ResponseEventHandler(ResponseReady);
 				initialized = true;
 			}

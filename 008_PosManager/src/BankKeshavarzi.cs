@@ -100,7 +100,7 @@ namespace PosManager
 				response.ErrorCode = result.ErrorCode;
 				response.ErrorDescription = result.ErrorMsg;
 			}
-			ResponseEvent(PosType.BankEghtesadNovin, response);
+			ResponseEvent(PosType.BankKeshavarzi, response);
 		}
 
 		/// <summary>

@@ -9,6 +9,7 @@ namespace AltaDex.Enums
         /// Starts at 1, so 0 is not a defined code page.
         /// </summary>
         Ansi256 = 1,
-        Pars = 2
+        Pars = 2,
+        Farsi_ISIRI_4873_Standard__32 = 32
     }
 }

@@ -1,13 +1,14 @@
 namespace AltaDex.Enums
 {
     /// <summary>
-    /// Unnumbered, so the members run from 0 (Both) to 3 (NON).
+    /// Unnumbered, so the members run from 0 (Both) to 4 (Popup).
     /// </summary>
     public enum PrintTypes
     {
         Both,
         CardHolder,
         Merchant,
-        NON
+        NON,
+        Popup
     }
 }
