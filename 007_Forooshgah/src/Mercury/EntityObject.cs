@@ -100,8 +100,11 @@ namespace Mercury.Framework
             Store();
         }
 
+        protected virtual void BeforeStore() { }
+
         protected void Store()
         {
+            BeforeStore();
             using (var sh = new SessionHandler())
             {
                 var s = sh.Session.NHSession;
