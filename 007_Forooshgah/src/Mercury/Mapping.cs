@@ -51,11 +51,11 @@ namespace Mercury.Framework
             var mapper = new ConventionModelMapper();
             mapper.IsEntity((t, declared) => IsEntity(t));
             mapper.IsRootEntity((t, declared) => t.BaseType == typeof(EntityObject));
-            mapper.IsTablePerClassHierarchy((t, declared) => true);
+            mapper.IsTablePerClassHierarchy((t, declared) => types.Any(o => o != t && Root(o) == Root(t)));
             mapper.IsPersistentProperty((m, declared) => m is PropertyInfo p && IsStored(p));
             mapper.BeforeMapClass += (i, t, c) =>
             {
-                c.Table(t.Name);
+                c.Table(t.GetCustomAttribute<EntityInfoAttribute>()?.Name ?? t.Name);
                 c.Lazy(false);
                 c.Id(t.GetProperty("ID"), id => { id.Column("ID"); id.Generator(Generators.Native); });
                 if (types.Any(o => o != t && t.IsAssignableFrom(o)))

@@ -114,6 +114,8 @@ namespace Forooshgah
         /// <summary>+1 for a receipt (the party's balance falls), -1 for a payment.</summary>
         protected abstract int Zarib { get; }
 
+        public override decimal MablaghBedehkar => -Zarib * SarJam;
+
         protected override void BeforeStore()
         {
             Sync(_radifha);

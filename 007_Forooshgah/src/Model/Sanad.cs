@@ -98,6 +98,9 @@ namespace Forooshgah
             IsClosed = true;
         }
 
+        /// <summary>What the document adds to its party's balance (positive: the party owes more).</summary>
+        [Transient] public virtual decimal MablaghBedehkar => 0;
+
         [Transient] public string EbtalErrors { get; protected set; } = "";
         [Transient] public string EbtalWarnings { get; protected set; } = "";
 
@@ -214,6 +217,8 @@ namespace Forooshgah
         /// <summary>+1 when the party owes the document's amount (sale, purchase return), -1 when it is owed.</summary>
         protected virtual int ZaribHesab => 0;
 
+        public override decimal MablaghBedehkar => ZaribHesab * (SarJam - KhordehPool);
+
         protected override void BeforeStore()
         {
             Sync(_radifha);
@@ -285,20 +290,25 @@ namespace Forooshgah
 
         protected virtual void MoveStock(RadifSanadKala r, int zarib) => MoveStock(Anbar, r.Kala, zarib * r.Meghdar);
 
-        /// <summary>Adds the amount to the good's stock in the warehouse and in total.</summary>
-        public static void MoveStock(Anbar anbar, Kala kala, decimal meghdar)
+        /// <summary>Adds the amount to the good's stock in the warehouse and in total; gives the session's copy of the good.</summary>
+        public static Kala MoveStock(Anbar anbar, Kala kala, decimal meghdar)
         {
-            if (meghdar == 0 || kala == null || kala.Khedmat) return;
+            if (kala == null) return null;
             var s = SessionHandler.CurrentSession;
-            var mojoodi = anbar == null ? null : s.Query<MojoodiAnbar>().FirstOrDefault(m => m.Anbar.ID == anbar.ID && m.Kala.ID == kala.ID)
-                          ?? new MojoodiAnbar { Anbar = anbar, Kala = kala };
-            if (mojoodi != null)
+            var k = kala.ID != 0 && !s.Contains(kala) ? s.Get<Kala>(kala.ID) : kala;
+            if (meghdar != 0 && !k.Khedmat)
             {
-                mojoodi.Mojoodi += meghdar;
-                s.SaveOrUpdate(mojoodi);
+                var mojoodi = anbar == null ? null : s.Query<MojoodiAnbar>().FirstOrDefault(m => m.Anbar.ID == anbar.ID && m.Kala.ID == k.ID)
+                              ?? new MojoodiAnbar { Anbar = anbar, Kala = k };
+                if (mojoodi != null)
+                {
+                    mojoodi.Mojoodi += meghdar;
+                    s.SaveOrUpdate(mojoodi);
+                }
+                kala.Mojoodi = k.Mojoodi += meghdar;
             }
-            kala.Mojoodi += meghdar;
-            s.SaveOrUpdate(kala);
+            s.SaveOrUpdate(k);
+            return k;
         }
 
         /// <summary>A receipt (sale, purchase return) or payment (purchase, sale return) for this document, not yet stored.</summary>
@@ -357,8 +367,8 @@ namespace Forooshgah
 
         protected override void MoveStock(RadifSanadKala r, int zarib)
         {
-            base.MoveStock(r, zarib);
-            if (zarib > 0 && r.Kala != null) r.Kala.AkharinGheymatKharid = r.BahayeVahed;
+            var k = MoveStock(Anbar, r.Kala, zarib * r.Meghdar);
+            if (zarib > 0 && k != null) k.AkharinGheymatKharid = r.Kala.AkharinGheymatKharid = r.BahayeVahed;
         }
     }
 
