@@ -77,17 +77,28 @@ namespace Mercury.Framework
                 p.Fetch(FetchKind.Select);
                 p.Cascade(Cascade.None);
             };
+            // A collection is one-to-many when its element refers back to the owner, else many-to-many
+            // through a table named after the owner and the property.
+            mapper.IsOneToMany((m, declared) => BackReference(m) != null);
+            mapper.IsManyToMany((m, declared) => m is PropertyInfo p && ElementType(p.PropertyType) != null && BackReference(m) == null);
             mapper.BeforeMapBag += (i, m, p) =>
             {
                 var owner = m.GetContainerEntity(i);
-                var child = ElementType(m.LocalMember.GetPropertyOrFieldType());
-                var back = StoredProperties(child).FirstOrDefault(c => c.PropertyType.IsAssignableFrom(owner));
+                var back = BackReference(m.LocalMember);
                 p.Key(k => k.Column(back != null ? back.Name + "ID" : Root(owner).Name + "ID"));
                 p.Inverse(back != null);
-                p.Cascade(Cascade.All | Cascade.DeleteOrphans);
+                if (back != null) p.Cascade(Cascade.All | Cascade.DeleteOrphans);
+                else p.Table(owner.Name + m.LocalMember.Name);
                 p.Lazy(CollectionLazy.Lazy);
             };
+            mapper.BeforeMapManyToMany += (i, m, p) => p.Column(Root(ElementType(m.LocalMember.GetPropertyOrFieldType())).Name + "ID");
             return mapper;
+        }
+
+        static PropertyInfo BackReference(MemberInfo m)
+        {
+            var child = m is PropertyInfo p ? ElementType(p.PropertyType) : null;
+            return child == null || !IsEntity(child) ? null : StoredProperties(child).FirstOrDefault(c => c.PropertyType.IsAssignableFrom(m.DeclaringType) && !typeof(System.Collections.IEnumerable).IsAssignableFrom(c.PropertyType));
         }
 
         static IEnumerable<PropertyInfo> StoredProperties(Type t) => t.GetProperties().Where(IsStored);

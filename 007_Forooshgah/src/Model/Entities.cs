@@ -16,13 +16,16 @@ namespace Forooshgah
     {
         public string Name { get; set; }
         public string Description { get; set; }
-        public IList<RolePermission> RolePermissions { get; set; } = new List<RolePermission>();
-    }
+        public IList<Permission> Permissions { get; set; } = new List<Permission>();
+        List<Permission> _rolePermissions;
+        [Transient] public List<Permission> RolePermissions => _rolePermissions ?? (_rolePermissions = new List<Permission>(Permissions));
 
-    public class RolePermission : EntityObject
-    {
-        public SMERole Role { get; set; }
-        public Permission Permission { get; set; }
+        protected override void BeforeStore()
+        {
+            if (_rolePermissions == null) return;
+            Permissions.Clear();
+            foreach (var p in _rolePermissions) Permissions.Add(p);
+        }
     }
 
     public class Permission : EntityObject
@@ -76,6 +79,7 @@ namespace Forooshgah
     public class Anbar : EntityObject
     {
         public string Onvan { get; set; }
+        public string Code { get; set; }
         public VahedSenfi Shobeh { get; set; }
     }
 
@@ -96,12 +100,14 @@ namespace Forooshgah
     {
         public string Nam { get; set; }
         public Keshvar Keshvar { get; set; }
+        [Transient] public int? KeshvarID => Keshvar?.ID;
     }
 
     public class Shahr : EntityObject
     {
         public string Nam { get; set; }
         public Ostan Ostan { get; set; }
+        [Transient] public int? OstanID => Ostan?.ID;
     }
 
     /// <summary>A branch (the business unit itself is branch 1).</summary>
@@ -114,7 +120,16 @@ namespace Forooshgah
         public Keshvar Keshvar { get; set; }
         public Ostan Ostan { get; set; }
         public byte[] Logo { get; set; }
+        [Transient] public bool LogoAvailable => Logo != null && Logo.Length > 0;
         public string TaxTissToken { get; set; }
+        public string Address { get; set; }
+        public string CodeMelli { get; set; }
+        public string CodePosti { get; set; }
+        public string Doornegar { get; set; }
+        public string TelephoneHamrah { get; set; }
+        public string ShomarehSabt { get; set; }
+        public string ShenasehHafezehMaliati { get; set; }
+        public Shahr Shahr { get; set; }
     }
 
     public class DorehMali : EntityObject
@@ -158,6 +173,7 @@ namespace Forooshgah
         public string SerialDastgah { get; set; }
         public string ShomarehPazirandeh { get; set; }
         public string ShomarehTerminal { get; set; }
+        public bool PishFarz { get; set; }
     }
 
     public class NoeForoosh : EntityObject
@@ -176,6 +192,9 @@ namespace Forooshgah
         public string Onvan { get; set; }
         public int Code { get; set; }
         public int Zarib { get; set; }
+        public bool IsActive { get; set; } = true;
+        public bool Systemi { get; set; }
+        public string UIItem { get; set; }
     }
 
     public class DastehDaryaftPardakht : EntityObject
@@ -199,6 +218,14 @@ namespace Forooshgah
         public string Telephone { get; set; }
         public string TelephoneHamrah { get; set; }
         public bool IsMotefaregheh { get; set; }
+        public bool IsSarparast { get; set; }
+        public bool IsSandooghMarkazi { get; set; }
+        public string NamPedar { get; set; }
+        public string PishShomareh { get; set; }
+        public string Doornegar { get; set; }
+        public string CodePosti { get; set; }
+        public Shahr Shahr { get; set; }
+        [Transient] public string Type => GetType().Name;
         /// <summary>Credit limit of the party.</summary>
         public decimal MizanEtebar { get; set; }
         /// <summary>Unsettled amount of the party's confirmed credit invoices.</summary>
@@ -209,20 +236,28 @@ namespace Forooshgah
         public string UIItem { get; set; }
     }
 
-    public class TarafHesabBirooni : TarafHesab { }
+    public class TarafHesabBirooni : TarafHesab
+    {
+        /// <summary>Whether a credit sale checks the party's credit limit.</summary>
+        public bool ControlEtebar { get; set; }
+    }
     public class ShakhsHaghighi : TarafHesabBirooni
     {
         public Jensiyat? Jensiyat { get; set; }
+        public string CodeMeli { get; set; }
     }
-    public class ShakhsHoghooghi : TarafHesabBirooni { }
+    public class ShakhsHoghooghi : TarafHesabBirooni
+    {
+        public string ShenasehMelli { get; set; }
+        public string ShomarehEghtesadi { get; set; }
+        public string ShomarehSabt { get; set; }
+    }
 
     /// <summary>An employee; a cashier (sandooghdar) is one with a user.</summary>
     public class Karmand : TarafHesab
     {
         public User User { get; set; }
         [Transient] public int UserID => User?.ID ?? 0;
-        public bool IsSarparast { get; set; }
-        public bool IsSandooghMarkazi { get; set; }
     }
 
     public class HesabBanki : TarafHesab
@@ -230,11 +265,6 @@ namespace Forooshgah
         public ShobehBank ShobehBank { get; set; }
         public string ShomarehHesab { get; set; }
         public bool HesabFaalAst { get; set; } = true;
-    }
-
-    public class Workstation : EntityObject
-    {
-        public string Nam { get; set; }
     }
 
     /// <summary>Read-only view of the stored documents (table Sanad) for the document lists.</summary>
