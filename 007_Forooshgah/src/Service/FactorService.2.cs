@@ -10,8 +10,6 @@ using Forooshgah.Helper;
 using Forooshgah.Converter;
 using Mercury.Framework;
 using Stimulsoft.Report;
-using Forooshgah.ClientInfo;
-using Forooshgah.AppWindow;
 using Commons.Reactive;
 using Spire.Pdf;
 using Arvin.Model;

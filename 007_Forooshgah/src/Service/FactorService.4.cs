@@ -46,7 +46,7 @@ namespace Forooshgah.Service
         /// Sample factor with two rows of 2000 and 10000, adding up to the 12000 used for SarJam,
         /// Mandeh and JamGhablAzKasrVaEzafeh.
         /// </summary>
-        private EList<Business.RadifSanadKala> CreateDemoData()
+        private EList<RadifSanadKala> CreateDemoData()
         {
             FactorForoosh factor = new FactorForoosh { ID = 1 };
             factor.ShomarehSanad = 1;
@@ -71,7 +71,7 @@ namespace Forooshgah.Service
             RadifFactorForoosh rad1 = new RadifFactorForoosh { ID = 1, Meghdar = 1, BahayeVahed = 2000, Takhfif = 0, BahayeKol = 2000, Maliat = 0, Sanad = factor, Kala = kala1, Vahed = ForooshgahContext.VahedKala.FirstOrDefault() };
             RadifFactorForoosh rad2 = new RadifFactorForoosh { ID = 2, Meghdar = 1, BahayeVahed = 10000, Takhfif = 0, BahayeKol = 10000, Maliat = 0, Sanad = factor, Kala = kala2, Vahed = ForooshgahContext.VahedKala.FirstOrDefault() };
 
-            EList<Business.RadifSanadKala> list = new EList<Business.RadifSanadKala>();
+            EList<RadifSanadKala> list = new EList<RadifSanadKala>();
             list.Add(rad1);
             list.Add(rad2);
             return list;

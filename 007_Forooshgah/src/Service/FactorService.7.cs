@@ -10,10 +10,8 @@ using Forooshgah.Helper;
 using Forooshgah.View.Dialog;
 using Forooshgah.ViewModel;
 using Forooshgah.ViewModel.KharidForoosh;
-using Module = Mercury.Framework.Module;
 using NHibernate.Cache;
 using Spire.Pdf;
-using Forooshgah.UIModel.Movandkala;
 using Commons.Reactive;
 using System.IO.Compression;
 
