@@ -24,6 +24,11 @@ namespace Mercury.Framework
 
         public virtual void CustomValidate() { }
 
+        public void Validate() => CustomValidate();
+
+        /// <summary>Tells the user why the settings were not saved.</summary>
+        public void SaveError() => System.Windows.MessageBox.Show(Error);
+
         public void SetPropertyError(string property, string error)
         {
             if (string.IsNullOrEmpty(error)) _errors.Remove(property);
