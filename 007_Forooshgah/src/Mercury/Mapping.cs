@@ -28,14 +28,21 @@ namespace Mercury.Framework
                 else { db.Dialect<NHibernate.Dialect.MsSql2012Dialect>(); db.Driver<NHibernate.Driver.SqlClientDriver>(); }
                 db.KeywordsAutoImport = Hbm2DDLKeyWords.AutoQuote;
             });
-            var types = typeof(Mapping).Assembly.GetTypes().Where(IsEntity).ToList();
+            var types = AssemblyTypes().Where(IsEntity).ToList();
             cfg.AddMapping(BuildMapper(types).CompileMappingFor(types));
             cfg.AppendListeners(ListenerType.PostLoad, new IPostLoadEventListener[] { new SnapshotListener() });
             new SchemaUpdate(cfg).Execute(false, true);
             return cfg.BuildSessionFactory();
         }
 
-        static bool IsEntity(Type t) => typeof(EntityObject).IsAssignableFrom(t) && t != typeof(EntityObject);
+        // Types that need WPF can't load where it is missing (Mono); the entities need none.
+        static IEnumerable<Type> AssemblyTypes()
+        {
+            try { return typeof(Mapping).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+        }
+
+        static bool IsEntity(Type t) => t.IsSubclassOf(typeof(EntityObject));
 
         static Type Root(Type t)
         {

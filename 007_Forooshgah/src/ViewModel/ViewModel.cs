@@ -16,8 +16,9 @@ namespace Forooshgah.ViewModel
     {
         public virtual bool HasPermission => true;
 
-        /// <summary>The view showing this view model; views set it when their DataContext changes.</summary>
-        public FrameworkElement View { get; set; }
+        /// <summary>The view showing this view model; views set it when their DataContext changes.
+        /// Typed object so that view models load where WPF is missing (tests under Mono).</summary>
+        public object View { get; set; }
 
         public virtual void Loading() { }
 
