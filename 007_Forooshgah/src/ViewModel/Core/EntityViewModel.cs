@@ -1,11 +1,6 @@
-using Forooshgah.Core;
 using Forooshgah.Service;
 using Microsoft.Win32;
 using Mercury.Framework;
-using Mercury.Framework.Query;
-using Mercury.Framework.ViewModel;
-using Mercury.Framework.View.Menu;
-using Mercury.Framework.View.Navigation;
 using System;
 using System.Windows;
 using System.Windows.Controls;

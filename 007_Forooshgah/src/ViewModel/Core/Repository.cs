@@ -1,5 +1,4 @@
 using Mercury.Framework;
-using Mercury.Framework.ViewModel;
 using System.Data.Common;
 using System.Linq;
 using System.Linq.Expressions;

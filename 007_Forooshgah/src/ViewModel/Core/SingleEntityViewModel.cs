@@ -1,7 +1,6 @@
 using Forooshgah.Common;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;
-using Forooshgah.ModelExtend;
 using Forooshgah.Service;
 using Forooshgah.ViewModel.Dialog;
 using Mercury.Framework;
@@ -149,8 +148,8 @@ namespace Forooshgah.ViewModel.Core
         /// </summary>
         private void AddLog(T currentItem, LogModeAction action)
         {
-            if(currentItem is Kala.Kala && action == LogModeAction.Save)
-                LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Kala Item {(currentItem as Kala.Kala).Onvan} with ghamate Kharid {(currentItem as Kala.Kala).Gheymat} and ghamate foroosh {(currentItem as Kala.Kala).GhabelForoosh}" + $"and ghamate hamkar {(currentItem as Kala.Kala).GheymatHamkar} and ghamate omdeh {(currentItem as Kala.Kala).GheymatOmdeh} and ghamate sayer {(currentItem as Kala.Kala).Gheymat4} with vahed {(currentItem as Kala.Kala).Vahed}"));
+            if(currentItem is Kala && action == LogModeAction.Save)
+                LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Kala Item {(currentItem as Kala).Onvan} with ghamate Kharid {(currentItem as Kala).Gheymat} and ghamate foroosh {(currentItem as Kala).GhabelForoosh}" + $"and ghamate hamkar {(currentItem as Kala).GheymatHamkar} and ghamate omdeh {(currentItem as Kala).GheymatOmdeh} and ghamate sayer {(currentItem as Kala).Gheymat4} with vahed {(currentItem as Kala).Vahed}"));
 
             if (currentItem is GoroohKala && action == LogModeAction.Save)
                 LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Kala Item {(currentItem as GoroohKala).Onvan} with ID {(currentItem as GoroohKala).ID}"));
@@ -158,8 +157,8 @@ namespace Forooshgah.ViewModel.Core
             if (currentItem is VahedKala && action == LogModeAction.Save)
                 LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Vahed Item {(currentItem as VahedKala).Onvan} with Code vahed {(currentItem as VahedKala).Code}"));
 
-            if (currentItem is Kala.Kala && action == LogModeAction.Delete)
-                LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Kala Item {(currentItem as Kala.Kala).Onvan} with ghamate Kharid {(currentItem as Kala.Kala).Gheymat} and ghamate foroosh {(currentItem as Kala.Kala).GhabelForoosh}" + $"and ghamate hamkar {(currentItem as Kala.Kala).GheymatHamkar} and ghamate omdeh {(currentItem as Kala.Kala).GheymatOmdeh} and ghamate sayer {(currentItem as Kala.Kala).Gheymat4} with vahed {(currentItem as Kala.Kala).Vahed}"));
+            if (currentItem is Kala && action == LogModeAction.Delete)
+                LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Kala Item {(currentItem as Kala).Onvan} with ghamate Kharid {(currentItem as Kala).Gheymat} and ghamate foroosh {(currentItem as Kala).GhabelForoosh}" + $"and ghamate hamkar {(currentItem as Kala).GheymatHamkar} and ghamate omdeh {(currentItem as Kala).GheymatOmdeh} and ghamate sayer {(currentItem as Kala).Gheymat4} with vahed {(currentItem as Kala).Vahed}"));
 
             if (currentItem is GoroohKala && action == LogModeAction.Delete)
                 LogManager.Instance.ForooshgahLog(new LogData(LogEnumManger.Instance.InformationLogIDCreator(LogInfoID.ID_RelayCommandActions), $"Add New Kala Item {(currentItem as GoroohKala).Onvan} with ID {(currentItem as GoroohKala).ID}"));

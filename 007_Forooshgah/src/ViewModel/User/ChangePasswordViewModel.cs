@@ -10,7 +10,7 @@ namespace Forooshgah.ViewModel.User
     using System.Windows.Controls;
 
 
-    public class ChangePasswordViewModel : Core.ViewModel
+    public class ChangePasswordViewModel : ViewModel
     {
         #region Properties
         public override bool HasPermission => PermissionHandler.HasPermission(Permissions.ChangePassword);

@@ -1,7 +1,6 @@
 using Forooshgah.Common;
 using Forooshgah.Helper;
 using Forooshgah.Resources;
-using Forooshgah.Utilities.Logger;
 using Forooshgah.ViewModel.Core;
 using Forooshgah.ViewModel.Core.Behaviors;
 using System;

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Data;
-using Forooshgah.Utilities.Validation;
 
 namespace Forooshgah.ViewModel.User
 {
