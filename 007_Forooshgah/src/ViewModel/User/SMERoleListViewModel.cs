@@ -3,6 +3,7 @@ using Forooshgah.Helper;
 using Forooshgah.Resources;
 using Forooshgah.ViewModel.Core;
 using Forooshgah.ViewModel.Core.Behaviors;
+using Mercury.Framework;
 using System;
 using System.Linq.Expressions;
 using System.Resources;

@@ -18,7 +18,7 @@ namespace Forooshgah.ViewModel.Core.Behaviors
       return new ColumnData(header, null);
     }
 
-    internal ColumnData(string path,IValueConverter converter,string stringFormat="")
+    internal ColumnData(string path,IValueConverter converter = null,string stringFormat="")
     {
       Path = path;
       Converter = converter;
