@@ -11,5 +11,7 @@ namespace Forooshgah.ViewModel.BaseTable
             : base(0, new VahedSenfiRepository())
         {
         }
+
+        protected override Mercury.Framework.EntityListViewModel<VahedSenfi> CreateListViewModel() => new ShoabListViewModel();
     }
 }

@@ -7,6 +7,7 @@ using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Core;
 using System.Windows;
 using System.Windows.Forms;
+using Screen = Mercury.Framework.Screen;
 
 
 

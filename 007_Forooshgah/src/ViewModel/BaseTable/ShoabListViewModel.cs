@@ -8,6 +8,7 @@ using Forooshgah.Resources;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Core;
 using Forooshgah.ViewModel.Core.Behaviors;
+using Mercury.Framework;
 
 namespace Forooshgah.ViewModel.BaseTable
 {

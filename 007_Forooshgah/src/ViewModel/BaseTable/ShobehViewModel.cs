@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Windows.Media.Imaging;
 using Arvin.Model;
 using Commons.Reactive;
-using Forooshgah.CodeTaad;
+using Mercury.Framework;
 using Forooshgah.Helper;
 using Forooshgah.Properties;
 using Forooshgah.Service;
