@@ -92,7 +92,7 @@ namespace Forooshgah.ViewModel.Core
             var sabtOpration = new ConfirmViewModel();
             WindowDialogService windowDialogService = new WindowDialogService();
 
-            var result = windowDialogService.ShowDialog("تأییدیه", sabtOpration, false, windowResizeMode: ResizeMode.CanResizeWithGrip);
+            var result = windowDialogService.ShowDialog("تأییدیه", sabtOpration, false, resizeMode: ResizeMode.CanResizeWithGrip);
 
 
             // Cancel keeps the screen open and No discards the edits. Yes closes only if the save
