@@ -1,4 +1,6 @@
-namespace Forooshgah.Helper
+using Forooshgah.Helper;
+
+namespace Forooshgah.ViewModel
 {
     /// <summary>Notices sent through Messenger.Default between the screens and the main window.</summary>
     public enum Messages
