@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Reflection;
-using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using Mercury.Framework;
