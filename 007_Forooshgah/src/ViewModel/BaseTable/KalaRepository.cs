@@ -3,7 +3,6 @@ using Forooshgah.ViewModel.Core;
 using NHibernate.SqlCommand;
 using NHibernate.Transform;
 using Mercury.Framework;
-using Forooshgah.ViewModel.BaseQuery;
 
 namespace Forooshgah.ViewModel.BaseTable
 {
