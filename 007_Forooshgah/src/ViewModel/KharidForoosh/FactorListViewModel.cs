@@ -141,22 +141,40 @@ namespace Forooshgah.ViewModel.KharidForoosh
         {
             if (!_formLoaded)
                 return;
+            var today = DateTime.Today;
+            var firstDayOfWeek = today.AddDays(today.DayOfWeek == DayOfWeek.Saturday ? 0 : -((int)today.DayOfWeek + 1));
+            SetSanadList(Filter(searchText, firstDayOfWeek, null, _noeSanadList, TasviehShodehHa, TasviehNaShodehHa, TalighShodehHa, EbtalShodehHa,
+                SearchTimeType, FromDate, ToDate, null, App.ShobehJari != -1 ? App.ShobehJari : SelectedShobeh?.ID ?? -1));
+        }
+
+        protected void SetSanadList(List<Asnad> list)
+        {
+            if (list == null)
+                return;
+            SanadList = list.ToEList();
+            MajmooSarjam = list.Sum(f => f.SarJam);
+        }
+
+        /// <summary>
+        /// The current year's invoices of the given kinds in the chosen states and period, of the
+        /// warehouse, cashier and branch when given (-1 for all branches); null without a current
+        /// financial year.
+        /// </summary>
+        protected static List<Asnad> Filter(string searchText, DateTime firstDayOfWeek, Anbar anbar, List<NoeSanad> noeSanads, bool tasvieh, bool tasviehNashodeh,
+            bool taligh, bool ebtal, SearchTimeTypeEnum timeType, DateTime from, DateTime to, Karmand sandooghdar, int shobehId)
+        {
             var dorehMaliJari = ForooshgahContext.DorehMaliJari;
             if (dorehMaliJari == null)
             {
                 PersianRadWindow.Error("سال مالی جاری یافت نشد");
-                return;
+                return null;
             }
             var dorehMaliId = dorehMaliJari.ID;
-            var noeSanadList = _noeSanadList.Select(n => (NoeSanad?)n).ToList();
+            var noeSanadList = noeSanads.Select(n => (NoeSanad?)n).ToList();
             var today = DateTime.Today;
             var tomorrow = today.AddDays(1);
-            var firstDayOfWeek = today.AddDays(DateTime.Now.DayOfWeek == DayOfWeek.Saturday ? 0 : -((int)DateTime.Now.DayOfWeek + 1));
             var month = Sanad.Shamsi(DateTime.Now).Substring(0, 8);
-            DateTime fromDate = _fromDate.Date, toDate = _toDate.Date.AddDays(1);
-            bool taligh = TalighShodehHa, ebtal = EbtalShodehHa, tasvieh = TasviehShodehHa, tasviehNashodeh = TasviehNaShodehHa;
-            var timeType = SearchTimeType;
-            var shobehId = App.ShobehJari != -1 ? App.ShobehJari : SelectedShobeh?.ID ?? -1;
+            DateTime fromDate = from.Date, toDate = to.Date.AddDays(1);
 
             var query = ForooshgahContext.Asnad.Where(sanad => noeSanadList.Contains(sanad.NoeSanad) && sanad.DorehMaliID == dorehMaliId &&
                 ((sanad.State == EntityState.Saved && taligh) ||
@@ -183,12 +201,14 @@ namespace Forooshgah.ViewModel.KharidForoosh
             }
             if (shobehId != -1)
                 query = query.Where(sanad => sanad.ShobehID == shobehId);
+            if (anbar != null && anbar.ID > 0)
+                query = query.Where(sanad => sanad.AnbarID == anbar.ID);
+            if (sandooghdar != null)
+                query = query.Where(sanad => sanad.SandooghdarID == sandooghdar.ID);
             var list = query.OrderByDescending(sanad => sanad.ID).ToList();
             if (!string.IsNullOrEmpty(searchText))
                 list = list.Where(sanad => sanad.TarikhShamsi == searchText || sanad.ShomarehSanad.ToString().Contains(searchText)).ToList();
-
-            SanadList = list.ToEList();
-            MajmooSarjam = list.Sum(f => f.SarJam);
+            return list;
         }
 
         void SanadSelectionChangedAction(object obj = null)
