@@ -1,0 +1,113 @@
+using System.Linq;
+using Forooshgah.Helper;
+using Forooshgah.UIModel;
+using Forooshgah.ViewModel;
+using Forooshgah.ViewModel.Dialog;
+using Forooshgah.ViewModel.Setting;
+using Mercury.Framework;
+using Stimulsoft.Report;
+using Xunit;
+using static Forooshgah.Tests.DataFixture;
+
+namespace Forooshgah.Tests
+{
+    /// <summary>Goods search, settings and the print dialog, on the test database.</summary>
+    public class ViewModelDialogTests : IClassFixture<DataFixture>
+    {
+        [Fact]
+        public void GoodsSearchHandsOnTheGoodOfAnExactBarcodeAndListsSeveralTitleMatches()
+        {
+            var chay = Stored(new Kala { Onvan = "chay-s1", Code = "cs1", Barcode = "62600001" });
+            Stored(new Kala { Onvan = "chay-s2", Code = "cs2" });
+            var vm = new KalaSearchViewModel(ActiveViewModel.Factor, 0, null, false);
+            Kala selected = null;
+            vm.KalaSelected += k => selected = k;
+
+            vm.SearchText = "62600001";
+            Assert.Equal(chay.ID, selected.ID);
+            Assert.Equal("", vm.SearchText);
+
+            selected = null;
+            vm.SearchText = "chay-s";
+            Assert.Null(selected);
+            Assert.Equal(new[] { "chay-s1", "chay-s2" }, vm.KalaList.Select(k => k.Onvan));
+        }
+
+        [Fact]
+        public void GoodsSearchOfStockedGoodsLeavesOutGoodsWithoutStockInTheWarehouseButNotServices()
+        {
+            var anbar = Stored(new Anbar { Onvan = "search" });
+            var mojood = NewKala("mojood-a", 10);
+            NewKala("mojood-b", 10);
+            var khedmat = Stored(new Kala { Onvan = "mojood-c", Code = "mojood-c", Khedmat = true });
+            Buy(anbar, Stored(new ShakhsHoghooghi { Nam = "search" }), mojood, 3, 5);
+            var vm = new KalaSearchViewModel(ActiveViewModel.SanadAnbar, anbar.ID, k => k.GhabelForoosh, true);
+
+            vm.SearchText = "mojood-";
+            Assert.Equal(new[] { mojood.ID, khedmat.ID }, vm.KalaList.Select(k => k.ID));
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndReadBackTheUsersOwnOnlyForThatUser()
+        {
+            var vm = new SettingViewModel();
+            vm.GeneralSettings.DefaultMenu = "FactorList";
+            vm.PrintSettings.ReportPrinter = "HP-1";
+            vm.PrintSettings.TedadPrintReport = 2;
+            Assert.True(vm.Save());
+
+            Reload();
+            var read = new SettingViewModel();
+            Assert.Equal("FactorList", read.GeneralSettings.DefaultMenu);
+            Assert.Equal("HP-1", read.PrintSettings.ReportPrinter);
+            Assert.Equal(2, read.PrintSettings.TedadPrintReport);
+            var other = Stored(new User { UserName = "other" });
+            using (var sh = new SessionHandler())
+            {
+                Assert.Equal("FactorList", sh.Session.GetUserSettings<GeneralSettings>(other).DefaultMenu);
+                Assert.Null(sh.Session.GetUserSettings<PrintSettings>(other).ReportPrinter);
+            }
+        }
+
+        [Fact]
+        public void AtLoginAUserWithoutCardReadersGetsOneDefaultReaderOnce()
+        {
+            for (var login = 0; login < 2; login++)
+            {
+                var vm = new SettingViewModel();
+                if (vm.LoadKartKhanList() == 0)
+                    vm.SaveKartKhanList();
+            }
+            var userId = ForooshgahContext.User.ID;
+            Assert.True(ForooshgahContext.KartKhan.Where(k => k.UserID == userId).ToList().Single().PishFarz);
+        }
+
+        [Fact]
+        public void ReportGoesToTheChosenPrinterWithItsCopiesAndTheInvoicesSecondCopyToTheSecondPrinter()
+        {
+            var report = new StiReport();
+            report.Load(PublicFunctions.GetReportTemp("Forooshgah.Reports.FactorForoosh.mrt"));
+            var report2 = new StiReport();
+            var vm = new PrintViewModel(7, report, "P1", 2, new PrintSettings { SecondPrinterEnabled = true }, "P2", null, report2);
+            var closed = false;
+            vm.RequestCloseDialog += (s, e) => closed = true;
+
+            vm.PrintCommand.Execute(null);
+            Assert.True(report.IsRendered && report2.IsRendered && closed);
+            Assert.Equal(("P1", (short)2), (report.PrinterSettings.PrinterName, report.PrinterSettings.Copies));
+            Assert.Equal(("P2", (short)1), (report2.PrinterSettings.PrinterName, report2.PrinterSettings.Copies));
+            Assert.Equal(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
+        }
+
+        [Fact]
+        public void PrintDialogWithoutCopiesPrintsOneAndSkipsADisabledSecondPrinter()
+        {
+            var report = new StiReport();
+            var report2 = new StiReport();
+            var vm = new PrintViewModel(0, report, "P1", 0, new PrintSettings { SecondPrinterEnabled = false }, "P2", null, report2);
+            vm.Print();
+            Assert.Equal(1, report.PrinterSettings.Copies);
+            Assert.False(report2.IsRendered);
+        }
+    }
+}
