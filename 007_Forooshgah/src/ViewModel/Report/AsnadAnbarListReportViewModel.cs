@@ -1,11 +1,9 @@
 using Forooshgah.Common;
-using Forooshgah.Common.Widgets;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;
 using Forooshgah.Service;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Dialog;
-using Forooshgah.ViewModel.PosWindow;
 using GalaSoft.MvvmLight;
 using Mercury.Framework;
 using EPPlus = OfficeOpenXml;

@@ -9,15 +9,12 @@ using System.Windows;
 using System.Windows.Input;
 using Arash;
 using Commons.Database;
-using Commons.Database.SqlClient.Utilities.DateTimeUtilities;
 using Commons.Foundation;
 using Commons.Reactive;
 using Forooshgah.Common;
 using Forooshgah.Helper;
-using Forooshgah.Model.InventoryEntities;
 using Forooshgah.Service;
 using Forooshgah.UIModel;
-using Forooshgah.View.Shared;
 using Forooshgah.ViewModel.Common;
 using Forooshgah.ViewModel.Dialog;
 using GalaSoft.MvvmLight;
@@ -27,7 +24,6 @@ using NHibernate.Linq;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using Telerik.Windows.Controls;
-using Message = Commons.Reactive.Message;
 
 namespace Forooshgah.ViewModel.Report
 {

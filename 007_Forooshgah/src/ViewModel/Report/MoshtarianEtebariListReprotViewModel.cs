@@ -16,7 +16,6 @@ using System.IO;
 using System.Management;
 using System.Threading.Tasks;
 using System.Reflection;
-using Forooshgah.ViewModel.Print;
 using Stimulsoft.Report;
 using Commons.Foundation;
 using Telerik.Windows.Controls;

@@ -3,7 +3,6 @@ using Commons.Foundation;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;
 using Forooshgah.UIModel;
-using Forooshgah.Validation;
 using GalaSoft.MvvmLight.Command;
 using Mercury.Framework;
 using Newtonsoft.Json;
@@ -20,8 +19,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using Forooshgah.Common;
-using Forooshgah.ViewModel.Product;
-using Forooshgah.UIHelper.GridViewControlSetting;
 using Telerik.Windows.Data;
 
 namespace Forooshgah.ViewModel.Report
