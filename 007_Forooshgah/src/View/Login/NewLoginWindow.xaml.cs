@@ -1,9 +1,7 @@
 using Forooshgah.ElementsController;
 using System.Windows;
 using System.Windows.Controls;
-using Forooshgah.ViewModel.SetControl;
 using Telerik.Windows.Controls;
-using Forooshgah.ViewModel.Login;
 using System.Collections.ObjectModel;
 
 namespace Forooshgah.View.Login
