@@ -156,9 +156,9 @@ namespace Forooshgah.ViewModel.KharidForoosh
         }
 
         /// <summary>
-        /// The current year's invoices of the given kinds in the chosen states and period, of the
-        /// warehouse, cashier and branch when given (-1 for all branches); null without a current
-        /// financial year.
+        /// The current year's invoices (and suspended ones not yet filed under a year) of the given
+        /// kinds in the chosen states and period, of the warehouse, cashier and branch when given
+        /// (-1 for all branches); null without a current financial year.
         /// </summary>
         protected static List<Asnad> Filter(string searchText, DateTime firstDayOfWeek, Anbar anbar, List<NoeSanad> noeSanads, bool tasvieh, bool tasviehNashodeh,
             bool taligh, bool ebtal, SearchTimeTypeEnum timeType, DateTime from, DateTime to, Karmand sandooghdar, int shobehId)
@@ -176,7 +176,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
             var month = Sanad.Shamsi(DateTime.Now).Substring(0, 8);
             DateTime fromDate = from.Date, toDate = to.Date.AddDays(1);
 
-            var query = ForooshgahContext.Asnad.Where(sanad => noeSanadList.Contains(sanad.NoeSanad) && sanad.DorehMaliID == dorehMaliId &&
+            var query = ForooshgahContext.Asnad.Where(sanad => noeSanadList.Contains(sanad.NoeSanad) && (sanad.DorehMaliID == dorehMaliId || sanad.DorehMaliID == null) &&
                 ((sanad.State == EntityState.Saved && taligh) ||
                  (sanad.State == EntityState.Ebtal && ebtal) ||
                  (sanad.State == EntityState.Confirmed && sanad.VazeyatTasvieh == VazeyatTasvieh.Tasvieh && tasvieh) ||

@@ -31,7 +31,8 @@ namespace Forooshgah.ViewModel.Report
     /// <summary>
     /// Quantity and value kardex of the goods over the confirmed documents of the current year:
     /// purchases and sale returns bring goods in, sales and purchase returns take them out,
-    /// warehouse documents move them by their kind.
+    /// warehouse documents move them by their kind. Purchases count at their price, the rest at
+    /// the rows' cost.
     /// </summary>
     public class KardexTedadiRialiKalaGridViewModel : ViewModel
     {
@@ -92,7 +93,7 @@ namespace Forooshgah.ViewModel.Report
                 if (tarikh >= to) continue;
                 if (!rows.TryGetValue(r.Kala.ID, out var row))
                     rows[r.Kala.ID] = row = new KardexTedadiRialiKalaRow { KalaID = r.Kala.ID, Code = r.Kala.Code, Onvan = r.Kala.Onvan };
-                var mablagh = r.Meghdar * r.BahayeVahed;
+                var mablagh = r.Sanad is FactorKharid ? r.Meghdar * r.BahayeVahed : r.BahayeTamamShodeh;
                 if (tarikh < from) { row.MeghdarAval += zarib * r.Meghdar; row.MablaghAval += zarib * mablagh; }
                 else if (zarib > 0) { row.MeghdarVared += r.Meghdar; row.MablaghVared += mablagh; }
                 else { row.MeghdarSader += r.Meghdar; row.MablaghSader += mablagh; }
