@@ -1,5 +1,6 @@
 using Forooshgah.Helper;
 using Forooshgah.Service;
+using Forooshgah.UIModel;
 using PosManager;
 
 namespace Forooshgah.ViewModel.Common

@@ -1,6 +1,7 @@
 using System.Linq;
 using Commons.Reactive;
 using Forooshgah.Service;
+using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Dialog;
 
 namespace Forooshgah.ViewModel.Common

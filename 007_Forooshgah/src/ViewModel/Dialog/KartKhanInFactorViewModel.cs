@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Forooshgah.Helper;
 using Forooshgah.Service;
+using Forooshgah.UIModel;
 
 namespace Forooshgah.ViewModel.Dialog
 {

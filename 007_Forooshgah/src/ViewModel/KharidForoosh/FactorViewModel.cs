@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Commons.Reactive;
 using Forooshgah.Helper;
 using Forooshgah.Service;
+using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Common;
 using Forooshgah.ViewModel.Dialog;
 using GalaSoft.MvvmLight.Messaging;
