@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Forooshgah.Converter;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Report;
@@ -93,6 +94,41 @@ namespace Forooshgah.Tests
             finally
             {
                 ForooshgahContext.LoggedInSandooghdar = saved;
+            }
+        }
+
+        [Theory]
+        [InlineData("Simple", false)]
+        [InlineData("Medium", true)]
+        public void CreditSalesAreOpenOnlyToLicenceLevelsTwoAndThree(string level, bool open)
+        {
+            var saved = App.LicenseState;
+            try
+            {
+                App.LicenseState = "{\"level\":\"" + level + "\"}";
+                Assert.Equal(open, (bool)LockVisibleConverter.CurrentLockVisibility("2|3"));
+            }
+            finally
+            {
+                App.LicenseState = saved;
+            }
+        }
+
+        [Fact]
+        public void AmountsAndTheirUnitShowInTomansWhenRialToTomanIsOn()
+        {
+            var saved = App.RialToToman;
+            try
+            {
+                App.RialToToman = true;
+                Assert.Equal(1250.0, new UnitPriceConverter().Convert("12500", null, true, null));
+                Assert.Equal("(جمع کل (تومان", new UnitConverter().Convert(null, null, "(جمع کل (ریال", null));
+                App.RialToToman = false;
+                Assert.Equal(12500.0, new UnitPriceConverter().Convert(12500m, null, true, null));
+            }
+            finally
+            {
+                App.RialToToman = saved;
             }
         }
     }
