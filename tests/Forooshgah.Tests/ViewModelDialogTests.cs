@@ -14,6 +14,13 @@ namespace Forooshgah.Tests
     /// <summary>Goods search, settings and the print dialog, on the test database.</summary>
     public class ViewModelDialogTests : IClassFixture<DataFixture>
     {
+        /// <summary>The state a passed licence check leaves.</summary>
+        public ViewModelDialogTests()
+        {
+            App.LicenseState = "{\"level\":\"3\",\"type\":\"1\"}";
+            App.AppType = "1";
+        }
+
         [Fact]
         public void GoodsSearchHandsOnTheGoodOfAnExactBarcodeAndListsSeveralTitleMatches()
         {
