@@ -6,6 +6,8 @@ using System.Windows;
 using Forooshgah.CustomControl;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
+using Forooshgah.ViewModel.DaryaftPardakht;
+using Forooshgah.ViewModel.Report;
 using Forooshgah.ViewModel.Setting;
 using GalaSoft.MvvmLight.Messaging;
 using Mercury.Framework;
@@ -109,9 +111,9 @@ namespace Forooshgah.ViewModel
 
         public void NavigateTo(ViewId viewId)
         {
-            var viewModel = CreateViewModel(viewId);
-            if (viewModel == null)
+            if (!Screens.TryGetValue(viewId, out var create))
                 return;
+            var viewModel = create();
             CurrentViewId = viewId;
             Messenger.Default.Send(new NavigationMessage
             {
@@ -121,16 +123,15 @@ namespace Forooshgah.ViewModel
             });
         }
 
-        static ViewModel CreateViewModel(ViewId viewId)
+        /// <summary>The screen each entry opens (made only when opened: some need WPF).</summary>
+        static readonly Dictionary<ViewId, Func<ViewModel>> Screens = new Dictionary<ViewId, Func<ViewModel>>
         {
-            switch (viewId)
-            {
-                case ViewId.Setting: return new SettingViewModel();
-                case ViewId.ChangePassword: return new User.ChangePasswordViewModel();
-                case ViewId.BackupRestore: return new BackupRestoreViewModel();
-                default: return null;
-            }
-        }
+            [ViewId.AsnadTarafHesab] = () => new AsnadTarafHesabViewModel(),
+            [ViewId.SoodFactor] = () => new SoodFactorReportViewModel(),
+            [ViewId.Setting] = () => new SettingViewModel(),
+            [ViewId.ChangePassword] = () => new User.ChangePasswordViewModel(),
+            [ViewId.BackupRestore] = () => new BackupRestoreViewModel(),
+        };
 
 
         /// <summary>
