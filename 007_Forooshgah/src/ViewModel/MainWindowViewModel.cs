@@ -1,13 +1,10 @@
 using Arvin.Model;
 using Forooshgah.Common;
-using Forooshgah.Core.Entity;
 using Forooshgah.CustomControl;
-using Forooshgah.CustomWindow;
 using Forooshgah.Helper;
 using Forooshgah.Log.Logger;
 using Forooshgah.Service;
 using Forooshgah.UIModel;
-using Forooshgah.UIModel.BaseTable;
 using Forooshgah.ViewModel.BaseTable;
 using Forooshgah.ViewModel.Dialog;
 using Forooshgah.ViewModel.KharidForoosh;
