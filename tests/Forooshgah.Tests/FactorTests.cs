@@ -24,7 +24,7 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
-        public void SaleInvoiceOfTwoGoodsIsSettledInCashForWhatTheCardLeaves()
+        public void SaleInvoiceOfTwoGoodsIsSuspendedThenSettledInCashForWhatTheCardLeaves()
         {
             var anbar = Stored(new Anbar { Onvan = "forooshgah" });
             var moshtari = Stored(new ShakhsHaghighi { Nam = "Reza" });
@@ -38,7 +38,12 @@ namespace Forooshgah.Tests
             Assert.Equal(2, vm.TedadRadifha);
             Assert.Equal(4m, vm.TedadAghlam);
             Assert.Equal(3250m, vm.Factor.SarJam);
+            vm.TalighFactorAction();
+            Assert.Equal(0, vm.Factor.ShomarehSanad);
 
+            Reload();
+            vm = new FactorViewModel(ForooshgahContext.Asnad.Single(a => a.ID == vm.Factor.ID));
+            Assert.Equal(2, vm.TedadRadifha);
             vm.Payments.Add(new KartBeKart { Mablagh = 1000 });
             Assert.Equal(2250m, vm.Mandeh);
             Assert.True(vm.DirectTasvieh(false, false));
@@ -55,7 +60,7 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
-        public void PurchaseInvoiceTakesThePurchasePriceAndBringsGoodsIn()
+        public void PurchaseInvoiceTakesThePurchasePriceLessTheDiscountAndBringsGoodsIn()
         {
             var anbar = Stored(new Anbar { Onvan = "kharid" });
             var taminKonandeh = Stored(new ShakhsHoghooghi { Nam = "Pakhsh" });
@@ -63,11 +68,12 @@ namespace Forooshgah.Tests
 
             var vm = NewFactor(NoeSanad.Kharid, anbar, taminKonandeh);
             vm.AddKala(berenj, 5);
+            vm.JamTakhfifDarsadi = 10;
             Assert.True(vm.DirectTasvieh(false, false));
 
             Reload();
             var stored = ForooshgahContext.FactorKharid.Single(f => f.ID == vm.Factor.ID);
-            Assert.Equal(3500m, stored.SarJam);
+            Assert.Equal(3150m, stored.SarJam);
             Assert.Equal(5m, Mojoodi(anbar, berenj));
             Assert.IsType<Pardakht>(ForooshgahContext.SanadDaryaftPardakht.Single(d => d.Factor.ID == stored.ID));
         }
