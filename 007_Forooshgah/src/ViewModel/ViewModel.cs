@@ -15,6 +15,9 @@ namespace Forooshgah.ViewModel
     {
         public virtual bool HasPermission => true;
 
+        /// <summary>Whether the user may edit on this screen (documents open read-only otherwise).</summary>
+        public virtual bool CanEdit => true;
+
         /// <summary>The view showing this view model; views set it when their DataContext changes.
         /// Typed object so that view models load where WPF is missing (tests under Mono).</summary>
         public object View { get; set; }
