@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Forooshgah.ViewModel.BaseTable;
+using Forooshgah.ViewModel.KharidForoosh;
+using Forooshgah.ViewModel.Report;
+using Mercury.Framework;
+using OfficeOpenXml;
+using Xunit;
+using static Forooshgah.Tests.DataFixture;
+
+namespace Forooshgah.Tests
+{
+    /// <summary>The invoice list, the party form and the goods kardex, on the test database.</summary>
+    public class ViewModelListTests : IClassFixture<DataFixture>
+    {
+        /// <summary>The state a passed licence check leaves.</summary>
+        public ViewModelListTests()
+        {
+            App.LicenseState = "{\"level\":\"3\",\"type\":\"1\"}";
+            App.AppType = "1";
+        }
+
+        static FactorForoosh Confirmed(FactorForoosh factor, bool tasvieh, DateTime? tarikh = null)
+        {
+            factor.Tarikh = tarikh;
+            factor.UpdateTotals();
+            if (tasvieh) factor.MablaghTasvieh = factor.SarJam;
+            UnitOfWork.Run(() => factor.Confirm());
+            return factor;
+        }
+
+        [Fact]
+        public void InvoiceListShowsTodaysSalesInTheChosenStatesAndFollowsTheFilters()
+        {
+            var anbar = Stored(new Anbar { Onvan = "list" });
+            var moshtari = Stored(new ShakhsHaghighi { Nam = "list" });
+            var kala = NewKala("list-k", 100);
+            var tasviehShodeh = Confirmed(Sell(anbar, moshtari, false, (kala, 1)), true);
+            var etebari = Confirmed(Sell(anbar, moshtari, true, (kala, 2)), false);
+            var dirooz = Confirmed(Sell(anbar, moshtari, false, (kala, 3)), true, DateTime.Now.AddDays(-1));
+            var taligh = Sell(anbar, moshtari, false, (kala, 4));
+            UnitOfWork.Run(() => taligh.Save());
+            Buy(anbar, moshtari, kala, 5, 50);
+
+            var vm = new FactorListViewModel(new List<NoeSanad> { NoeSanad.Forosh },
+                new List<FactorListViewModel.FactorState> { FactorListViewModel.FactorState.TasviehShodeh, FactorListViewModel.FactorState.TasviehNaShodeh });
+            vm.Loading();
+            var ids = vm.SanadList.Select(s => s.SanadID).ToList();
+            Assert.Contains(tasviehShodeh.ID, ids);
+            Assert.Contains(etebari.ID, ids);
+            Assert.DoesNotContain(dirooz.ID, ids);
+            Assert.DoesNotContain(taligh.ID, ids);
+            Assert.All(vm.SanadList, s => Assert.Equal(NoeSanad.Foroosh, s.NoeSanad));
+            Assert.Equal(vm.SanadList.Sum(s => s.SarJam), vm.MajmooSarjam);
+
+            vm.TasviehShodehHa = false;
+            vm.TalighShodehHa = true;
+            ids = vm.SanadList.Select(s => s.SanadID).ToList();
+            Assert.Equal(new[] { true, true, false }, new[] { ids.Contains(taligh.ID), ids.Contains(etebari.ID), ids.Contains(tasviehShodeh.ID) });
+
+            vm.TasviehShodehHa = true;
+            vm.FromDate = DateTime.Today.AddDays(-1);
+            Assert.Contains(dirooz.ID, vm.SanadList.Select(s => s.SanadID));
+            vm.SearchCommand.Execute(etebari.ShomarehSanad.ToString());
+            Assert.Contains(etebari.ID, vm.SanadList.Select(s => s.SanadID));
+            Assert.All(vm.SanadList, s => Assert.Contains(etebari.ShomarehSanad.ToString(), s.ShomarehSanad.ToString()));
+        }
+
+        [Fact]
+        public void PartyOpenedFromACallIsSavedWithTheCallersNumberAndFoundInTheList()
+        {
+            var vm = new TarafHesabViewModel(0, "09120000001") { IsDialog = true };
+            vm.CurrentItem.Nam = "Ali";
+            vm.CurrentItem.NamKhanevadegi = "Tehrani";
+            vm.SaveAndClose();
+            Assert.Equal(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
+
+            Reload();
+            var list = new TarafHesabListViewModel();
+            list.Loading();
+            list.SearchText = "0912000000";
+            var stored = Assert.IsType<ShakhsHaghighi>(Assert.Single(list.Items));
+            Assert.Equal(("Ali", "Tehrani", "09120000001"), (stored.Nam, stored.NamKhanevadegi, stored.TelephoneHamrah));
+        }
+
+        [Fact]
+        public void KardexCountsGoodsInAndOutOverThePeriodAndIsExportedToExcel()
+        {
+            var anbar = Stored(new Anbar { Onvan = "kardex" });
+            var tarafHesab = Stored(new ShakhsHoghooghi { Nam = "kardex" });
+            var kala = NewKala("kardex-k", 30);
+            var aval = new FactorKharid { Anbar = anbar, TarafMoghabel = tarafHesab, Tarikh = DateTime.Now.AddDays(-10) };
+            aval.AfterCreation();
+            aval.Radifha.Add(new RadifSanadKala { Kala = kala, Meghdar = 4, BahayeVahed = 20 });
+            UnitOfWork.Run(() => aval.Confirm());
+            Buy(anbar, tarafHesab, kala, 6, 20);
+            Confirmed(Sell(anbar, tarafHesab, false, (kala, 3)), true);
+
+            var vm = new KardexTedadiRialiKalaViewModel(true);
+            var grid = vm.KardexTedadiRialiKalaGridViewModel;
+            grid.SearchOnTafsiliKalaAction("kardex-k", DateTime.Today.AddDays(-1), DateTime.Today, anbar, null, -1, -1, true, false, 0);
+            grid.RefreshGrid();
+            var row = Assert.Single(grid.KardexList);
+            Assert.Equal((4m, 6m, 3m, 7m), (row.MeghdarAval, row.MeghdarVared, row.MeghdarSader, row.MeghdarMandeh));
+            Assert.Equal(7 * 20m, row.MablaghMandeh);
+
+            var file = Path.Combine(Path.GetTempPath(), "kardex-h12.xlsx");
+            grid.ExportToExcel(file);
+            using (var package = new ExcelPackage(new FileInfo(file)))
+            {
+                var sheet = package.Workbook.Worksheets.First();
+                Assert.Equal("kardex-k", sheet.Cells[2, 2].Value);
+                Assert.Equal(7m, Convert.ToDecimal(sheet.Cells[2, 9].Value));
+            }
+        }
+        [Fact]
+        public void GoodsListShowsGoodsOrServicesAsADialogClosesWithTheChosenGoodAndItsFormStoresANewGood()
+        {
+            var kala = NewKala("glist-k", 5);
+            var khedmat = Stored(new Kala { Onvan = "glist-s", Code = "glist-s", Khedmat = true });
+            var vm = new KalaListViewModel(false, 0) { IsDialog = true };
+            vm.Loading();
+            vm.SearchText = "glist-";
+            var row = Assert.Single(vm.Items);
+            Assert.Equal(kala.ID, row.ID);
+            vm.Select(row);
+            Assert.Equal(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
+            var services = new KalaListViewModel(true, 0);
+            services.Loading();
+            services.SearchText = "glist-";
+            Assert.Equal(khedmat.ID, Assert.Single(services.Items).ID);
+
+            var form = new KalaViewModel(0, true);
+            form.CurrentItem.Onvan = "glist-n";
+            form.CurrentItem.GheymatForoosh = 7;
+            Assert.True(form.Save());
+            Reload();
+            var stored = ForooshgahContext.Kala.Single(k => k.Onvan == "glist-n");
+            Assert.Equal((true, 7m, stored.ID), (stored.Khedmat, stored.GheymatForoosh, form.CurrentItem.ID));
+        }
+
+        [Fact]
+        public void SettlementOfAPartyPaysItsUnsettledInvoicesOrTheSelectedOneByTheirBalance()
+        {
+            var anbar = Stored(new Anbar { Onvan = "tasvieh" });
+            var moshtari = Stored(new ShakhsHaghighi { Nam = "tasvieh" });
+            var kala = NewKala("tasvieh-k", 100);
+            var aval = Confirmed(Sell(anbar, moshtari, true, (kala, 1)), false);
+            Confirmed(Sell(anbar, moshtari, true, (kala, 2)), false);
+            Confirmed(Sell(anbar, moshtari, true, (kala, 4)), true);
+
+            var vm = new ViewModel.DaryaftPardakht.TasviehHesabViewModel(moshtari);
+            Assert.Equal(2, vm.SanadList.Count);
+            var sanadTasvieh = vm.CreateSanadTasvieh();
+            Assert.Equal(300m, sanadTasvieh.MablaghDastoorDaryaftPardakht);
+            Assert.True(sanadTasvieh.ShouldCreateDaryaft);
+            vm.SelectedSanad = vm.SanadList.Single(a => a.SanadID == aval.ID);
+            Assert.Equal(100m, Assert.Single(vm.CreateSanadTasvieh().Radifha).MablaghTasviehAinFactor);
+        }
+    }
+}
