@@ -89,7 +89,7 @@ namespace Forooshgah.Tests
             (ForooshgahContext.User, ForooshgahContext.LoggedInSandooghdar) = (new User { Role = role }, null);
             try
             {
-                Assert.Equal(visible, MainViewModel.HasPermission(Permissions.ReportsMainManu, view));
+                Assert.Equal(visible, MainViewModel.HasMenuPermission(Permissions.ReportsMainManu, view));
             }
             finally
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Windows;
 using Forooshgah.CustomControl;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
@@ -96,16 +95,14 @@ namespace Forooshgah.ViewModel
             (List<IGrouping<MenuItem, MenuItem>>)(_menuGroups ?? (_menuGroups = Menu.SelectMany(g =>
             {
                 var group = new MenuItem(PermissionHandler.HasPermission(g.Permission)) { Text = g.Text };
-                return g.Items.Select(i => (group, item: new MenuItem(HasPermission(g.Permission, i.View),
-                    i.View == ViewId.TadileMojoodi && !ForooshgahContext.SodoorAvvalDorehAvailable ? Visibility.Collapsed : Visibility.Visible)
-                    { View = i.View, Text = i.Text, Group = g.Text }));
+                return g.Items.Select(i => (group, item: new MenuItem(HasMenuPermission(g.Permission, i.View)) { View = i.View, Text = i.Text, Group = g.Text }));
             }).GroupBy(e => e.group, e => e.item).ToList()));
 
         /// <summary>
         /// Whether the role may use a menu entry: it holds the group's permission and the entry's
         /// own, the permission of the same name where there is one.
         /// </summary>
-        internal static bool HasPermission(Permissions group, ViewId view) =>
+        internal static bool HasMenuPermission(Permissions group, ViewId view) =>
             PermissionHandler.HasPermission(group) &&
             (!Enum.TryParse(view.ToString(), true, out Permissions permission) || PermissionHandler.HasPermission(permission));
 
