@@ -8,13 +8,14 @@ namespace Forooshgah.View
         public SplashWindow()
         {
             InitializeComponent();
-            var viewModel = (SplashWindowViewModel)DataContext;
             ContentRendered += (s, e) =>
             {
-                viewModel.Load();
+                ViewModel.Load();
                 Close();
             };
-            Closed += (s, e) => viewModel.Close();
+            Closed += (s, e) => ViewModel.Close();
         }
+
+        SplashWindowViewModel ViewModel => (SplashWindowViewModel)DataContext;
     }
 }
