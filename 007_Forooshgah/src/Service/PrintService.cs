@@ -7,7 +7,6 @@ using Forooshgah.Reports;
 using Forooshgah.Reports.ReportManager;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Export;
-using Forooshgah.ViewReport;
 
 namespace Forooshgah.Service
 {
