@@ -131,6 +131,8 @@ namespace Forooshgah.Reports.ReportManager
             }
         }
 
+        public override void Print(StiReport report) => PrintAsPdf(report);
+
         public void Print(string reportName)
         {
             try
