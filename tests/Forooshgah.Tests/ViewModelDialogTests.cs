@@ -2,6 +2,7 @@ using System.Linq;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel;
+using Forooshgah.ViewModel.DaryaftPardakht.ChekManagement;
 using Forooshgah.ViewModel.Dialog;
 using Forooshgah.ViewModel.Setting;
 using Mercury.Framework;
@@ -115,6 +116,21 @@ namespace Forooshgah.Tests
             vm.Print();
             Assert.Equal(1, report.PrinterSettings.Copies);
             Assert.False(report2.IsRendered);
+        }
+
+        [Fact]
+        public void ChequeCollectionClosesWithOkOnlyWhenItsDateAndBankAccountAreGiven()
+        {
+            var vm = new VosoolViewModel(null);
+            vm.SaveCommand.Execute(null);
+            Assert.NotEqual(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
+            vm.VosoolTransaction.HesabBanki = new HesabBanki { Nam = "melli" };
+            vm.VosoolTransaction.Tarikh = null;
+            vm.SaveCommand.Execute(null);
+            Assert.NotEqual(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
+            vm.VosoolTransaction.Tarikh = System.DateTime.Today;
+            vm.SaveCommand.Execute(null);
+            Assert.Equal(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
         }
     }
 }
