@@ -22,6 +22,11 @@ namespace Forooshgah.ViewModel.Report
         {
         }
 
+        /// <summary>The report that holds the grid runs its searches.</summary>
+        public override void Loading()
+        {
+        }
+
         public void ApplyFilterOnFactors(string searchText, DateTime firstDayOfWeek, Anbar anbar, List<NoeSanad> noeFactorList, bool tasviehShodehHa, bool tasviehNaShodehHa,
             bool talighShodehHa, bool ebtalShodehHa, SearchTimeTypeEnum searchTimeType, DateTime fromDate, DateTime toDate, Karmand sandooghdar, bool isTarikhAsli, int shobehId)
         {
