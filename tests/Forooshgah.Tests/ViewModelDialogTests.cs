@@ -1,18 +1,22 @@
+using System;
+using System.IO;
 using System.Linq;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel;
 using Forooshgah.ViewModel.DaryaftPardakht.ChekManagement;
 using Forooshgah.ViewModel.Dialog;
+using Forooshgah.ViewModel.Report;
 using Forooshgah.ViewModel.Setting;
 using Mercury.Framework;
+using OfficeOpenXml;
 using Stimulsoft.Report;
 using Xunit;
 using static Forooshgah.Tests.DataFixture;
 
 namespace Forooshgah.Tests
 {
-    /// <summary>Goods search, settings and the print dialog, on the test database.</summary>
+    /// <summary>Goods search, settings, the print and cheque dialogs and the goods kardex, on the test database.</summary>
     public class ViewModelDialogTests : IClassFixture<DataFixture>
     {
         /// <summary>The state a passed licence check leaves.</summary>
@@ -128,9 +132,40 @@ namespace Forooshgah.Tests
             vm.VosoolTransaction.Tarikh = null;
             vm.SaveCommand.Execute(null);
             Assert.NotEqual(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
-            vm.VosoolTransaction.Tarikh = System.DateTime.Today;
+            vm.VosoolTransaction.Tarikh = DateTime.Today;
             vm.SaveCommand.Execute(null);
             Assert.Equal(System.Windows.Forms.DialogResult.OK, vm.DialogResult);
+        }
+
+        [Fact]
+        public void KardexCountsGoodsInAndOutOverThePeriodAndIsExportedToExcel()
+        {
+            var anbar = Stored(new Anbar { Onvan = "kardex" });
+            var tarafHesab = Stored(new ShakhsHoghooghi { Nam = "kardex" });
+            var kala = NewKala("kardex-k", 30);
+            var aval = new FactorKharid { Anbar = anbar, TarafMoghabel = tarafHesab, Tarikh = DateTime.Now.AddDays(-10) };
+            aval.AfterCreation();
+            aval.Radifha.Add(new RadifSanadKala { Kala = kala, Meghdar = 4, BahayeVahed = 20 });
+            UnitOfWork.Run(() => aval.Confirm());
+            Buy(anbar, tarafHesab, kala, 6, 20);
+            var foroosh = Sell(anbar, tarafHesab, false, (kala, 3));
+            UnitOfWork.Run(() => foroosh.Confirm());
+
+            var grid = new KardexTedadiRialiKalaGridViewModel();
+            grid.SearchOnTafsiliKalaAction("kardex-k", DateTime.Today.AddDays(-1), DateTime.Today, anbar, null, -1, -1, true, false, 0);
+            grid.RefreshGrid();
+            var row = Assert.Single(grid.KardexList);
+            Assert.Equal((4m, 6m, 3m, 7m), (row.MeghdarAval, row.MeghdarVared, row.MeghdarSader, row.MeghdarMandeh));
+            Assert.Equal(7 * 20m, row.MablaghMandeh);
+
+            var file = Path.Combine(Path.GetTempPath(), "kardex-h12.xlsx");
+            grid.ExportToExcel(file);
+            using (var package = new ExcelPackage(new FileInfo(file)))
+            {
+                var sheet = package.Workbook.Worksheets.First();
+                Assert.Equal("kardex-k", sheet.Cells[2, 2].Value);
+                Assert.Equal(7m, Convert.ToDecimal(sheet.Cells[2, 9].Value));
+            }
         }
     }
 }

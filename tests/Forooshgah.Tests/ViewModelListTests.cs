@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Forooshgah.ViewModel.BaseTable;
 using Forooshgah.ViewModel.KharidForoosh;
-using Forooshgah.ViewModel.Report;
 using Mercury.Framework;
-using OfficeOpenXml;
 using Xunit;
 using static Forooshgah.Tests.DataFixture;
 
 namespace Forooshgah.Tests
 {
-    /// <summary>The invoice list, the party form and the goods kardex, on the test database.</summary>
+    /// <summary>The invoice list, the party form, the goods list and the settlement, on the test database.</summary>
     public class ViewModelListTests : IClassFixture<DataFixture>
     {
         /// <summary>The state a passed licence check leaves.</summary>
@@ -85,36 +82,6 @@ namespace Forooshgah.Tests
             Assert.Equal(("Ali", "Tehrani", "09120000001"), (stored.Nam, stored.NamKhanevadegi, stored.TelephoneHamrah));
         }
 
-        [Fact]
-        public void KardexCountsGoodsInAndOutOverThePeriodAndIsExportedToExcel()
-        {
-            var anbar = Stored(new Anbar { Onvan = "kardex" });
-            var tarafHesab = Stored(new ShakhsHoghooghi { Nam = "kardex" });
-            var kala = NewKala("kardex-k", 30);
-            var aval = new FactorKharid { Anbar = anbar, TarafMoghabel = tarafHesab, Tarikh = DateTime.Now.AddDays(-10) };
-            aval.AfterCreation();
-            aval.Radifha.Add(new RadifSanadKala { Kala = kala, Meghdar = 4, BahayeVahed = 20 });
-            UnitOfWork.Run(() => aval.Confirm());
-            Buy(anbar, tarafHesab, kala, 6, 20);
-            Confirmed(Sell(anbar, tarafHesab, false, (kala, 3)), true);
-
-            var vm = new KardexTedadiRialiKalaViewModel(true);
-            var grid = vm.KardexTedadiRialiKalaGridViewModel;
-            grid.SearchOnTafsiliKalaAction("kardex-k", DateTime.Today.AddDays(-1), DateTime.Today, anbar, null, -1, -1, true, false, 0);
-            grid.RefreshGrid();
-            var row = Assert.Single(grid.KardexList);
-            Assert.Equal((4m, 6m, 3m, 7m), (row.MeghdarAval, row.MeghdarVared, row.MeghdarSader, row.MeghdarMandeh));
-            Assert.Equal(7 * 20m, row.MablaghMandeh);
-
-            var file = Path.Combine(Path.GetTempPath(), "kardex-h12.xlsx");
-            grid.ExportToExcel(file);
-            using (var package = new ExcelPackage(new FileInfo(file)))
-            {
-                var sheet = package.Workbook.Worksheets.First();
-                Assert.Equal("kardex-k", sheet.Cells[2, 2].Value);
-                Assert.Equal(7m, Convert.ToDecimal(sheet.Cells[2, 9].Value));
-            }
-        }
         [Fact]
         public void GoodsListShowsGoodsOrServicesAsADialogClosesWithTheChosenGoodAndItsFormStoresANewGood()
         {

@@ -158,7 +158,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
         /// <summary>
         /// The current year's invoices (and suspended ones not yet filed under a year) of the given
         /// kinds in the chosen states and period, of the warehouse, cashier and branch when given
-        /// (-1 for all branches); null without a current financial year.
+        /// (-1 or 0 for all branches); null without a current financial year.
         /// </summary>
         protected static List<Asnad> Filter(string searchText, DateTime firstDayOfWeek, Anbar anbar, List<NoeSanad> noeSanads, bool tasvieh, bool tasviehNashodeh,
             bool taligh, bool ebtal, SearchTimeTypeEnum timeType, DateTime from, DateTime to, Karmand sandooghdar, int shobehId)
@@ -199,7 +199,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
                     query = query.Where(sanad => sanad.TarikhFactorAsli >= fromDate && sanad.TarikhFactorAsli < toDate);
                     break;
             }
-            if (shobehId != -1)
+            if (shobehId > 0)
                 query = query.Where(sanad => sanad.ShobehID == shobehId);
             if (anbar != null && anbar.ID > 0)
                 query = query.Where(sanad => sanad.AnbarID == anbar.ID);
