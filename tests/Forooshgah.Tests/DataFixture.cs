@@ -52,7 +52,7 @@ namespace Forooshgah.Tests
         public static void Reload() => SessionHandler.ResetDefaultSession();
 
         public static Kala NewKala(string onvan, decimal gheymatForoosh) =>
-            Stored(new Kala { Onvan = onvan, Code = onvan, GheymatForoosh = gheymatForoosh });
+            Stored(new Kala { Onvan = onvan, GheymatForoosh = gheymatForoosh });
 
         public static void Buy(Anbar anbar, TarafHesab taminKonandeh, Kala kala, decimal meghdar, decimal gheymat)
         {

@@ -25,7 +25,7 @@ namespace Forooshgah.Tests
 
             var tasvieh = new SanadTasvieh { TarafMoghabel = moshtari };
             tasvieh.AfterCreation();
-            foreach (var fac in ForooshgahContext.AsnadForTasvieh.Where(a => a.TarafMoghabelID == moshtari.ID && a.IsEtebari).ToList())
+            foreach (var fac in ForooshgahContext.AsnadForTasvieh.Where(a => a.TarafMoghabelID == moshtari.ID && a.IsEtebari == true).ToList())
                 tasvieh.Radifha.Add(new RadifSanadTasvieh { Factor = ForooshgahContext.SanadKalaWithIDWithoutTarafMoghabelAndFetch(fac.SanadID), MablaghTasviehAinFactor = fac.Mandeh });
             Assert.True(tasvieh.ShouldCreateDaryaft);
             var daryaft = tasvieh.Daryaft();

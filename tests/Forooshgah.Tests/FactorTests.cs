@@ -64,7 +64,7 @@ namespace Forooshgah.Tests
         {
             var anbar = Stored(new Anbar { Onvan = "kharid" });
             var taminKonandeh = Stored(new ShakhsHoghooghi { Nam = "Pakhsh" });
-            var berenj = Stored(new Kala { Onvan = "berenj-f", Code = "berenj-f", Gheymat = 700, GheymatForoosh = 900 });
+            var berenj = Stored(new Kala { Onvan = "berenj-f", Gheymat = 700, GheymatForoosh = 900 });
 
             var vm = NewFactor(NoeSanad.Kharid, anbar, taminKonandeh);
             vm.AddKala(berenj, 5);

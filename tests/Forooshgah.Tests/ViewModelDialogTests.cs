@@ -29,8 +29,8 @@ namespace Forooshgah.Tests
         [Fact]
         public void GoodsSearchHandsOnTheGoodOfAnExactBarcodeAndListsSeveralTitleMatches()
         {
-            var chay = Stored(new Kala { Onvan = "chay-s1", Code = "cs1", Barcode = "62600001" });
-            Stored(new Kala { Onvan = "chay-s2", Code = "cs2" });
+            var chay = Stored(new Kala { Onvan = "chay-s1", Barcode = "62600001" });
+            Stored(new Kala { Onvan = "chay-s2" });
             var vm = new KalaSearchViewModel(ActiveViewModel.Factor, 0, null, false);
             Kala selected = null;
             vm.KalaSelected += k => selected = k;
@@ -51,7 +51,7 @@ namespace Forooshgah.Tests
             var anbar = Stored(new Anbar { Onvan = "search" });
             var mojood = NewKala("mojood-a", 10);
             NewKala("mojood-b", 10);
-            var khedmat = Stored(new Kala { Onvan = "mojood-c", Code = "mojood-c", Khedmat = true });
+            var khedmat = Stored(new Kala { Onvan = "mojood-c", Khedmat = true });
             Buy(anbar, Stored(new ShakhsHoghooghi { Nam = "search" }), mojood, 3, 5);
             var vm = new KalaSearchViewModel(ActiveViewModel.SanadAnbar, anbar.ID, k => k.GhabelForoosh, true);
 

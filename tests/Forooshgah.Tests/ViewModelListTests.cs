@@ -86,7 +86,7 @@ namespace Forooshgah.Tests
         public void GoodsListShowsGoodsOrServicesAsADialogClosesWithTheChosenGoodAndItsFormStoresANewGood()
         {
             var kala = NewKala("glist-k", 5);
-            var khedmat = Stored(new Kala { Onvan = "glist-s", Code = "glist-s", Khedmat = true });
+            var khedmat = Stored(new Kala { Onvan = "glist-s", Khedmat = true });
             var vm = new KalaListViewModel(false, 0) { IsDialog = true };
             vm.Loading();
             vm.SearchText = "glist-";

@@ -70,7 +70,11 @@ namespace Mercury.Framework
             TakeSnapshot();
         }
 
-        internal void TakeSnapshot() => _snapshot = StoredValues();
+        internal void TakeSnapshot()
+        {
+            _snapshot = StoredValues();
+            _changed = false;
+        }
 
         Dictionary<string, object> StoredValues() => StoredProperties(GetType()).ToDictionary(p => p.Name, p => p.GetValue(this));
 
@@ -79,8 +83,14 @@ namespace Mercury.Framework
                 .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && !p.IsDefined(typeof(TransientAttribute), true)
                             && (p.PropertyType == typeof(string) || !typeof(IEnumerable).IsAssignableFrom(p.PropertyType)));
 
-        [Transient] public bool AnyPropertyChanged =>
-            _snapshot == null ? ID == 0 : StoredValues().Any(kv => !Equals(kv.Value, _snapshot[kv.Key]));
+        bool _changed;
+
+        /// <summary>Whether a stored property differs from the snapshot; set false to take the current values as unchanged.</summary>
+        [Transient] public bool AnyPropertyChanged
+        {
+            get => _changed || (_snapshot == null ? ID == 0 : StoredValues().Any(kv => !Equals(kv.Value, _snapshot[kv.Key])));
+            set { if (value) _changed = true; else TakeSnapshot(); }
+        }
 
         public void BeginChanges() => TakeSnapshot();
 

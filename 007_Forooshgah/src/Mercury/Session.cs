@@ -86,6 +86,11 @@ namespace Mercury.Framework
         }
     }
 
+    public static class SessionSettingsExtensions
+    {
+        public static T GetUserSettings<T>(this Session session) where T : Parameters, new() => session.GetUserSettings<T>();
+    }
+
     /// <summary>One stored setting: a property of a settings class, for one user or (UserID null) for all.</summary>
     public class SettingValue : EntityObject
     {

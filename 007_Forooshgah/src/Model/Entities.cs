@@ -52,10 +52,15 @@ namespace Forooshgah
     public class Kala : EntityObject
     {
         public string Onvan { get; set; }
-        public string Code { get; set; }
+        [Transient] public string Nam => Onvan;
+        public long Code { get; set; }
+        [Transient] public long Kod => Code;
         public string Barcode { get; set; }
+        public string nameKalayeTehrani { get; set; }
         public GoroohKala GoroohKala { get; set; }
+        [Transient] public string NamGorohKalaState => GoroohKala?.Onvan;
         public VahedKala Vahed { get; set; }
+        [Transient] public string NamVahed => Vahed?.Onvan;
         public VahedKala VahedAnbar { get; set; }
         /// <summary>Purchase price; GheymatForoosh is the sale price, the others the partner, wholesale and fourth prices.</summary>
         public decimal Gheymat { get; set; }
@@ -64,6 +69,7 @@ namespace Forooshgah
         public decimal GheymatOmdeh { get; set; }
         public decimal Gheymat4 { get; set; }
         public decimal AkharinGheymatKharid { get; set; }
+        public DateTime? TarikhAkharinKharid { get; set; }
         public bool GhabelForoosh { get; set; } = true;
         public bool Khedmat { get; set; }
         public decimal HadeaghalMeghdarKalaDarAnbar { get; set; }
@@ -73,13 +79,14 @@ namespace Forooshgah
         public string SerialHayeMojood { get; set; }
         public int? ShomarehHafezehTarazo { get; set; }
         public string ShenasehMaliati { get; set; }
+        [Transient] public string Shenaseh => ShenasehMaliati;
         public string UIItem { get; set; }
     }
 
     public class Anbar : EntityObject
     {
         public string Onvan { get; set; }
-        public string Code { get; set; }
+        public int Code { get; set; }
         public VahedSenfi Shobeh { get; set; }
     }
 
@@ -209,9 +216,9 @@ namespace Forooshgah
         public Kala KalayeEshantion { get; set; }
     }
 
-    public abstract class TarafHesab : EntityObject
+    public class TarafHesab : EntityObject
     {
-        public string Code { get; set; }
+        public int Code { get; set; }
         public string Nam { get; set; }
         public string NamKhanevadegi { get; set; }
         public string Adress { get; set; }
@@ -283,7 +290,7 @@ namespace Forooshgah
         public int? DorehMaliID { get; set; }
         public int? SandooghdarID { get; set; }
         public int? TarafMoghabelID { get; set; }
-        public bool IsEtebari { get; set; }
+        public bool? IsEtebari { get; set; }
         public bool? IsClosed { get; set; }
         public VazeyatTasvieh? VazeyatTasvieh { get; set; }
         public decimal SarJam { get; set; }

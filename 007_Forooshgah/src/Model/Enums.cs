@@ -18,7 +18,7 @@ namespace Forooshgah
 
     public enum NoeErtebatKartKhan { PortCom, TcpIp }
     public enum NoeKart { Melli, Mellat, Saderat, Saman, Parsian, Pasargad, EghtesadNovin, Ayandeh, BankSepeher, IranKish, KeshavarziMellat, KeshavarziSepah, Shahr }
-    public enum NoeTakhfif { BiTakhfif, Darsadi, Mablaghi, DarsadTakhfif = Darsadi, MablaghTakhfif = Mablaghi }
+    public enum NoeTakhfif { BiTakhfif, Darsadi, Mablaghi, DarsadTakhfif = Darsadi, MablaghTakhfif = Mablaghi, درصدی = Darsadi, مبلغی = Mablaghi }
     public enum VazeyatTasvieh { Tasvieh = 1, BaghiMandeh = 2 }
     public enum NoeMarkaz { VirtualNode, DetailNode }
     public enum VaziatPardakht { Naghd, Aghsat }

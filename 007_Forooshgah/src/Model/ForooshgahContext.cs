@@ -112,7 +112,12 @@ namespace Forooshgah
         public static IEnumerable<T> FindBySql<T>(Session session, string sql) =>
             session.NHSession.CreateSQLQuery(sql).SetResultTransformer(NHibernate.Transform.Transformers.AliasToBean<T>()).List<T>();
 
-        public static void EvictEntity(object entity) => SessionHandler.CurrentSession.Evict(entity);
+        /// <summary>Detaches the entity from the session; a document's rows are loaded first, so they stay readable.</summary>
+        public static void EvictEntity(object entity)
+        {
+            if (entity is Sanad sanad) NHibernate.NHibernateUtil.Initialize(sanad.RadifhaSanad);
+            SessionHandler.CurrentSession.Evict(entity);
+        }
 
         public static SanadKala SanadKalaWithIDWithoutTarafMoghabelAndFetch(int id) => SessionHandler.CurrentSession.Get<SanadKala>(id);
 

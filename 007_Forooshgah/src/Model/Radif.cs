@@ -19,7 +19,7 @@ namespace Forooshgah
         public decimal Meghdar { get; set; }
         public decimal BahayeVahed { get; set; }
         [Transient] public decimal Gheymat { get => BahayeVahed; set => BahayeVahed = value; }
-        public NoeTakhfif NoeTakhfif { get; set; }
+        public NoeTakhfif? NoeTakhfif { get; set; }
         public decimal Takhfif { get; set; }
         public decimal TakhfifDarsadi { get; set; }
         public decimal DarsadMaliat { get; set; }
@@ -31,6 +31,15 @@ namespace Forooshgah
         /// <summary>Cost of the row's goods at confirmation (last purchase price × amount).</summary>
         public decimal BahayeTamamShodeh { get; set; }
         public string BarcodeNotebook { get; set; }
+        /// <summary>The row's place in its document, from 0.</summary>
+        [Transient] public int Shomareh => Math.Max(0, (Sanad as SanadKala)?.Radifha.IndexOf(this) ?? 0);
+        /// <summary>The row's discount percent when it is given as a percent, else 0.</summary>
+        [Transient] public decimal FactorFaghatDarsad => NoeTakhfif == Forooshgah.NoeTakhfif.Darsadi ? TakhfifDarsadi : 0;
+        /// <summary>The row's discount as a percent of its amount, whichever way it is given.</summary>
+        [Transient] public decimal FactorDarsadTakhfif => BahayeKol == 0 ? 0 : Math.Round(Takhfif * 100 / BahayeKol, 2);
+        /// <summary>The row's amount after its discount, on which tax is reckoned.</summary>
+        [Transient] public decimal FactorMablaghDia => BahayeKol - Takhfif;
+        [Transient] public decimal FactorMablaghMaliyat => Maliat;
         [Transient] public string TozihatRadif { get => Tozihat; set => Tozihat = value; }
         [Transient] public decimal NatijeAmaliatMojodi => Meghdar;
         public int GetKalaID() => Kala?.ID ?? 0;
@@ -39,8 +48,8 @@ namespace Forooshgah
         public void Mohasebeh()
         {
             BahayeKol = Meghdar * BahayeVahed;
-            if (NoeTakhfif == NoeTakhfif.Darsadi) Takhfif = Math.Round(BahayeKol * TakhfifDarsadi / 100, 0);
-            else if (NoeTakhfif == NoeTakhfif.BiTakhfif) Takhfif = 0;
+            if (NoeTakhfif == Forooshgah.NoeTakhfif.Darsadi) Takhfif = Math.Round(BahayeKol * TakhfifDarsadi / 100, 0);
+            else if (NoeTakhfif == Forooshgah.NoeTakhfif.BiTakhfif) Takhfif = 0;
             Maliat = Math.Round((BahayeKol - Takhfif) * DarsadMaliat, 0);
             Avarez = Math.Round((BahayeKol - Takhfif) * DarsadAvarez, 0);
             BahayeKolBaEzafatVaKosoor = BahayeKol - Takhfif + Maliat + Avarez;

@@ -202,7 +202,7 @@ namespace Forooshgah
                 var bedehi = factors.Where(f => f.TarafMoghabel.ID == t.ID).Sum(f => f.Mandeh);
                 return new MoshtarianEtebari
                 {
-                    TarafHesabID = t.ID, Code = t.Code, Nam = t.Nam, NamKhanevadegi = t.NamKhanevadegi,
+                    TarafHesabID = t.ID, Code = t.Code.ToString(), Nam = t.Nam, NamKhanevadegi = t.NamKhanevadegi,
                     EtebariTasviehNashodeh = bedehi, MizanEtebar = t.MizanEtebar, MandehEtebar = t.MizanEtebar - bedehi
                 };
             }).OrderBy(m => m.Nam).ToList();
@@ -274,7 +274,7 @@ namespace Forooshgah
             var rows = Confirmed<FactorForoosh>(from, to, shobehId).SelectMany(f => f.Radifha.Select(r => new { f, r })).Where(x => x.r.Kala != null && (kalaId == -1 || x.r.Kala.ID == kalaId));
             return rows.GroupBy(x => x.r.Kala.ID).Select(g =>
             {
-                var t = new TasviehBeTafkikKala { Code = g.First().r.Kala.Code, Onvan = g.First().r.Kala.Onvan };
+                var t = new TasviehBeTafkikKala { Code = g.First().r.Kala.Code.ToString(), Onvan = g.First().r.Kala.Onvan };
                 foreach (var x in g)
                 {
                     t.JamMeghdar += x.r.Meghdar;
@@ -300,7 +300,7 @@ namespace Forooshgah
                     var payments = g.SelectMany(Payments).ToList();
                     return new ListTasviehFactorTarafHesab
                     {
-                        TarafHesabID = t.ID, Code = t.Code, Nam = t.Nam, NamKhanevadegi = t.NamKhanevadegi, Sarjam = g.Sum(f => f.SarJam),
+                        TarafHesabID = t.ID, Code = t.Code.ToString(), Nam = t.Nam, NamKhanevadegi = t.NamKhanevadegi, Sarjam = g.Sum(f => f.SarJam),
                         JamNaghdi = payments.Sum(p => p.MablaghNaghd), JamKartkhan = payments.Sum(p => p.MablaghKart),
                         JamBedehiEtebari = g.Where(f => f.IsEtebari).Sum(f => f.Mandeh), JamBedehiNesiyeh = g.Where(f => !f.IsEtebari).Sum(f => f.Mandeh)
                     };
@@ -319,7 +319,7 @@ namespace Forooshgah
             Confirmed<SanadAnbar>(from, to, shobehId).Where(s => (noeSanadAnbar == null || noeSanadAnbar.ID == -1 || s.NoeSanadAnbar?.ID == noeSanadAnbar.ID) && (anbarId == -1 || s.Anbar?.ID == anbarId))
                 .SelectMany(s => s.Radifha.Where(r => string.IsNullOrEmpty(kalaName) || (r.Kala?.Onvan ?? "").Contains(kalaName)).Select(r => new AsnadAnbarReport
                 {
-                    ShomarehSanad = s.ShomarehSanad, TarikhShamsi = s.TarikhShamsi, CodeKala = r.Kala?.Code, OnvanKala = r.Kala?.Onvan, Meghdar = r.Meghdar
+                    ShomarehSanad = s.ShomarehSanad, TarikhShamsi = s.TarikhShamsi, CodeKala = r.Kala?.Code.ToString(), OnvanKala = r.Kala?.Onvan, Meghdar = r.Meghdar
                 })).ToList();
 
         /// <summary>Stock adjustment documents.</summary>

@@ -18,6 +18,7 @@ namespace Forooshgah
 
         public NoeSanad? NoeSanad { get; set; }
         public int ShomarehSanad { get; set; }
+        [Transient] public int Shomareh => ShomarehSanad;
         public DateTime? Tarikh
         {
             get => _tarikh;
@@ -27,6 +28,8 @@ namespace Forooshgah
         public string OnvanNoeSanad { get; set; }
         public TarafHesab TarafMoghabel { get; set; }
         public TarafHesab TarafAval { get; set; }
+        /// <summary>The party the document charges: its counterparty.</summary>
+        [Transient] public TarafHesab TarafBedehkar => TarafMoghabel;
         public Karmand Sandooghdar { get; set; }
         public DorehMali DorehMali { get; set; }
         public VahedSenfi Shobeh { get; set; }
@@ -133,7 +136,7 @@ namespace Forooshgah
         NoeSanad? NoeSanad { get; set; }
         int ShomarehSanad { get; set; }
         int ShomarehSanadMarja { get; set; }
-        int? ShomarehSefareshMarja { get; set; }
+        int ShomarehSefareshMarja { get; set; }
         string TarikhShamsi { get; set; }
         DateTime? Tarikh { get; set; }
         TarafHesab TarafMoghabel { get; set; }
@@ -184,11 +187,15 @@ namespace Forooshgah
 
         [Transient] public EList<RadifSanadKala> Radifha { get => Radifs(ref _radifha); set => _radifha = value; }
         public Anbar Anbar { get; set; }
-        [Transient] public int? AnbarID => Anbar?.ID;
+        [Transient] public int? AnbarID
+        {
+            get => Anbar?.ID;
+            set { if (Anbar?.ID != value) Anbar = value == null ? null : SessionHandler.CurrentSession.Get<Anbar>(value.Value); }
+        }
         public NoeForoosh NoeForoosh { get; set; }
         public int ShomarehSanadMarja { get; set; }
-        public int? ShomarehSefareshMarja { get; set; }
-        public string ShomarehFactorAsli { get; set; }
+        public int ShomarehSefareshMarja { get; set; }
+        public int ShomarehFactorAsli { get; set; }
         public DateTime? TarikhFactorAsli { get; set; }
         public string CodeZedeJal { get; set; }
         public decimal JamGhablAzKasrVaEzafeh { get; set; }
@@ -265,6 +272,7 @@ namespace Forooshgah
                 Tasvieh.Factor = this;
                 Tasvieh.TarafMoghabel = Tasvieh.TarafMoghabel ?? TarafMoghabel;
                 MablaghTasvieh += Tasvieh.Majmoo;
+                if (ID == 0) Store();
                 Tasvieh.Confirm();
             }
             Mandeh = SarJam - KhordehPool - MablaghTasvieh;
@@ -368,7 +376,11 @@ namespace Forooshgah
         protected override void MoveStock(RadifSanadKala r, int zarib)
         {
             var k = MoveStock(Anbar, r.Kala, zarib * r.Meghdar);
-            if (zarib > 0 && k != null) k.AkharinGheymatKharid = r.Kala.AkharinGheymatKharid = r.BahayeVahed;
+            if (zarib > 0 && k != null)
+            {
+                k.AkharinGheymatKharid = r.Kala.AkharinGheymatKharid = r.BahayeVahed;
+                k.TarikhAkharinKharid = r.Kala.TarikhAkharinKharid = Tarikh;
+            }
         }
     }
 

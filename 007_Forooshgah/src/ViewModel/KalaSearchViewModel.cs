@@ -69,7 +69,7 @@ namespace Forooshgah.ViewModel
                 return;
             text = text.Trim();
             var query = ForooshgahContext.Kala.Where(_filter);
-            var found = query.Where(kala => kala.Barcode == text || kala.Code == text).ToList();
+            var found = query.Where(kala => kala.Barcode == text || kala.Code.ToString() == text).ToList();
             if (found.Count == 0)
                 found = query.Where(kala => kala.Onvan.Contains(text)).OrderBy(kala => kala.Onvan).ToList();
             if (_onlyMojood)

@@ -75,7 +75,7 @@ namespace Forooshgah.ViewModel.Report
             var radifha = ForooshgahContext.RadifSanadKala
                 .Where(r => r.Sanad.State == EntityState.Confirmed && r.Sanad.DorehMali.ID == dorehMaliId && r.Sanad.Tarikh < to)
                 .Where(r => kalaId == -1 || r.Kala.ID == kalaId)
-                .Where(r => text == "" || r.Kala.Onvan.Contains(text) || r.Kala.Code.Contains(text))
+                .Where(r => text == "" || r.Kala.Onvan.Contains(text) || r.Kala.Code.ToString().Contains(text))
                 .ToList()
                 .Where(r => (shobehId <= 0 || r.Sanad.Shobeh?.ID == shobehId) && (sandooghdarId == 0 || r.Sanad.Sandooghdar?.ID == sandooghdarId))
                 .Where(r => anbarId <= 0 || ((SanadKala)r.Sanad).Anbar?.ID == anbarId || (r.Sanad as SanadAnbar)?.AnbarMaghsad?.ID == anbarId);
@@ -87,7 +87,7 @@ namespace Forooshgah.ViewModel.Report
                 var tarikh = isTarikhAsli ? ((SanadKala)r.Sanad).TarikhFactorAsli ?? r.Sanad.Tarikh : r.Sanad.Tarikh;
                 if (tarikh >= to) continue;
                 if (!rows.TryGetValue(r.Kala.ID, out var row))
-                    rows[r.Kala.ID] = row = new KardexTedadiRialiKalaRow { KalaID = r.Kala.ID, Code = r.Kala.Code, Onvan = r.Kala.Onvan };
+                    rows[r.Kala.ID] = row = new KardexTedadiRialiKalaRow { KalaID = r.Kala.ID, Code = r.Kala.Code.ToString(), Onvan = r.Kala.Onvan };
                 var mablagh = r.Sanad is FactorKharid ? r.Meghdar * r.BahayeVahed : r.BahayeTamamShodeh;
                 if (tarikh < from) { row.MeghdarAval += zarib * r.Meghdar; row.MablaghAval += zarib * mablagh; }
                 else if (zarib > 0) { row.MeghdarVared += r.Meghdar; row.MablaghVared += mablagh; }
