@@ -77,7 +77,7 @@ namespace Forooshgah
         public decimal Mojoodi { get; set; }
         [Transient] public decimal MojoodiKol => Mojoodi;
         public string SerialHayeMojood { get; set; }
-        public int? ShomarehHafezehTarazo { get; set; }
+        public int ShomarehHafezehTarazo { get; set; }
         public string ShenasehMaliati { get; set; }
         [Transient] public string Shenaseh => ShenasehMaliati;
         public string UIItem { get; set; }

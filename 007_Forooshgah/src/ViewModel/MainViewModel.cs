@@ -128,6 +128,11 @@ namespace Forooshgah.ViewModel
             [ViewId.Setting] = () => new SettingViewModel(),
             [ViewId.ChangePassword] = () => new User.ChangePasswordViewModel(),
             [ViewId.BackupRestore] = () => new BackupRestoreViewModel(),
+            [ViewId.NewFactorForoosh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Foroosh }),
+            [ViewId.NewFactorKharid] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Kharid }),
+            [ViewId.NewBargashtAzForoosh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.BargashtAzForoosh }),
+            [ViewId.NewOdatKharid] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.OdatKharid }),
+            [ViewId.NewSefaresh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Sefaresh }),
         };
 
 

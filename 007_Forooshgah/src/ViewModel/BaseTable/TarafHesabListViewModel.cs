@@ -31,7 +31,7 @@ namespace Forooshgah.ViewModel.BaseTable
         {
             var text = SearchText;
             return item => !item.IsMotefaregheh && (text == "" || item.Nam.Contains(text) || item.NamKhanevadegi.Contains(text) ||
-                                                    item.Code.Contains(text) || item.Telephone.Contains(text) || item.TelephoneHamrah.Contains(text));
+                                                    item.Code.ToString().Contains(text) || item.Telephone.Contains(text) || item.TelephoneHamrah.Contains(text));
         }
 
         public override ResourceManager ResourceManager => BaseTableLocalization.ResourceManager;
