@@ -39,6 +39,14 @@ namespace Mercury.Framework
         [Transient] public virtual bool IsSemanticallyValid => true;
         [Transient] public string Errors => string.Join(Environment.NewLine, PropertyErrors.Values);
 
+        bool? _uiItem;
+        /// <summary>The entity's check mark in a list where the user picks some.</summary>
+        [Transient] public bool? UIItem
+        {
+            get => _uiItem;
+            set { _uiItem = value; OnPropertyChanged(nameof(UIItem)); }
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
         protected void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 

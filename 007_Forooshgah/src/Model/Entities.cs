@@ -33,7 +33,6 @@ namespace Forooshgah
         public string Name { get; set; }
         public string Description { get; set; }
         public bool Active { get; set; }
-        public string UIItem { get; set; }
         public Permission Parent { get; set; }
         [Transient] public int? ParentID => Parent?.ID;
     }
@@ -80,7 +79,6 @@ namespace Forooshgah
         public int ShomarehHafezehTarazo { get; set; }
         public string ShenasehMaliati { get; set; }
         [Transient] public string Shenaseh => ShenasehMaliati;
-        public string UIItem { get; set; }
     }
 
     public class Anbar : EntityObject
@@ -201,7 +199,6 @@ namespace Forooshgah
         public int Zarib { get; set; }
         public bool IsActive { get; set; } = true;
         public bool Systemi { get; set; }
-        public string UIItem { get; set; }
     }
 
     public class DastehDaryaftPardakht : EntityObject
@@ -240,7 +237,6 @@ namespace Forooshgah
         /// <summary>Balance: what the party owes (positive) or is owed.</summary>
         public decimal Mandeh { get; set; }
         [Transient] public string PartialTitle => (Nam + " " + NamKhanevadegi).Trim();
-        public string UIItem { get; set; }
     }
 
     public class TarafHesabBirooni : TarafHesab
