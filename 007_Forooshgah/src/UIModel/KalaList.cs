@@ -7,7 +7,7 @@ namespace Forooshgah.UIModel
     public class KalaList : EntityObject
     {
         public string Onvan { get; set; }
-        public string Code { get; set; }
+        public long Code { get; set; }
         public string Barcode { get; set; }
         public decimal GheymatForoosh { get; set; }
         public decimal Mojoodi { get; set; }

@@ -49,7 +49,7 @@ namespace Forooshgah.ViewModel.BaseTable
             var khedmat = _khedmat;
             var goroohKalaId = _goroohKalaId;
             return item => item.Khedmat == khedmat && (goroohKalaId == 0 || item.GoroohKala.ID == goroohKalaId) &&
-                           (text == "" || item.Onvan.Contains(text) || item.Code.Contains(text) || item.Barcode == text);
+                           (text == "" || item.Onvan.Contains(text) || item.Code.ToString().Contains(text) || item.Barcode == text);
         }
 
         /// <summary>The row double-clicked in the list: chosen in a dialog, opened otherwise.</summary>
