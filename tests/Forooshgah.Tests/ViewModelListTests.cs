@@ -9,7 +9,7 @@ using static Forooshgah.Tests.DataFixture;
 
 namespace Forooshgah.Tests
 {
-    /// <summary>The invoice list, the party form, the goods list and the settlement, on the test database.</summary>
+    /// <summary>The invoice list, the party form and the goods list, on the test database.</summary>
     public class ViewModelListTests : IClassFixture<DataFixture>
     {
         /// <summary>The state a passed licence check leaves.</summary>
@@ -19,7 +19,7 @@ namespace Forooshgah.Tests
             App.AppType = "1";
         }
 
-        static FactorForoosh Confirmed(FactorForoosh factor, bool tasvieh, DateTime? tarikh = null)
+        internal static FactorForoosh Confirmed(FactorForoosh factor, bool tasvieh, DateTime? tarikh = null)
         {
             factor.Tarikh = tarikh;
             factor.UpdateTotals();
@@ -106,25 +106,6 @@ namespace Forooshgah.Tests
             Reload();
             var stored = ForooshgahContext.Kala.Single(k => k.Onvan == "glist-n");
             Assert.Equal((true, 7m, stored.ID), (stored.Khedmat, stored.GheymatForoosh, form.CurrentItem.ID));
-        }
-
-        [Fact]
-        public void SettlementOfAPartyPaysItsUnsettledInvoicesOrTheSelectedOneByTheirBalance()
-        {
-            var anbar = Stored(new Anbar { Onvan = "tasvieh" });
-            var moshtari = Stored(new ShakhsHaghighi { Nam = "tasvieh" });
-            var kala = NewKala("tasvieh-k", 100);
-            var aval = Confirmed(Sell(anbar, moshtari, true, (kala, 1)), false);
-            Confirmed(Sell(anbar, moshtari, true, (kala, 2)), false);
-            Confirmed(Sell(anbar, moshtari, true, (kala, 4)), true);
-
-            var vm = new ViewModel.DaryaftPardakht.TasviehHesabViewModel(moshtari);
-            Assert.Equal(2, vm.SanadList.Count);
-            var sanadTasvieh = vm.CreateSanadTasvieh();
-            Assert.Equal(300m, sanadTasvieh.MablaghDastoorDaryaftPardakht);
-            Assert.True(sanadTasvieh.ShouldCreateDaryaft);
-            vm.SelectedSanad = vm.SanadList.Single(a => a.SanadID == aval.ID);
-            Assert.Equal(100m, Assert.Single(vm.CreateSanadTasvieh().Radifha).MablaghTasviehAinFactor);
         }
     }
 }

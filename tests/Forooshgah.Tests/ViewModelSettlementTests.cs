@@ -1,0 +1,37 @@
+using System.Linq;
+using Mercury.Framework;
+using Xunit;
+using static Forooshgah.Tests.DataFixture;
+using static Forooshgah.Tests.ViewModelListTests;
+
+namespace Forooshgah.Tests
+{
+    /// <summary>The settlement of a party's account, on the test database.</summary>
+    public class ViewModelSettlementTests : IClassFixture<DataFixture>
+    {
+        public ViewModelSettlementTests()
+        {
+            App.LicenseState = "{\"level\":\"3\",\"type\":\"1\"}";
+            App.AppType = "1";
+        }
+
+        [Fact]
+        public void SettlementOfAPartyPaysItsUnsettledInvoicesOrTheSelectedOneByTheirBalance()
+        {
+            var anbar = Stored(new Anbar { Onvan = "tasvieh" });
+            var moshtari = Stored(new ShakhsHaghighi { Nam = "tasvieh" });
+            var kala = NewKala("tasvieh-k", 100);
+            var aval = Confirmed(Sell(anbar, moshtari, true, (kala, 1)), false);
+            Confirmed(Sell(anbar, moshtari, true, (kala, 2)), false);
+            Confirmed(Sell(anbar, moshtari, true, (kala, 4)), true);
+
+            var vm = new ViewModel.DaryaftPardakht.TasviehHesabViewModel(moshtari);
+            Assert.Equal(2, vm.SanadList.Count);
+            var sanadTasvieh = vm.CreateSanadTasvieh();
+            Assert.Equal(300m, sanadTasvieh.MablaghDastoorDaryaftPardakht);
+            Assert.True(sanadTasvieh.ShouldCreateDaryaft);
+            vm.SelectedSanad = vm.SanadList.Single(a => a.SanadID == aval.ID);
+            Assert.Equal(100m, Assert.Single(vm.CreateSanadTasvieh().Radifha).MablaghTasviehAinFactor);
+        }
+    }
+}
