@@ -42,6 +42,8 @@ namespace Forooshgah.Tests
 
             var vm = new ShobehBankViewModel(shobeh);
             Assert.Equal(iran.ID, vm.SelectedKeshvar.ID);
+            Assert.Equal(new[] { tehran.ID }, vm.OstanList.Select(o => o.ID));
+            Assert.Equal(new[] { shahr.ID }, vm.ShahrList.Select(s => s.ID));
 
             vm.CurrentShobehBank.Nam = "Tajrish";
             vm.CloseCommand.Execute(null);

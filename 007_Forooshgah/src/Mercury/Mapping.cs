@@ -14,7 +14,8 @@ namespace Mercury.Framework
     /// Maps every EntityObject of this assembly by convention: a table per root class named after
     /// it (subclasses share it, told apart by a Discriminator column), a column per stored
     /// property, "PropertyID" columns for references, collections as bags keyed by the child's
-    /// back reference. The schema is created or completed from the mappings on first use.
+    /// back reference. A read-only "XID" beside a reference X reads X's column, so queries can
+    /// filter on it. The schema is created or completed from the mappings on first use.
     /// </summary>
     static class Mapping
     {
@@ -76,6 +77,7 @@ namespace Mercury.Framework
             {
                 p.Column(m.ToColumnName());
                 if (m.LocalMember.GetPropertyOrFieldType() == typeof(string)) p.Length(4000);
+                if (m.LocalMember is PropertyInfo r && r.GetSetMethod() == null) { p.Access(Accessor.ReadOnly); p.Insert(false); p.Update(false); }
             };
             mapper.BeforeMapManyToOne += (i, m, p) =>
             {
@@ -112,11 +114,14 @@ namespace Mercury.Framework
 
         static bool IsStored(PropertyInfo p)
         {
-            if (!p.CanRead || !p.CanWrite || p.IsDefined(typeof(TransientAttribute), true) || p.GetIndexParameters().Length > 0) return false;
-            if (p.GetSetMethod() == null) return false;
+            if (!p.CanRead || p.IsDefined(typeof(TransientAttribute), true) || p.GetIndexParameters().Length > 0) return false;
+            if (p.GetSetMethod() == null) return ReferenceKey(p);
             var el = ElementType(p.PropertyType);
             return p.PropertyType == typeof(string) || el == null ? true : IsEntity(el);
         }
+
+        static bool ReferenceKey(PropertyInfo p) =>
+            p.PropertyType == typeof(int?) && p.Name.EndsWith("ID") && p.DeclaringType.GetProperty(p.Name.Substring(0, p.Name.Length - 2)) is PropertyInfo r && IsEntity(r.PropertyType);
 
         class SnapshotListener : IPostLoadEventListener
         {

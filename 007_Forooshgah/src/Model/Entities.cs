@@ -78,7 +78,7 @@ namespace Forooshgah
         public string SerialHayeMojood { get; set; }
         public int ShomarehHafezehTarazo { get; set; }
         public string ShenasehMaliati { get; set; }
-        [Transient] public string Shenaseh => ShenasehMaliati;
+        [Transient] public string Shenaseh => ShenasehMaliati ?? "";
     }
 
     public class Anbar : EntityObject
@@ -105,14 +105,14 @@ namespace Forooshgah
     {
         public string Nam { get; set; }
         public Keshvar Keshvar { get; set; }
-        [Transient] public int? KeshvarID => Keshvar?.ID;
+        public int? KeshvarID => Keshvar?.ID;
     }
 
     public class Shahr : EntityObject
     {
         public string Nam { get; set; }
         public Ostan Ostan { get; set; }
-        [Transient] public int? OstanID => Ostan?.ID;
+        public int? OstanID => Ostan?.ID;
     }
 
     /// <summary>A branch (the business unit itself is branch 1).</summary>
