@@ -42,7 +42,7 @@ namespace Forooshgah.ViewModel.Report
         {
             SearchCommand = new FrooshgahRelayCommand(SearchAsnadAnbarAction);
             PrintCommand = new FrooshgahRelayCommand(PrintAsnadAnbarReportAction);
-            Common.HelpIndexing.Index = HelpIndedx.AsnadAnbarReport;
+            Forooshgah.Common.HelpIndexing.Index = HelpIndedx.AsnadAnbarReport;
 
             fromDate = DateTime.Now;
             toDate = DateTime.Now;

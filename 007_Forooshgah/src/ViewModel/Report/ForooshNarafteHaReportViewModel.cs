@@ -382,7 +382,7 @@ namespace Forooshgah.ViewModel.Report
                 ExceptionHandler.Handle(ex);
                 ExceptionHandler.ShowExceptionWindow = true;
                 PersianRadWindow.Error("مشکلی در پرینت فیش بوجود آمده است ، اتصالات چاپگر را بررسی کنید");
-                LogManager.Instance.LogError(new LogData(LogEnumManger.Instance.ExceptionLogIDCreator(Common.LogExceptionID.ID_KardexTedadiKalaViewModel)
+                LogManager.Instance.LogError(new LogData(LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_KardexTedadiKalaViewModel)
                                                                 , MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
             }
 

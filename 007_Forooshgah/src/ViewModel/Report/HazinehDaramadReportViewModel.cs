@@ -267,7 +267,7 @@ namespace Forooshgah.ViewModel.Report
             }
             catch (Exception ex)
             {
-                Log.Logger.LogManager.Instance.LogError(new LogData(LogEnumManger.Instance.ExceptionLogIDCreator(Common.LogExceptionID.ID_EnteghalListViewModel), MethodInfo.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
+                Log.Logger.LogManager.Instance.LogError(new LogData(LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_EnteghalListViewModel), MethodInfo.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
                 throw;
             }
         }

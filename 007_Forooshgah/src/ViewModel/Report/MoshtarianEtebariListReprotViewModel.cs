@@ -219,7 +219,7 @@ namespace Forooshgah.ViewModel.Report
             // This string must match the manifest name of the embedded report resource.
             ReportName = "Forooshgah.Reports.MoshtarianEtebariListReport.mrt";
             PrintCommand = new FrooshgahRelayCommand(PrintAction);
-            Common.HelpIndexing.Index = Common.HelpIndedx.ListBedehkaran;
+            Forooshgah.Common.HelpIndexing.Index = Forooshgah.Common.HelpIndedx.ListBedehkaran;
             SearchCommand = new FrooshgahRelayCommand(SearchOnMoroorGardeshMaliTarafHesabAction);
             TasviehGoroohiCommand = new FrooshgahRelayCommand(TasviehGoroohiAction);
             MoshtariSelectionChangedCommand = new FrooshgahRelayCommand(MoshtariSelectionChangedAction);
@@ -286,7 +286,7 @@ namespace Forooshgah.ViewModel.Report
                 catch (ApplicationException ex)
                 {
                     PersianRadWindow.Error(ex.Message, null);
-                    LogManager.Instance.LogError(new LogData(Common.LogEnumManger.Instance.ExceptionLogIDCreator(Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
+                    LogManager.Instance.LogError(new LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
                 }
                 catch (Exception ex)
                 {
@@ -296,7 +296,7 @@ namespace Forooshgah.ViewModel.Report
                     ExceptionHandler.ShowExceptionWindow = false;
                     ExceptionHandler.Handle(ex);
                     ExceptionHandler.ShowExceptionWindow = true;
-                    LogManager.Instance.LogError(new LogData(Common.LogEnumManger.Instance.ExceptionLogIDCreator(Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
+                    LogManager.Instance.LogError(new LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
                 }
             }
         }
@@ -320,7 +320,7 @@ namespace Forooshgah.ViewModel.Report
             }
             catch (Exception ex)
             {
-                LogManager.Instance.LogError(new LogData(Common.LogEnumManger.Instance.ExceptionLogIDCreator(Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
+                LogManager.Instance.LogError(new LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
                 throw new ApplicationException("امکان ساخت فایل در مسیر انتخاب شده وجود ندارد");
             }
 
@@ -492,7 +492,7 @@ namespace Forooshgah.ViewModel.Report
                     catch (ValidationException valex)
                     {
                         PersianRadWindow.Error(valex.Message, null);
-                        LogManager.Instance.LogError(new LogData(Common.LogEnumManger.Instance.ExceptionLogIDCreator(Common.LogExceptionID.ID_TasviehHesabDaryaftPardakhtViewModel), MethodBase.GetCurrentMethod().Name, valex.Message, valex.StackTrace));
+                        LogManager.Instance.LogError(new LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TasviehHesabDaryaftPardakhtViewModel), MethodBase.GetCurrentMethod().Name, valex.Message, valex.StackTrace));
                         return;
                     }
                 }
