@@ -70,12 +70,13 @@ namespace Forooshgah
         public decimal AkharinGheymatKharid { get; set; }
         public DateTime? TarikhAkharinKharid { get; set; }
         public bool GhabelForoosh { get; set; } = true;
+        public bool Faal { get; set; } = true;
         public bool Khedmat { get; set; }
         public decimal HadeaghalMeghdarKalaDarAnbar { get; set; }
         /// <summary>Stock over all warehouses, moved by confirmed documents.</summary>
         public decimal Mojoodi { get; set; }
         [Transient] public decimal MojoodiKol => Mojoodi;
-        public string SerialHayeMojood { get; set; }
+        public IList<SerialKala> SerialHayeMojood { get; set; } = new List<SerialKala>();
         public int ShomarehHafezehTarazo { get; set; }
         public string ShenasehMaliati { get; set; }
         [Transient] public string Shenaseh => ShenasehMaliati ?? "";
@@ -195,7 +196,7 @@ namespace Forooshgah
     public class NoeSanadAnbar : EntityObject
     {
         public string Onvan { get; set; }
-        public int Code { get; set; }
+        public string Code { get; set; }
         public int Zarib { get; set; }
         public bool IsActive { get; set; } = true;
         public bool Systemi { get; set; }

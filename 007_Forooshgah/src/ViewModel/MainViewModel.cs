@@ -133,6 +133,9 @@ namespace Forooshgah.ViewModel
             [ViewId.NewBargashtAzForoosh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.BargashtAzForoosh }),
             [ViewId.NewOdatKharid] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.OdatKharid }),
             [ViewId.NewSefaresh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Sefaresh }),
+            [ViewId.SanadAnbarList] = () => new KharidForoosh.SanadAnbarListViewModel(ForooshgahContext.NoeSanadAnbar.ToList(),
+                new List<KharidForoosh.SanadAnbarListViewModel.SanadState> { KharidForoosh.SanadAnbarListViewModel.SanadState.TasviehShodeh, KharidForoosh.SanadAnbarListViewModel.SanadState.TalighShodeh }),
+            [ViewId.TadileMojoodi] = () => new KharidForoosh.TadileMojoodiViewModel(new Asnad { NoeSanad = NoeSanad.TadilMojoodi }),
         };
 
 

@@ -770,7 +770,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
             }
             var firstDayOfWeek = FirstDayOfWeek;
             // Only checked types take part. If no type is checked, the result is empty.
-            var selectedNoeSanadList = NoeSanadAnbarList.Where(noeSanadAnbar => (bool)noeSanadAnbar.UIItem).Select(noeSanad => noeSanad.ID).ToList();
+            var selectedNoeSanadList = NoeSanadAnbarList.Where(noeSanadAnbar => (bool)noeSanadAnbar.UIItem).Select(noeSanad => (int?)noeSanad.ID).ToList();
             var dorehMaliJari = PublicFunctions.DorehMaliJari;
             DateTime? tarikhShoro = null, tarikhPayan = null;
             if (dorehMaliJari != null)

@@ -30,7 +30,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
         private PrintSettings _printSettings = null;
         private bool isSodoorAvvalDorehAvailable = false;
         private bool _isReadOnly;
-        public SanadAnbarViewModel(int sanadId, NoeSanadAnbar noeSanadAnbar)
+        public SanadAnbarViewModel(int sanadId, NoeSanadAnbar noeSanadAnbar = null)
         {
             // A null type skips the permission check. The type is then read from the loaded
             // document further down.
@@ -205,17 +205,17 @@ namespace Forooshgah.ViewModel.KharidForoosh
             {
                 case "eftetahiyehanbar":
                     {
-                        Common.HelpIndexing.Index = HelpIndedx.EftetaheAnbar;
+                        Forooshgah.Common.HelpIndexing.Index = HelpIndedx.EftetaheAnbar;
                         break;
                     }
                 case "masraf":
                     {
-                        Common.HelpIndexing.Index = HelpIndedx.MasrafDakheli;
+                        Forooshgah.Common.HelpIndexing.Index = HelpIndedx.MasrafDakheli;
                         break;
                     }
                 case "zayeat":
                     {
-                        Common.HelpIndexing.Index = HelpIndedx.Zayeat;
+                        Forooshgah.Common.HelpIndexing.Index = HelpIndedx.Zayeat;
                         break;
                     }
             }

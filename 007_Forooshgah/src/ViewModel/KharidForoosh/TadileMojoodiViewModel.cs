@@ -35,7 +35,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
             }
             // asnad.NoeSanad must have a value, since .Value throws on null.
             _factorType = asnad.NoeSanad.Value;
-            Common.HelpIndexing.Index = Common.HelpIndedx.TadileMojoodi;
+            Forooshgah.Common.HelpIndexing.Index = Forooshgah.Common.HelpIndedx.TadileMojoodi;
             // Set through the field, so the search content, which is created later, starts from
             // this warehouse.
             this.selectedAnbar = PublicFunctions.GetDefaultAnbar();

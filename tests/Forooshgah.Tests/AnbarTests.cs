@@ -1,0 +1,59 @@
+using System.Linq;
+using Forooshgah.ViewModel.KharidForoosh;
+using Mercury.Framework;
+using Xunit;
+using static Forooshgah.Tests.DataFixture;
+
+namespace Forooshgah.Tests
+{
+    /// <summary>Warehouse documents and the stock adjustment through their screens' view models.</summary>
+    public class AnbarTests : IClassFixture<DataFixture>
+    {
+        public AnbarTests()
+        {
+            // What a passed licence check leaves.
+            App.LicenseState = "{\"level\":\"3\",\"type\":\"1\"}";
+            App.AppType = "1";
+        }
+
+        [Theory]
+        [InlineData("zayeat", -1, 8)]
+        // After the year's first invoice an opening-stock document can no longer be confirmed.
+        [InlineData("EftetahiyehAnbar", 1, 10)]
+        public void WarehouseDocumentSavedOnItsScreenMovesTheStock(string code, int zarib, decimal mojoodi)
+        {
+            var anbar = Stored(new Anbar { Onvan = "anbar-" + code });
+            var kala = NewKala("pich-" + code, 100);
+            Buy(anbar, Stored(new TarafHesabBirooni { Nam = code }), kala, 10, 80);
+
+            var vm = new SanadAnbarViewModel(0, Stored(new NoeSanadAnbar { Onvan = code, Code = code, Zarib = zarib }));
+            vm.Factor.Anbar = anbar;
+            vm.KalaSearchViewModel.SearchText = "pich-" + code;
+            vm.KalaSearchViewModel.SearchText = "pich-" + code;
+            Assert.Equal(2m, vm.TedadAghlam);
+            vm.SaveSanadAnbarAction(null);
+
+            Reload();
+            Assert.Equal(mojoodi, Mojoodi(anbar, kala));
+        }
+
+        [Fact]
+        public void StockAdjustmentOnItsScreenSetsTheWarehouseStockToTheNewAmount()
+        {
+            var anbar = Stored(new Anbar { Onvan = "anbar-t" });
+            var kala = NewKala("pich-t", 100);
+            Buy(anbar, Stored(new TarafHesabBirooni { Nam = "t" }), kala, 4, 80);
+
+            var vm = new TadileMojoodiViewModel(new Asnad { NoeSanad = NoeSanad.TadilMojoodi });
+            vm.SelectedAnbar = anbar;
+            vm.AdvancedSearchContent.SearchText = "pich-t";
+            var radif = vm.ListOfSelectedKala.Single();
+            Assert.Equal(4m, radif.NewKala.Mojoodi);
+            radif.MojoodiJadid = 6;
+            vm.SaveTadileMojoodiAction();
+
+            Reload();
+            Assert.Equal(6m, Mojoodi(anbar, kala));
+        }
+    }
+}
