@@ -53,7 +53,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
         private decimal _majmooSarjam;
         private bool tabdilBeFactorVisibility;
 
-        public override bool HasPermission { get; }
+        public override bool HasPermission { get; } = true;
         #endregion
 
         private Visibility toAnbarVisible = Visibility.Collapsed;
