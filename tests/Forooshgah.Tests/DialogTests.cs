@@ -37,11 +37,14 @@ namespace Forooshgah.Tests
         {
             var iran = Stored(new Keshvar { Nam = "Iran" });
             var tehran = Stored(new Ostan { Nam = "Tehran", Keshvar = iran });
+            Stored(new Ostan { Nam = "Bavaria", Keshvar = Stored(new Keshvar { Nam = "Germany" }) });
             var shahr = Stored(new Shahr { Nam = "Rey", Ostan = tehran });
             var shobeh = Stored(new ShobehBank { Nam = "Markazi", Bank = Stored(new Bank { NamBank = "Melli" }), Shahr = shahr });
 
             var vm = new ShobehBankViewModel(shobeh);
             Assert.Equal(iran.ID, vm.SelectedKeshvar.ID);
+            Assert.Equal(new[] { tehran.ID }, vm.OstanList.Select(o => o.ID));
+            Assert.Contains(vm.ShahrList, s => s.ID == shahr.ID);
             Assert.Equal(new[] { tehran.ID }, vm.OstanList.Select(o => o.ID));
             Assert.Equal(new[] { shahr.ID }, vm.ShahrList.Select(s => s.ID));
 
