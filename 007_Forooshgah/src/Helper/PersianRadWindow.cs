@@ -14,7 +14,7 @@ namespace Forooshgah.Helper
     /// </summary>
     public static class PersianRadWindow
     {
-        public static void Error(string message) => Alert("خطا", message);
+        public static void Error(string message, EventHandler<WindowClosedEventArgs> closed = null) => Alert("خطا", message, closed);
 
         public static void Message(string message) => Alert("پیام", message);
 
@@ -41,11 +41,11 @@ namespace Forooshgah.Helper
         /// <summary>Asks about deleting; closed gets the answer (DialogResult null when closed without one).</summary>
         public static void DeleteConfirm(EventHandler<WindowClosedEventArgs> closed) => Ask("آیا از حذف اطمینان دارید؟", closed);
 
-        static void Alert(string header, string message)
+        static void Alert(string header, string message, EventHandler<WindowClosedEventArgs> closed = null)
         {
             try
             {
-                ShowAlert(header, message);
+                ShowAlert(header, message, closed);
             }
             catch (Exception ex)
             {
@@ -67,8 +67,8 @@ namespace Forooshgah.Helper
 
         // Kept apart so that a missing window system fails in the call, inside the callers' try.
         [MethodImpl(MethodImplOptions.NoInlining)]
-        static void ShowAlert(string header, string message) =>
-            RadWindow.Alert(new DialogParameters { Header = header, Content = message });
+        static void ShowAlert(string header, string message, EventHandler<WindowClosedEventArgs> closed) =>
+            RadWindow.Alert(new DialogParameters { Header = header, Content = message, Closed = closed });
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static void ShowConfirm(string message, EventHandler<WindowClosedEventArgs> closed) =>
