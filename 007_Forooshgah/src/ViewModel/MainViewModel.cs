@@ -127,6 +127,7 @@ namespace Forooshgah.ViewModel
             [ViewId.SoodFactor] = () => new SoodFactorReportViewModel(),
             [ViewId.Setting] = () => new SettingViewModel(),
             [ViewId.ChangePassword] = () => new User.ChangePasswordViewModel(),
+            [ViewId.SMERole] = () => new User.SMERoleListViewModel(),
             [ViewId.BackupRestore] = () => new BackupRestoreViewModel(),
             [ViewId.NewFactorForoosh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Foroosh }),
             [ViewId.NewFactorKharid] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Kharid }),
@@ -136,7 +137,26 @@ namespace Forooshgah.ViewModel
             [ViewId.SanadAnbarList] = () => new KharidForoosh.SanadAnbarListViewModel(ForooshgahContext.NoeSanadAnbar.ToList(),
                 new List<KharidForoosh.SanadAnbarListViewModel.SanadState> { KharidForoosh.SanadAnbarListViewModel.SanadState.TasviehShodeh, KharidForoosh.SanadAnbarListViewModel.SanadState.TalighShodeh }),
             [ViewId.TadileMojoodi] = () => new KharidForoosh.TadileMojoodiViewModel(new Asnad { NoeSanad = NoeSanad.TadilMojoodi }),
+            [ViewId.FactorForooshList] = () => FactorList(NoeSanad.Foroosh, KharidForoosh.FactorListViewModel.FactorState.TasviehShodeh, KharidForoosh.FactorListViewModel.FactorState.TasviehNaShodeh),
+            [ViewId.FactorKharidList] = () => FactorList(NoeSanad.Kharid),
+            [ViewId.BargashtAzForooshList] = () => FactorList(NoeSanad.BargashtAzForoosh),
+            [ViewId.OdatKharidList] = () => FactorList(NoeSanad.OdatKharid),
+            [ViewId.SefareshList] = () => FactorList(NoeSanad.Sefaresh),
+            [ViewId.FactorMoalagh] = () => FactorList(NoeSanad.Foroosh, KharidForoosh.FactorListViewModel.FactorState.TalighShodeh),
+            [ViewId.Kala] = () => new BaseTable.KalaListViewModel(false, 0),
+            [ViewId.TarafHesab] = () => new BaseTable.TarafHesabListViewModel(),
+            [ViewId.ShoabList] = () => new BaseTable.ShoabListViewModel(),
+            [ViewId.KardexTedadiRialiKala] = () => new KardexTedadiRialiKalaViewModel(false),
+            [ViewId.BestankaranListReport] = () => new BestankaranListReprotViewModel(),
+            [ViewId.ForooshReport] = () => new ForooshReportViewModel(),
+            [ViewId.ForooshgahReport] = () => new ForooshgahReportViewModel(),
+            [ViewId.SefareshPointReport] = () => new SefareshPointReportViewModel(),
+            [ViewId.SoodZyan] = () => new SoodZyanJameForooshgahViewModel(),
+            [ViewId.UpdateSoftware] = () => new UpdateSoftwareViewModel(),
         };
+
+        static ViewModel FactorList(NoeSanad noeSanad, params KharidForoosh.FactorListViewModel.FactorState[] states) =>
+            new KharidForoosh.FactorListViewModel(new List<NoeSanad> { noeSanad }, states.Length == 0 ? null : states.ToList());
 
 
         /// <summary>
