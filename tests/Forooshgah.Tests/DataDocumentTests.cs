@@ -59,7 +59,7 @@ namespace Forooshgah.Tests
             var factor = Sell(anbar, null, false);
             factor.Validate();
             Assert.False(factor.IsValid);
-            Assert.Throws<ApplicationException>(() => UnitOfWork.Run(() => factor.Confirm()));
+            Assert.Throws<ValidationException>(() => UnitOfWork.Run(() => factor.Confirm()));
             Reload();
             Assert.Equal(0, factor.ID);
         }

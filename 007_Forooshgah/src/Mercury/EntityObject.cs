@@ -137,7 +137,7 @@ namespace Mercury.Framework
         public virtual void Confirm(object parameter = null)
         {
             Validate();
-            if (!IsValid) throw new ApplicationException(Errors);
+            if (!IsValid) throw new ValidationException(Errors);
             OnConfirm();
             State = EntityState.Confirmed;
             if (ConfirmDate == null) ConfirmDate = DateTime.Now;

@@ -182,6 +182,13 @@ namespace Forooshgah
         public bool PishFarz { get; set; }
     }
 
+    /// <summary>A ledger account (Moein is its code).</summary>
+    public class HesabMoein : EntityObject
+    {
+        public int Moein { get; set; }
+        public string Onvan { get; set; }
+    }
+
     public class NoeForoosh : EntityObject
     {
         public string Onvan { get; set; }
@@ -230,6 +237,8 @@ namespace Forooshgah
         public string Doornegar { get; set; }
         public string CodePosti { get; set; }
         public Shahr Shahr { get; set; }
+        /// <summary>The party's detail center code in the accounting export.</summary>
+        public int? Markaz { get; set; }
         [Transient] public string Type => GetType().Name;
         /// <summary>Credit limit of the party.</summary>
         public decimal MizanEtebar { get; set; }

@@ -182,7 +182,7 @@ namespace Forooshgah
     /// Settlement of a party's account: which invoices (rows) are paid and by how much. Its receipt
     /// or payment (Daryaft()/Pardakht()) applies it when confirmed.
     /// </summary>
-    public class SanadTasvieh : Sanad
+    public class SanadTasvieh : SanadVojooh
     {
         EList<RadifSanadTasvieh> _radifha;
 
@@ -236,8 +236,33 @@ namespace Forooshgah
         }
     }
 
+    /// <summary>A document that moves funds between the store and its counterparty.</summary>
+    public abstract class SanadVojooh : Sanad { }
+
     public class SanadMali : Sanad
     {
+        EList<RadifSanadMali> _radifha;
+
         public SanadMali() => NoeSanad = Forooshgah.NoeSanad.SanadMali;
+
+        [Transient] public EList<RadifSanadMali> Radifha { get => Radifs(ref _radifha); set => _radifha = value; }
+        [Transient] public int? DorehMaliID => DorehMali?.ID;
+
+        protected override void BeforeStore()
+        {
+            Sync(_radifha);
+            base.BeforeStore();
+        }
+    }
+
+    /// <summary>A voucher row: debit (IsBedehkar) or credit on a ledger account (Moein) and its detail center.</summary>
+    public class RadifSanadMali : RadifSanad
+    {
+        public int ShomarehRadif { get; set; }
+        public HesabMoein Moein { get; set; }
+        public bool IsBedehkar { get; set; }
+        public decimal Mablagh { get; set; }
+        public NoeMarkaz NoeMarkaz { get; set; }
+        public TarafHesab Markaz { get; set; }
     }
 }
