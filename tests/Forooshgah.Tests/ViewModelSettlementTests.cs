@@ -32,6 +32,14 @@ namespace Forooshgah.Tests
             Assert.True(sanadTasvieh.ShouldCreateDaryaft);
             vm.SelectedSanad = vm.SanadList.Single(a => a.SanadID == aval.ID);
             Assert.Equal(100m, Assert.Single(vm.CreateSanadTasvieh().Radifha).MablaghTasviehAinFactor);
+
+            var screen = new ViewModel.DaryaftPardakht.TasviehHesabDaryaftPardakhtViewModel(true, vm.CreateSanadTasvieh());
+            ((ViewModel.Common.PaymentListViewModel)screen.PaymentListViewModel).RadifSanadDaryaftPardakhtList.Add(new Naghdi { Mablagh = 100 });
+            screen.SaveTasvihHesabDaryaftPardakhtAction(null);
+            Reload();
+            Assert.Equal(0m, ForooshgahContext.FactorForoosh.Single(f => f.ID == aval.ID).Mandeh);
+            Assert.Equal(VazeyatTasvieh.Tasvieh, ForooshgahContext.FactorForoosh.Single(f => f.ID == aval.ID).VazeyatTasvieh);
+            Assert.Single(new ViewModel.DaryaftPardakht.TasviehHesabViewModel(moshtari).SanadList);
         }
     }
 }

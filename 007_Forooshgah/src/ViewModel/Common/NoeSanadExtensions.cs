@@ -16,11 +16,13 @@ namespace Forooshgah.ViewModel.Common
         case NoeSanad.EhtesabTanKhah:
         case NoeSanad.Darayi:
         case NoeSanad.Sarmaye:
+        case NoeSanad.TasviehHesabMoshtari:
           return PaymentKind.Daryaft;
         case NoeSanad.Pardakht:
         case NoeSanad.KarbarPardakhtPool:
         case NoeSanad.Hazine:
         case NoeSanad.Bardasht:
+        case NoeSanad.TasviehHesabTamin:
           return PaymentKind.Pardakht;
         // Any other NoeSanad value throws, so a newly added value needs a case here.
         default:
