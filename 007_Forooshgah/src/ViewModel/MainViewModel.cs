@@ -153,6 +153,9 @@ namespace Forooshgah.ViewModel
             [ViewId.SefareshPointReport] = () => new SefareshPointReportViewModel(),
             [ViewId.SoodZyan] = () => new SoodZyanJameForooshgahViewModel(),
             [ViewId.UpdateSoftware] = () => new UpdateSoftwareViewModel(),
+            [ViewId.TasviehTarafHesab] = () => new TasviehHesabViewModel(),
+            [ViewId.AsnadMali] = () => new AsnadMaliListViewModel(),
+            [ViewId.SanadMali] = () => new SanadMaliViewModel(),
         };
 
         static ViewModel FactorList(NoeSanad noeSanad, params KharidForoosh.FactorListViewModel.FactorState[] states) =>
