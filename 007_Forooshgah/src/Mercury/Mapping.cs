@@ -43,7 +43,7 @@ namespace Mercury.Framework
             catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
 
-        static bool IsEntity(Type t) => t.IsSubclassOf(typeof(EntityObject));
+        static bool IsEntity(Type t) => t.IsSubclassOf(typeof(EntityObject)) && !t.IsNested;
 
         static Type Root(Type t)
         {

@@ -141,8 +141,8 @@ namespace Forooshgah
     public class DorehMali : EntityObject
     {
         public string Onvan { get; set; }
-        public DateTime TarikhShoro { get; set; }
-        public DateTime TarikhPayan { get; set; }
+        public DateTime? TarikhShoro { get; set; }
+        public DateTime? TarikhPayan { get; set; }
         public bool Faal { get; set; }
     }
 

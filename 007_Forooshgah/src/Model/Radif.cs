@@ -121,7 +121,7 @@ namespace Forooshgah
         [Transient] public decimal Majmoo => Jam(r => true);
 
         /// <summary>+1 for a receipt (the party's balance falls), -1 for a payment.</summary>
-        protected abstract int Zarib { get; }
+        protected virtual int Zarib => 0;
 
         public override decimal MablaghBedehkar => -Zarib * SarJam;
 

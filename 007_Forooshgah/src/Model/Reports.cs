@@ -23,7 +23,7 @@ namespace Forooshgah
     public class MoshtarianEtebari
     {
         public int TarafHesabID { get; set; }
-        public string Code { get; set; }
+        public int Code { get; set; }
         public string Nam { get; set; }
         public string NamKhanevadegi { get; set; }
         public decimal EtebariTasviehNashodeh { get; set; }
@@ -35,10 +35,10 @@ namespace Forooshgah
     {
         public string Nam { get; set; }
         public string NamKhanevadegi { get; set; }
-        public decimal Meghdar { get; set; }
-        public decimal JamForoosh { get; set; }
-        public decimal JamKharid { get; set; }
-        public decimal DarsadPoorsant { get; set; }
+        public int Meghdar { get; set; }
+        public int JamForoosh { get; set; }
+        public int JamKharid { get; set; }
+        public int DarsadPoorsant { get; set; }
     }
 
     public class TasviehBeTafkikKala
@@ -89,7 +89,7 @@ namespace Forooshgah
         public int ShomarehSanad { get; set; }
         public string TarikhShamsi { get; set; }
         public string OnvanNoeSanad { get; set; }
-        public bool IsDaryaftPardakht { get; set; }
+        public bool? IsDaryaftPardakht { get; set; }
         public decimal Bedehkar { get; set; }
         public decimal Bestankar { get; set; }
         public decimal MandehTajamoei { get; set; }
@@ -152,6 +152,9 @@ namespace Forooshgah
         public decimal Sood { get; set; }
     }
 
+    /// <summary>A bank account's turnover summary row (its grid shows no detail template).</summary>
+    public class KholasehMoroorGardeshMaliHesabBanki { }
+
     public static partial class ForooshgahContext
     {
         /// <summary>Confirmed documents dated in [from, to] (whole days), of the branch (-1: all).</summary>
@@ -202,7 +205,7 @@ namespace Forooshgah
                 var bedehi = factors.Where(f => f.TarafMoghabel.ID == t.ID).Sum(f => f.Mandeh);
                 return new MoshtarianEtebari
                 {
-                    TarafHesabID = t.ID, Code = t.Code.ToString(), Nam = t.Nam, NamKhanevadegi = t.NamKhanevadegi,
+                    TarafHesabID = t.ID, Code = t.Code, Nam = t.Nam, NamKhanevadegi = t.NamKhanevadegi,
                     EtebariTasviehNashodeh = bedehi, MizanEtebar = t.MizanEtebar, MandehEtebar = t.MizanEtebar - bedehi
                 };
             }).OrderBy(m => m.Nam).ToList();
@@ -265,7 +268,7 @@ namespace Forooshgah
             Confirmed<SanadKala>(from, to, shobehId).Where(s => s is FactorForoosh && s.Sandooghdar != null).GroupBy(s => s.Sandooghdar.ID).Select(g => new Poorsant
             {
                 Nam = g.First().Sandooghdar.Nam, NamKhanevadegi = g.First().Sandooghdar.NamKhanevadegi,
-                Meghdar = g.Sum(s => s.Radifha.Sum(r => r.Meghdar)), JamForoosh = g.Sum(s => s.SarJam), JamKharid = g.Sum(s => s.Radifha.Sum(r => r.BahayeTamamShodeh))
+                Meghdar = (int)g.Sum(s => s.Radifha.Sum(r => r.Meghdar)), JamForoosh = (int)g.Sum(s => s.SarJam), JamKharid = (int)g.Sum(s => s.Radifha.Sum(r => r.BahayeTamamShodeh))
             }).ToList();
 
         /// <summary>Per good: the amounts sold in the period, split by how their invoices were settled.</summary>

@@ -26,6 +26,7 @@ namespace Forooshgah
         }
         public string TarikhShamsi { get; set; }
         public string OnvanNoeSanad { get; set; }
+        public DateTime? TarikhEbtal { get; set; }
         public TarafHesab TarafMoghabel { get; set; }
         public TarafHesab TarafAval { get; set; }
         /// <summary>The party the document charges: its counterparty.</summary>
@@ -122,6 +123,7 @@ namespace Forooshgah
             UnitOfWork.Run(() =>
             {
                 OnEbtal();
+                TarikhEbtal = DateTime.Now;
                 State = EntityState.Canceled;
                 Store();
             });

@@ -147,7 +147,7 @@ namespace Forooshgah.ViewModel.Report
                       radif.Sanad.Tarikh <= ToDate &&
                       (radif.Sanad as SanadKala).AnbarID == _selectedAnbar.ID
                       && radif.Sanad.TarikhEbtal == null
-                      && radif.Sanad.NoeSanad == (int)NoeSanad.Foroosh
+                      && radif.Sanad.NoeSanad == NoeSanad.Foroosh
                       group radif by radif.Kala.ID
                           into g
                           select new
@@ -167,7 +167,7 @@ namespace Forooshgah.ViewModel.Report
                       radif.Sanad.Tarikh <= ToDate &&
                       (radif.Sanad as SanadKala).AnbarID == _selectedAnbar.ID
                       && radif.Sanad.TarikhEbtal == null
-                      && radif.Sanad.NoeSanad == (int)NoeSanad.BargashtAzForoosh
+                      && radif.Sanad.NoeSanad == NoeSanad.BargashtAzForoosh
                       group radif by radif.Kala.ID
                           into g
                           select new
@@ -209,7 +209,7 @@ namespace Forooshgah.ViewModel.Report
                        radif.Sanad.Tarikh <= ToDate &&
                      (radif.Sanad as SanadKala).AnbarID == _selectedAnbar.ID
                      && radif.Sanad.TarikhEbtal == null
-                       && radif.Sanad.NoeSanad == (int)NoeSanad.Kharid
+                       && radif.Sanad.NoeSanad == NoeSanad.Kharid
                        group radif by radif.Kala.ID
                            into g
                            select new
@@ -228,7 +228,7 @@ namespace Forooshgah.ViewModel.Report
                        radif.Sanad.Tarikh <= ToDate &&
                      (radif.Sanad as SanadKala).AnbarID == _selectedAnbar.ID
                      && radif.Sanad.TarikhEbtal == null
-                       && radif.Sanad.NoeSanad == (int)NoeSanad.KharidAzBargashtAzForoosh
+                       && radif.Sanad.NoeSanad == NoeSanad.KharidAzBargashtAzForoosh
                        group radif by radif.Kala.ID
                            into g
                            select new

@@ -523,7 +523,7 @@ namespace Forooshgah.ViewModel.Report
                     // reference needs that reference to be SUCCESS. A cancellation needs its own
                     // document to be SUCCESS, because the cancel request points at the accepted
                     // invoice.
-                    if (item.NoeSanad == NoeSanad.FactorForoosh && item.State == (int)EntityState.Saved)
+                    if (item.NoeSanad == NoeSanad.FactorForoosh && item.State == EntityState.Saved)
                     {
                         if (factor.Radifha.Any(x => string.IsNullOrEmpty(x.Kala.ShenasehMaliati)))
                         {
@@ -544,7 +544,7 @@ namespace Forooshgah.ViewModel.Report
                             SelectedSanadList.Remove(item);
                         }
                     }
-                    else if ((item.NoeSanad == NoeSanad.FactorForoosh || item.NoeSanad == NoeSanad.BargashtAzForoosh) && item.State == (int)EntityState.Canceled)
+                    else if ((item.NoeSanad == NoeSanad.FactorForoosh || item.NoeSanad == NoeSanad.BargashtAzForoosh) && item.State == EntityState.Canceled)
                     {
                         if (factor.TaxStatus != "SUCCESS")
                         {
@@ -606,7 +606,7 @@ namespace Forooshgah.ViewModel.Report
             {
                 var factor = ForooshgahContext.FactorForoosh.Where(x => x.ID == item.SanadID).Single();
 
-                if (item.NoeSanad == NoeSanad.FactorForoosh && item.State == (int)EntityState.Saved)
+                if (item.NoeSanad == NoeSanad.FactorForoosh && item.State == EntityState.Saved)
                 {
                     if (factor.Radifha.Any(x => string.IsNullOrEmpty(x.Kala.ShenasehMaliati)))
                     {
@@ -627,7 +627,7 @@ namespace Forooshgah.ViewModel.Report
                         factorList.Remove(item);
                     }
                 }
-                else if ((item.NoeSanad == NoeSanad.FactorForoosh || item.NoeSanad == NoeSanad.BargashtAzForoosh) && item.State == (int)EntityState.Canceled)
+                else if ((item.NoeSanad == NoeSanad.FactorForoosh || item.NoeSanad == NoeSanad.BargashtAzForoosh) && item.State == EntityState.Canceled)
                 {
                     if (factor.TaxStatus != "SUCCESS")
                     {
@@ -712,13 +712,13 @@ namespace Forooshgah.ViewModel.Report
                     // noeSanad keeps the enum's default value.
                     Enum.TryParse(item.NoeSanad.ToString(), out NoeSanad noeSanad);
                     var body = "";
-                    if (noeSanad == NoeSanad.FactorForoosh && item.State == (int)EntityState.Saved)
+                    if (noeSanad == NoeSanad.FactorForoosh && item.State == EntityState.Saved)
                     {
                         ins = 1;
                         Factor = ForooshgahContext.FactorForoosh.Where(x => x.ID == item.SanadID).Single();
                         body = ProvideJsonData(Factor, 1, null);
                     }
-                    else if ((noeSanad == NoeSanad.FactorForoosh || noeSanad == NoeSanad.BargashtAzForoosh) && item.State == (int)EntityState.Canceled)
+                    else if ((noeSanad == NoeSanad.FactorForoosh || noeSanad == NoeSanad.BargashtAzForoosh) && item.State == EntityState.Canceled)
                     {
                         ins = 3;
                         Factor = ForooshgahContext.FactorForoosh.Where(x => x.ID == item.SanadID).Single();
@@ -948,7 +948,7 @@ namespace Forooshgah.ViewModel.Report
         /// This is a case-sensitive substring match, so "12" also finds 112 and 1203.
         /// </summary>
         private bool MatchesShomarehSanad(AsnadTax sanad) =>
-            sanad.ShomarehSanad.Contains(ShomarehSanad);
+            sanad.ShomarehSanad.ToString().Contains(ShomarehSanad);
 
         private bool MatchesShomarehMaliati(AsnadTax sanad) => sanad.TaxId.Contains(ShomarehMaliati);
 
