@@ -24,7 +24,7 @@ namespace Forooshgah
     public enum VaziatPardakht { Naghd, Aghsat }
     public enum Tabeiat { Irani, Khareji }
     public enum NoeSherkat { Sahami, MasooliatMahdood }
-    public enum Jensiyat { Mard, Zan }
+    public enum Jensiyat { Mard, Zan, آقا = Mard }
     public enum VazeyatSabtNamCodeEghtesadi { SabtNashodeh, SabtShodeh }
     /// <summary>How a receipt/payment row moves money.</summary>
     public enum NoeVajh { NaghdHesabSandoogh, TakhfifNaghdi, Kart, Chek, COA_PayDashts_DScrq }

@@ -210,7 +210,7 @@ namespace Forooshgah.ViewModel.Setting
                 return;
             WindowDialogService service = new WindowDialogService();
             var vm = new BaseTable.TarafHesabViewModel(contact.ID, "") { IsDialog = true };
-            if (service.ShowDialog("طرف حساب", vm, resize: ResizeMode.CanResizeWithGrip) != DialogResult.OK)
+            if (service.ShowDialog("طرف حساب", vm, resizeMode: ResizeMode.CanResizeWithGrip) != DialogResult.OK)
                 return;
 
             // After a confirmed edit, the selection is reloaded by ID so the edited fields show. A
@@ -231,7 +231,7 @@ namespace Forooshgah.ViewModel.Setting
         {
             // The IDs of the current selection are passed to the dialog. On cancel the selection
             // stays as it was. On OK it is replaced by the dialog's list.
-            var vm = new ViewModel.Dialog.SelectContactsViewModel(SelectedContacts.Select(x => x.ID).ToList());
+            var vm = new Dialog.SelectContactsViewModel(SelectedContacts.Select(x => x.ID).ToList());
             WindowDialogService service = new WindowDialogService();
             if (service.ShowDialog("انتخاب طرف حساب", vm) != DialogResult.OK)
                 return;
