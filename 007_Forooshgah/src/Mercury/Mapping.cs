@@ -77,7 +77,7 @@ namespace Mercury.Framework
             {
                 p.Column(m.ToColumnName());
                 if (m.LocalMember.GetPropertyOrFieldType() == typeof(string)) p.Length(4000);
-                if (m.LocalMember is PropertyInfo r && r.GetSetMethod() == null) { p.Access(Accessor.ReadOnly); p.Insert(false); p.Update(false); }
+                if (m.LocalMember is PropertyInfo r && (r.GetSetMethod() == null || ReferenceKey(r))) { p.Access(Accessor.ReadOnly); p.Insert(false); p.Update(false); }
             };
             mapper.BeforeMapManyToOne += (i, m, p) =>
             {
@@ -115,7 +115,7 @@ namespace Mercury.Framework
         static bool IsStored(PropertyInfo p)
         {
             if (!p.CanRead || p.IsDefined(typeof(TransientAttribute), true) || p.GetIndexParameters().Length > 0) return false;
-            if (p.GetSetMethod() == null) return ReferenceKey(p);
+            if (p.GetSetMethod() == null || ReferenceKey(p)) return ReferenceKey(p);
             var el = ElementType(p.PropertyType);
             return p.PropertyType == typeof(string) || el == null ? true : IsEntity(el);
         }

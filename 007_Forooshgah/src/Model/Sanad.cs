@@ -189,7 +189,7 @@ namespace Forooshgah
 
         [Transient] public EList<RadifSanadKala> Radifha { get => Radifs(ref _radifha); set => _radifha = value; }
         public Anbar Anbar { get; set; }
-        [Transient] public int? AnbarID
+        public int? AnbarID
         {
             get => Anbar?.ID;
             set { if (Anbar?.ID != value) Anbar = value == null ? null : SessionHandler.CurrentSession.Get<Anbar>(value.Value); }

@@ -1,0 +1,49 @@
+using System.Linq;
+using System.Threading;
+using Forooshgah.ViewModel.Report;
+using Mercury.Framework;
+using Xunit;
+using static Forooshgah.Tests.DataFixture;
+
+namespace Forooshgah.Tests
+{
+    public class ReportTests : IClassFixture<DataFixture>
+    {
+        public ReportTests()
+        {
+            App.LicenseState = "{\"level\":\"3\",\"type\":\"1\"}";
+            App.AppType = "1";
+        }
+
+        static void Wait(ForooshNarafteHaReportViewModel vm)
+        {
+            for (var i = 0; vm.IsBusy && i < 200; i++) Thread.Sleep(50);
+        }
+
+        [Fact]
+        public void UnsoldGoodsListsGoodsBoughtIntoTheWarehouseWhoseOnlySaleWasCancelled()
+        {
+            var anbar = Stored(new Anbar { Onvan = "narafteh" });
+            var taraf = Stored(new ShakhsHaghighi { Nam = "narafteh" });
+            var forooshRafteh = NewKala("narafteh-sold", 100);
+            var ebtalShodeh = NewKala("narafteh-cancelled", 100);
+            Buy(anbar, taraf, forooshRafteh, 5, 50);
+            Buy(anbar, taraf, ebtalShodeh, 5, 50);
+            var sold = Sell(anbar, taraf, false, (forooshRafteh, 1));
+            UnitOfWork.Run(() => sold.Confirm());
+            var cancelled = Sell(anbar, taraf, false, (ebtalShodeh, 1));
+            UnitOfWork.Run(() => cancelled.Confirm());
+            cancelled.Ebtal();
+
+            var vm = new ForooshNarafteHaReportViewModel();
+            Wait(vm);
+            vm.SelectedAnbar = anbar;
+            vm.SearchCommand.Execute(null);
+            Wait(vm);
+
+            var ids = vm.ResultList.Select(k => k.ID).ToList();
+            Assert.Contains(ebtalShodeh.ID, ids);
+            Assert.DoesNotContain(forooshRafteh.ID, ids);
+        }
+    }
+}
