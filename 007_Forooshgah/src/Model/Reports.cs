@@ -157,13 +157,13 @@ namespace Forooshgah
 
     public static partial class ForooshgahContext
     {
-        /// <summary>Confirmed documents dated in [from, to] (whole days), of the branch (-1: all).</summary>
+        /// <summary>Confirmed documents dated in [from, to] (whole days), of the branch (0 or -1: all).</summary>
         static List<T> Confirmed<T>(DateTime? from, DateTime to, int shobehId) where T : Sanad
         {
             var end = to.Date.AddDays(1);
             var q = Q<T>().Where(s => s.State == EntityState.Confirmed && s.Tarikh < end);
             if (from != null) { var start = from.Value.Date; q = q.Where(s => s.Tarikh >= start); }
-            if (shobehId != -1) q = q.Where(s => s.Shobeh.ID == shobehId);
+            if (shobehId > 0) q = q.Where(s => s.Shobeh.ID == shobehId);
             return q.ToList();
         }
 
@@ -334,7 +334,7 @@ namespace Forooshgah
 
         /// <summary>A party's confirmed documents of a branch (-1: all).</summary>
         public static List<SanadHa> SanadHa(int tarafHesabId, int shobehId) =>
-            Q<Sanad>().Where(s => s.TarafMoghabel.ID == tarafHesabId && s.State == EntityState.Confirmed && (shobehId == -1 || s.Shobeh.ID == shobehId)).ToList()
+            Q<Sanad>().Where(s => s.TarafMoghabel.ID == tarafHesabId && s.State == EntityState.Confirmed && (shobehId <= 0 || s.Shobeh.ID == shobehId)).ToList()
                 .Select(s => new SanadHa { SanadID = s.ID, ShomarehSanad = s.ShomarehSanad, TarikhShamsi = s.TarikhShamsi, OnvanNoeSanad = s.OnvanNoeSanad, SarJam = s.SarJam, Mandeh = s.Mandeh }).ToList();
     }
 }
