@@ -47,14 +47,13 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
-        public void CommissionReportOfAStoreWithoutBranchesCountsItsSales()
+        public void CommissionReportOfAStoreWithoutBranchesCountsASaleUnderItsCashier()
         {
             App.ShobehJari = 0;
             var vm = new PoorsantReportViewModel();
             int Jam() { vm.SearchCommand.Execute(null); return vm.LsPoorsant.Sum(p => p.JameKoleForoosh); }
             var ghabl = Jam();
             var factor = Sell(Stored(new Anbar { Onvan = "poorsant" }), Stored(new ShakhsHaghighi { Nam = "poorsant" }), false, (NewKala("poorsant-k", 300), 2));
-            factor.Sandooghdar = ForooshgahContext.LoggedInSandooghdar;
             UnitOfWork.Run(() => factor.Confirm());
 
             Assert.Equal(600, Jam() - ghabl);

@@ -84,10 +84,11 @@ namespace Forooshgah
             OnvanNoeSanad = (State == EntityState.Canceled ? "ابطال " : "") + NoeSanad;
         }
 
-        /// <summary>Numbers, dates and files the document under the current financial year and branch.</summary>
+        /// <summary>Numbers, dates and files the document under the current financial year, branch and cashier.</summary>
         protected override void OnConfirm()
         {
             Tarikh = Tarikh ?? DateTime.Now;
+            if (Sandooghdar == null) Sandooghdar = ForooshgahContext.LoggedInSandooghdar;
             if (DorehMali == null) DorehMali = ForooshgahContext.DorehMaliJari;
             var shobeh = ForooshgahContext.ShobehUserSettings.ShobehJari;
             if (Shobeh == null && shobeh > 0) Shobeh = SessionHandler.CurrentSession.Get<VahedSenfi>(shobeh);
