@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Forooshgah.Helper;
-using Forooshgah.ViewModel.DaryaftPardakht.Enteghal;
 using Filter = Telerik.Windows.Controls.Data.Filtering.Filter;
 
 namespace Forooshgah.View.DaryaftPardakht.Enteghal

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Forooshgah.ViewModel.DaryaftPardakht.Enteghal.Payment;
 
 namespace Forooshgah.View.DaryaftPardakht.Enteghal.Payment
 {
