@@ -33,7 +33,7 @@ namespace Forooshgah.Tests
 
             var vm = NewFactor(NoeSanad.Foroosh, anbar, moshtari);
             vm.AddKala(chay, 2);
-            vm.AddKala(ghand);
+            vm.KalaSearchViewModel.SearchText = "ghand-f";
             vm.AddKala(chay);
             Assert.Equal(2, vm.TedadRadifha);
             Assert.Equal(4m, vm.TedadAghlam);

@@ -59,6 +59,8 @@ namespace Forooshgah.ViewModel.KharidForoosh
             PrintCommand = new FrooshgahRelayCommand(obj => _service.PrintFactor(true));
             SendSMSCommand = new FrooshgahRelayCommand(obj => _service.SendSMS());
             DeleteFactorCommand = new FrooshgahRelayCommand<RadifSanadKala>(DeleteRadifAction);
+            KalaSearchViewModel = new KalaSearchViewModel(ActiveViewModel.Factor, Factor.AnbarID ?? 0, kala => kala.Faal, false);
+            KalaSearchViewModel.KalaSelected += kala => AddKala(kala);
             _instance = this;
         }
 
@@ -144,6 +146,9 @@ namespace Forooshgah.ViewModel.KharidForoosh
                 RaisePropertyChanged(nameof(JamTakhfifMablaghi));
             }
         }
+
+        /// <summary>The search box of the screen: a barcode, code or title typed there adds its goods row.</summary>
+        public KalaSearchViewModel KalaSearchViewModel { get; }
 
         public FrooshgahRelayCommand SaveCommand { get; set; }
         public FrooshgahRelayCommand TasviehCommand { get; set; }
