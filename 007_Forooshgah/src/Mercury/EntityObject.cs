@@ -31,7 +31,7 @@ namespace Mercury.Framework
         public virtual int ID { get; set; }
         public virtual EntityState State { get; set; }
         public virtual DateTime? ConfirmDate { get; set; }
-        [Transient] public string ConfirmDateString => ConfirmDate.HasValue ? new System.Globalization.PersianCalendar().ToShamsi(ConfirmDate.Value) : "";
+        [Transient] public string ConfirmDateString => ConfirmDate.HasValue ? Forooshgah.Helper.PersianDateUtil.GetPersianDate(ConfirmDate.Value) : "";
 
         [Transient] public Dictionary<string, string> PropertyErrors { get; } = new Dictionary<string, string>();
         [Transient] public Dictionary<string, string> PropertyWarnings { get; } = new Dictionary<string, string>();
@@ -158,11 +158,5 @@ namespace Mercury.Framework
 
         string IDataErrorInfo.Error => Errors;
         string IDataErrorInfo.this[string columnName] => PropertyErrors.TryGetValue(columnName, out var e) ? e : null;
-    }
-
-    static class PersianCalendarExtensions
-    {
-        public static string ToShamsi(this System.Globalization.PersianCalendar pc, DateTime d) =>
-            $"{pc.GetYear(d):0000}/{pc.GetMonth(d):00}/{pc.GetDayOfMonth(d):00}";
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Commons.Reactive;
 using Mercury.Framework;
@@ -72,11 +71,7 @@ namespace Forooshgah
             }
         }
 
-        public static string Shamsi(DateTime d)
-        {
-            var pc = new PersianCalendar();
-            return $"{pc.GetYear(d):0000}/{pc.GetMonth(d):00}/{pc.GetDayOfMonth(d):00}";
-        }
+        public static string Shamsi(DateTime d) => Forooshgah.Helper.PersianDateUtil.GetPersianDate(d);
 
         protected override void BeforeStore()
         {
