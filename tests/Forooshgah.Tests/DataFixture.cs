@@ -11,7 +11,7 @@ namespace Forooshgah.Tests
 {
     /// <summary>
     /// Points the data layer at the test PostgreSQL database (FOROOSHGAH_TEST_DB), empties it so the
-    /// program creates its schema, and logs a cashier in with a current financial year.
+    /// program creates its schema, runs the first run and logs a cashier in.
     /// </summary>
     public class DataFixture
     {
@@ -35,8 +35,8 @@ namespace Forooshgah.Tests
             {
                 user.Save();
                 karmand.Save();
-                new DorehMali { Onvan = "1405", TarikhShoro = DateTime.Today.AddMonths(-6), TarikhPayan = DateTime.Today.AddMonths(6), Faal = true }.Save();
             });
+            new ViewModel.StartupWindowViewModel().Save();
             ForooshgahContext.User = user;
             ForooshgahContext.LoggedInSandooghdar = karmand;
             _ready = true;

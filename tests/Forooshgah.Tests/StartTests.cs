@@ -72,6 +72,11 @@ namespace Forooshgah.Tests
             var doreh = ForooshgahContext.DorehMaliFaal.OrderBy(d => d.ID).ToList().Last();
             Assert.Equal(vm.Onvan, doreh.Onvan);
             Assert.True(doreh.TarikhShoro <= DateTime.Today && DateTime.Today <= doreh.TarikhPayan);
+            // The fixture's first run stored the warehouse document types under the ids the screens name.
+            Assert.Equal(new[] { "masraf", "zayeat", "sarakanbargardani", "kasrianbargardani", "eftetahiyehanbar" },
+                ForooshgahContext.NoeSanadAnbar.Where(n => n.ID <= 5).OrderBy(n => n.ID).Select(n => n.Code).ToList());
+            Assert.Equal(0, ForooshgahContext.NoeSanadAnbar.Single(n => n.Code == "havalehenteghal").Zarib);
+            Assert.Equal("daryaftamani", ForooshgahContext.NoeSanadAnbar.Single(n => n.ID == 8).Code);
             UnitOfWork.Run(doreh.Delete);
         }
 

@@ -65,7 +65,8 @@ namespace Mercury.Framework
             {
                 c.Table(t.GetCustomAttribute<EntityInfoAttribute>()?.Name ?? t.Name);
                 c.Lazy(false);
-                c.Id(t.GetProperty("ID"), id => { id.Column("ID"); id.Generator(Generators.Native); });
+                // A sequence per table (PostgreSQL), as SQL Server's identity: fixed rows keep their ids.
+                c.Id(t.GetProperty("ID"), id => { id.Column("ID"); id.Generator(Generators.Native, g => g.Params(new { sequence = t.Name.ToLowerInvariant() + "_id_seq" })); });
                 if (types.Any(o => o != t && t.IsAssignableFrom(o)))
                 {
                     c.Discriminator(d => d.Column("Discriminator"));

@@ -49,6 +49,12 @@ namespace Forooshgah.ViewModel
             UnitOfWork.Run(() =>
             {
                 new DorehMali { Onvan = Onvan, TarikhShoro = TarikhShoro, TarikhPayan = TarikhPayan, Faal = true }.Save();
+                // The warehouse document types, in the order of the ids the screens name them by.
+                if (!ForooshgahContext.NoeSanadAnbar.Any())
+                    foreach (var (code, onvan, zarib) in new[] { ("masraf", "مصرف داخلی", -1), ("zayeat", "ضایعات", -1), ("sarakanbargardani", "سرک انبارگردانی", 1),
+                                 ("kasrianbargardani", "کسری انبارگردانی", -1), ("eftetahiyehanbar", "افتتاحیه انبار", 1), ("havalehenteghal", "حواله انتقال", 0),
+                                 ("amani", "خرید امانی", 1), ("daryaftamani", "دریافت امانی", 1) })
+                        new NoeSanadAnbar { Code = code, Onvan = onvan, Zarib = zarib }.Save();
                 if (hasUser)
                     return;
                 var role = new SMERole { Name = "مدیر" };
