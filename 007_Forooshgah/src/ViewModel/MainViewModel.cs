@@ -129,6 +129,7 @@ namespace Forooshgah.ViewModel
             [ViewId.ChangePassword] = () => new User.ChangePasswordViewModel(),
             [ViewId.SMERole] = () => new User.SMERoleListViewModel(),
             [ViewId.BackupRestore] = () => new BackupRestoreViewModel(),
+            [ViewId.SendSMS] = () => new SendSMSViewModel(),
             [ViewId.NewFactorForoosh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Foroosh }),
             [ViewId.NewFactorKharid] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.Kharid }),
             [ViewId.NewBargashtAzForoosh] = () => new KharidForoosh.FactorViewModel(new Asnad { NoeSanad = NoeSanad.BargashtAzForoosh }),
