@@ -37,6 +37,7 @@ namespace Forooshgah
         public static IQueryable<VahedKala> VahedKala => Q<VahedKala>();
         public static IQueryable<Anbar> Anbar => Q<Anbar>();
         public static IQueryable<MojoodiAnbar> MojoodijAnbar => Q<MojoodiAnbar>();
+        public static IQueryable<RadifAnbarGardani> RadifAnbarGardani => Q<RadifAnbarGardani>();
         public static IQueryable<NoeSanadAnbar> NoeSanadAnbar => Q<NoeSanadAnbar>();
         public static IQueryable<VahedSenfi> VahedSenfi => Q<VahedSenfi>();
         public static IQueryable<DorehMali> DorehMali => Q<DorehMali>();

@@ -124,11 +124,10 @@ namespace Forooshgah
 
     public class KholasehAsnadAnbarGardani
     {
-        public int SanadID { get; set; }
-        public int ShomarehSanad { get; set; }
+        public int Doreh { get; set; }
         public string TarikhShamsi { get; set; }
-        public string Doreh { get; set; }
         public int TedadRadifha { get; set; }
+        public int TedadTurn { get; set; }
     }
 
     public class SanadHa
@@ -325,12 +324,13 @@ namespace Forooshgah
                     ShomarehSanad = s.ShomarehSanad, TarikhShamsi = s.TarikhShamsi, CodeKala = r.Kala?.Code.ToString(), OnvanKala = r.Kala?.Onvan, Meghdar = r.Meghdar
                 })).ToList();
 
-        /// <summary>Stock adjustment documents.</summary>
+        /// <summary>The stocktaking rounds, newest first: the day the round began, its goods and its turns (each turn holds a row per good).</summary>
         public static IEnumerable<KholasehAsnadAnbarGardani> KholasehAsnadAnbarGardani =>
-            Q<SanadAnbar>().Where(s => s.NoeSanad == Forooshgah.NoeSanad.TadilMojoodi).ToList().Select(s => new KholasehAsnadAnbarGardani
-            {
-                SanadID = s.ID, ShomarehSanad = s.ShomarehSanad, TarikhShamsi = s.TarikhShamsi, Doreh = s.DorehMali?.Onvan, TedadRadifha = s.Radifha.Count
-            });
+            Q<RadifAnbarGardani>().GroupBy(r => r.Doreh).Select(g => new { Doreh = g.Key, Tarikh = g.Min(r => r.Tarikh), Tedad = g.Count(), Turn = g.Max(r => r.Turn) })
+                .ToList().OrderByDescending(g => g.Doreh).Select(g => new KholasehAsnadAnbarGardani
+                {
+                    Doreh = g.Doreh, TarikhShamsi = Helper.PersianDateUtil.GetPersianDate(g.Tarikh), TedadRadifha = g.Tedad / g.Turn, TedadTurn = g.Turn
+                });
 
         /// <summary>A party's confirmed documents of a branch (-1: all).</summary>
         public static List<SanadHa> SanadHa(int tarafHesabId, int shobehId) =>
