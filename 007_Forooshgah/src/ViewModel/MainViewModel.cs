@@ -138,6 +138,7 @@ namespace Forooshgah.ViewModel
             [ViewId.SanadAnbarList] = () => new KharidForoosh.SanadAnbarListViewModel(ForooshgahContext.NoeSanadAnbar.ToList(),
                 new List<KharidForoosh.SanadAnbarListViewModel.SanadState> { KharidForoosh.SanadAnbarListViewModel.SanadState.TasviehShodeh, KharidForoosh.SanadAnbarListViewModel.SanadState.TalighShodeh }),
             [ViewId.TadileMojoodi] = () => new KharidForoosh.TadileMojoodiViewModel(new Asnad { NoeSanad = NoeSanad.TadilMojoodi }),
+            [ViewId.AnbarGardani] = () => new AnbarGardaniListViewModel(),
             [ViewId.FactorForooshList] = () => FactorList(NoeSanad.Foroosh, KharidForoosh.FactorListViewModel.FactorState.TasviehShodeh, KharidForoosh.FactorListViewModel.FactorState.TasviehNaShodeh),
             [ViewId.FactorKharidList] = () => FactorList(NoeSanad.Kharid),
             [ViewId.BargashtAzForooshList] = () => FactorList(NoeSanad.BargashtAzForoosh),

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Forooshgah.Review;
 using Telerik.Windows.Controls;
 
 namespace Forooshgah.View.Report
