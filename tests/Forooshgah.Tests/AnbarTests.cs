@@ -1,12 +1,14 @@
 using System.Linq;
+using Forooshgah.Helper;
 using Forooshgah.ViewModel.KharidForoosh;
+using Forooshgah.ViewModel.Report;
 using Mercury.Framework;
 using Xunit;
 using static Forooshgah.Tests.DataFixture;
 
 namespace Forooshgah.Tests
 {
-    /// <summary>Warehouse documents and the stock adjustment through their screens' view models.</summary>
+    /// <summary>Warehouse documents, the stock adjustment and the stocktaking through their screens' view models.</summary>
     public class AnbarTests : IClassFixture<DataFixture>
     {
         public AnbarTests()
@@ -54,6 +56,27 @@ namespace Forooshgah.Tests
 
             Reload();
             Assert.Equal(6m, Mojoodi(anbar, kala));
+        }
+
+        [Fact]
+        public void StocktakingCountSavedIsListedAndTheRoundReopensWithANewTurn()
+        {
+            Stored(new Anbar { Onvan = "anbar-g" });
+            var kala = NewKala("pich-g", 100);
+            Buy(PublicFunctions.GetDefaultAnbar(), Stored(new TarafHesabBirooni { Nam = "g" }), kala, 5, 80);
+
+            var vm = new AnbarGardaniViewModel(-1);
+            var row = vm.AnbarGardaniList.Table.Rows.Find(kala.ID);
+            Assert.Equal(5m, row["MojoodiAvalieh"]);
+            row["Turn1"] = 4m;
+            vm.SaveCommand.Execute(null);
+
+            Reload();
+            var doreh = new AnbarGardaniListViewModel().AsnadAnbarGardaniList.First();
+            Assert.Equal(1, doreh.TedadTurn);
+            var table = new AnbarGardaniViewModel(doreh.Doreh).AnbarGardaniList.Table;
+            Assert.Equal(4m, table.Rows.Find(kala.ID)["Turn1"]);
+            Assert.True(table.Columns.Contains("Turn2"));
         }
     }
 }
