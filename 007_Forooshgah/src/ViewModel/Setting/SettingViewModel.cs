@@ -31,6 +31,7 @@ namespace Forooshgah.ViewModel.Setting
                 AnbarSetting = s.GetUserSettings<AnbarSetting>(User);
                 AllowedAnbarsSetting = s.GetUserSettings<AllowedAnbarsSetting>(User);
             }
+            LoadKartKhanList();
             SaveCommand = new FrooshgahRelayCommand(obj => Save());
         }
 
