@@ -125,7 +125,7 @@ namespace Forooshgah.ViewModel
         {
             [ViewId.AsnadTarafHesab] = () => new AsnadTarafHesabViewModel(),
             [ViewId.SoodFactor] = () => new SoodFactorReportViewModel(),
-            [ViewId.Setting] = () => new SettingViewModel(),
+            [ViewId.Setting] = () => { var setting = new SettingViewModel(); setting.LoadKartKhanList(); return setting; },
             [ViewId.ChangePassword] = () => new User.ChangePasswordViewModel(),
             [ViewId.SMERole] = () => new User.SMERoleListViewModel(),
             [ViewId.BackupRestore] = () => new BackupRestoreViewModel(),

@@ -31,7 +31,6 @@ namespace Forooshgah.ViewModel.Setting
                 AnbarSetting = s.GetUserSettings<AnbarSetting>(User);
                 AllowedAnbarsSetting = s.GetUserSettings<AllowedAnbarsSetting>(User);
             }
-            LoadKartKhanList();
             SaveCommand = new FrooshgahRelayCommand(obj => Save());
         }
 
