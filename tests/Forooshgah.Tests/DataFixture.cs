@@ -21,7 +21,7 @@ namespace Forooshgah.Tests
         {
             if (_ready) return;
             var cs = Environment.GetEnvironmentVariable("FOROOSHGAH_TEST_DB")
-                     ?? "Host=127.0.0.1;Port=5432;Database=forooshgah_test;Username=postgres;Password=postgres";
+                     ?? "Host=localhost;Username=postgres;Password=postgres;Database=forooshgah_test";
             using (var c = new NpgsqlConnection(cs))
             {
                 c.Open();

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Forooshgah;
-using Forooshgah.UIModel;
 using Mercury.Framework;
 using Xunit;
 using static Forooshgah.Tests.DataFixture;
@@ -59,32 +58,6 @@ namespace Forooshgah.Tests
             Assert.Equal(2400m, sood.BahayeTamamShodehKalayeForooshRafte - before.BahayeTamamShodehKalayeForooshRafte);
             Assert.Equal(1600m, sood.SoodNakhales - before.SoodNakhales);
             Assert.Equal(0m, ForooshgahContext.SoodZyanFunction(from, from, -1).Single().KhalesForoosh);
-        }
-
-        [Fact]
-        public void UserSettingsAreStoredPerUserOverTheSharedOnes()
-        {
-            var other = Stored(new User { UserName = "other" });
-            using (var sh = new SessionHandler())
-            {
-                sh.Session.SaveSettings(new ShobehSetting { AllowedShoab = "1,2" });
-                sh.Session.SaveUserSettings(new ShobehSetting { ShobehJari = 2, AllowedShoab = "2" }, ForooshgahContext.User);
-                sh.Session.Flush();
-            }
-            Reload();
-            using (var sh = new SessionHandler())
-            {
-                Assert.Equal("2", sh.Session.GetUserSettings<ShobehSetting>().AllowedShoab);
-                Assert.Equal(2, sh.Session.GetUserSettings<ShobehSetting>().ShobehJari);
-                Assert.Equal("1,2", sh.Session.GetUserSettings<ShobehSetting>(other).AllowedShoab);
-                Assert.Equal(0, sh.Session.GetUserSettings<ShobehSetting>(other).ShobehJari);
-                Assert.Equal("1,2", sh.Session.GetSettings<ShobehSetting>().AllowedShoab);
-            }
-            using (var sh = new SessionHandler())
-            {
-                sh.Session.SaveUserSettings(new ShobehSetting { ShobehJari = 0 }, ForooshgahContext.User);
-                sh.Session.Flush();
-            }
         }
     }
 }

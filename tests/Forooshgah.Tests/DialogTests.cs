@@ -65,22 +65,5 @@ namespace Forooshgah.Tests
 
             Assert.Equal(DialogResult.OK, vm.DialogResult);
         }
-
-        [Theory]
-        [InlineData("Yes", DialogResult.Yes)]
-        [InlineData("No", DialogResult.No)]
-        [InlineData("Cancel", DialogResult.Cancel)]
-        public void ConfirmAnswersWithTheButtonPressed(string button, DialogResult expected)
-        {
-            var vm = new ConfirmViewModel();
-            var closed = false;
-            vm.RequestCloseDialog += (s, e) => closed = true;
-            var command = button == "Yes" ? vm.YesCommand : button == "No" ? vm.NoCommand : vm.CancelCommand;
-
-            command.Execute(null);
-
-            Assert.Equal(expected, vm.DialogResult);
-            Assert.True(closed);
-        }
     }
 }

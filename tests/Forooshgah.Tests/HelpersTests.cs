@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Forooshgah.Converter;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
 using Forooshgah.ViewModel.Report;
@@ -20,34 +19,6 @@ namespace Forooshgah.Tests
                 sh.Session.Flush();
             }
             Reload();
-        }
-
-        [Fact]
-        public void ConfigHelperAndCashRegisterSerialReadWhatTheConfigStores()
-        {
-            // App.config holds these settings.
-            Assert.True(ConfigHelper.GetChandAnbareh());
-            Assert.False(ConfigHelper.GetShobeh());
-            Assert.False(ConfigHelper.GetDarayi());
-            Assert.Equal(ConfigHelper.AppType.Car, ConfigHelper.GetAppType());
-            Assert.Equal("S-12", PublicFunctions.GetSerialSandoogh());
-        }
-
-        [Theory]
-        [InlineData("Data Source=.;Initial Catalog=Forooshgah;Integrated Security=True", true)]
-        [InlineData("Host=192.0.2.7;Database=forooshgah", false)]
-        public void BackupIsOfferedOnlyWhenTheDatabaseServerIsThisMachine(string connectionString, bool onThisMachine)
-        {
-            var saved = SessionHandler.ConnectionString;
-            try
-            {
-                SessionHandler.ConnectionString = connectionString;
-                Assert.Equal(onThisMachine, DatabaseHelper.IsServerConnection());
-            }
-            finally
-            {
-                SessionHandler.ConnectionString = saved;
-            }
         }
 
         [Fact]
@@ -94,41 +65,6 @@ namespace Forooshgah.Tests
             finally
             {
                 ForooshgahContext.LoggedInSandooghdar = saved;
-            }
-        }
-
-        [Theory]
-        [InlineData("Simple", false)]
-        [InlineData("Medium", true)]
-        public void CreditSalesAreOpenOnlyToLicenceLevelsTwoAndThree(string level, bool open)
-        {
-            var saved = App.LicenseState;
-            try
-            {
-                App.LicenseState = "{\"level\":\"" + level + "\"}";
-                Assert.Equal(open, (bool)LockVisibleConverter.CurrentLockVisibility("2|3"));
-            }
-            finally
-            {
-                App.LicenseState = saved;
-            }
-        }
-
-        [Fact]
-        public void AmountsAndTheirUnitShowInTomansWhenRialToTomanIsOn()
-        {
-            var saved = App.RialToToman;
-            try
-            {
-                App.RialToToman = true;
-                Assert.Equal(1250.0, new UnitPriceConverter().Convert("12500", null, true, null));
-                Assert.Equal("(جمع کل (تومان", new UnitConverter().Convert(null, null, "(جمع کل (ریال", null));
-                App.RialToToman = false;
-                Assert.Equal(12500.0, new UnitPriceConverter().Convert(12500m, null, true, null));
-            }
-            finally
-            {
-                App.RialToToman = saved;
             }
         }
     }

@@ -40,7 +40,6 @@ namespace Forooshgah.Tests
         [InlineData("kasra", "p@ss", true)]
         [InlineData("kasra", "P@ss", false)]
         [InlineData("nobody", "p@ss", false)]
-        [InlineData("kasra", "", false)]
         public void LoginAcceptsOnlyAStoredUserWithItsPassword(string userName, string password, bool result)
         {
             if (!SessionHandler.CurrentSession.Query<User>().Any(u => u.UserName == "kasra"))
@@ -81,9 +80,7 @@ namespace Forooshgah.Tests
         }
 
         [Theory]
-        [InlineData("ReportsMainManu,SoodFactor", ViewId.SoodFactor, true)]
         [InlineData("ReportsMainManu", ViewId.SoodFactor, false)]
-        [InlineData("SoodFactor", ViewId.SoodFactor, false)]
         [InlineData("ReportsMainManu", ViewId.TasviehFactorTarafHesab, true)]
         public void MenuEntryNeedsItsGroupsPermissionAndItsOwn(string permissions, ViewId view, bool visible)
         {

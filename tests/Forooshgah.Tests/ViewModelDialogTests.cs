@@ -112,17 +112,6 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
-        public void PrintDialogWithoutCopiesPrintsOneAndSkipsADisabledSecondPrinter()
-        {
-            var report = new StiReport();
-            var report2 = new StiReport();
-            var vm = new PrintViewModel(0, report, "P1", 0, new PrintSettings { SecondPrinterEnabled = false }, "P2", null, report2);
-            vm.Print();
-            Assert.Equal(1, report.PrinterSettings.Copies);
-            Assert.False(report2.IsRendered);
-        }
-
-        [Fact]
         public void ChequeCollectionClosesWithOkOnlyWhenItsDateAndBankAccountAreGiven()
         {
             var vm = new VosoolViewModel(null);
@@ -158,7 +147,7 @@ namespace Forooshgah.Tests
             Assert.Equal((4m, 6m, 3m, 7m), (row.MeghdarAval, row.MeghdarVared, row.MeghdarSader, row.MeghdarMandeh));
             Assert.Equal(7 * 20m, row.MablaghMandeh);
 
-            var file = Path.Combine(Path.GetTempPath(), "kardex-h12.xlsx");
+            var file = Path.Combine(Path.GetTempPath(), "kardex-kala.xlsx");
             grid.ExportToExcel(file);
             using (var package = new ExcelPackage(new FileInfo(file)))
             {

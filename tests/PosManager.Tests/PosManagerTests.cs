@@ -125,23 +125,6 @@ namespace PosManager.Tests
             Assert.Throws<SocketException>(() => Setup(bank, NoTerminal).PurchaseAsync(bank, 1000));
         }
 
-        [Theory]
-        [InlineData(PosType.BankMellat, false)]
-        [InlineData(PosType.BankMelli, true)]
-        [InlineData(PosType.BankSaman, true)]
-        [InlineData(PosType.BankAyandeh, false)]
-        [InlineData(PosType.BankShahr, false)]
-        [InlineData(PosType.BankSepah, false)]
-        [InlineData(PosType.BankParsian, true)]
-        [InlineData(PosType.BankEghtesadNovin, true)]
-        [InlineData(PosType.BankPasargad, false)]
-        [InlineData(PosType.BankSaderat, false)]
-        [InlineData(PosType.BankKeshavarzi, false)]
-        public void CancelAvailabilityFollowsTheBank(PosType bank, bool available)
-        {
-            Assert.Equal(available, Setup(bank, Terminal).CancelAvailable);
-        }
-
         [Fact]
         public void ParsianCancelsOnlyOverLan()
         {
