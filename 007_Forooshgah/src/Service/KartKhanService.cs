@@ -176,6 +176,16 @@ namespace Forooshgah.Service
                             _iranKishIsConfigured = true;
                         }
                         break;
+                    // bank sepah
+                    case (NoeKart.KeshavarziSepah):
+                        switch ((NoeErtebatKartKhan?)kartKhan.NoeErtebatKartKhan)
+                        {
+                            case (NoeErtebatKartKhan.PortCom):
+                                _posManager.SetupBankSepahPos(kartKhan.ShomarehPort, "115200", 60);
+                                _bankSepahIsConfigured = true;
+                                break;
+                        }
+                        break;
                     // bank saman
                     case (NoeKart.Saman):
                         switch ((NoeErtebatKartKhan?)kartKhan.NoeErtebatKartKhan)
