@@ -30,7 +30,7 @@ namespace Forooshgah.ViewModel.Dialog
         public DialogResult DialogResult { get; private set; }
 
         /// <summary>
-        /// A null receipt becomes a new one on the cashier's first card reader for defaultAmount.
+        /// A null receipt becomes a new one on the cashier's default card reader (else the first) for defaultAmount.
         /// </summary>
         public KartKhanInFactorViewModel(DaryaftiKartKhan daryaftiKartKhan = null, decimal defaultAmount = 0, bool amountIsEditable = true)
         {
@@ -38,7 +38,7 @@ namespace Forooshgah.ViewModel.Dialog
             AmountIsEditable = amountIsEditable;
             var userId = ForooshgahContext.LoggedInSandooghdar?.UserID ?? 0;
             KartKhanList = ForooshgahContext.KartKhan.Where(kartKhan => kartKhan.UserID == userId).ToList();
-            CurrentDaryaftiKartKhan = daryaftiKartKhan ?? new DaryaftiKartKhan { KartKhan = KartKhanList.FirstOrDefault(), Mablagh = defaultAmount };
+            CurrentDaryaftiKartKhan = daryaftiKartKhan ?? new DaryaftiKartKhan { KartKhan = KartKhanList.FirstOrDefault(kartKhan => kartKhan.PishFarz) ?? KartKhanList.FirstOrDefault(), Mablagh = defaultAmount };
             SaveCommand = new FrooshgahRelayCommand(SaveAction);
             CloseCommand = new FrooshgahRelayCommand(obj => Close(DialogResult.Cancel));
         }
