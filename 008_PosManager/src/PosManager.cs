@@ -61,7 +61,8 @@ namespace PosManager
 		}
 
 		/// <summary>
-		/// Starts a purchase on the bank's adapter. False when that bank has not been set up.
+		/// Starts a purchase on the bank's adapter. False when that bank has not been set up. An
+		/// adapter's error comes back through ResponseEvent as an unsuccessful Response.
 		/// </summary>
 		public bool PurchaseAsync(PosType posType, decimal amount)
 		{
@@ -69,7 +70,14 @@ namespace PosManager
 			{
 				return false;
 			}
-			current.PurchaseAsync(amount);
+			try
+			{
+				current.PurchaseAsync(amount);
+			}
+			catch (Exception exception)
+			{
+				ResponseEvent?.Invoke(posType, new Response { PosType = posType, ErrorDescription = exception.Message });
+			}
 			return true;
 		}
 

@@ -120,9 +120,12 @@ namespace PosManager.Tests
         [Theory]
         [InlineData(PosType.BankParsian)]
         [InlineData(PosType.BankEghtesadNovin)]
-        public void UnreachableIntekTerminalThrows(PosType bank)
+        public void UnreachableIntekTerminalAnswersWithTheError(PosType bank)
         {
-            Assert.Throws<SocketException>(() => Setup(bank, NoTerminal).PurchaseAsync(bank, 1000));
+            Response response = Buy(bank, NoTerminal, 1000).Item2;
+
+            Assert.False(response.Success);
+            Assert.Equal(new SocketException((int)SocketError.HostUnreachable).Message, response.ErrorDescription);
         }
 
         [Fact]
