@@ -101,6 +101,25 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void PaidOrderBecomesASaleInvoiceWithNothingLeftToPay()
+        {
+            var anbar = Stored(new Anbar { Onvan = "sefaresh" });
+            var sefaresh = NewFactor(NoeSanad.Sefaresh, anbar, Stored(new ShakhsHaghighi { Nam = "Ali" }));
+            sefaresh.AddKala(NewKala("khorma-f", 3000), 2);
+            Assert.True(sefaresh.DirectTasvieh(false, false));
+            Reload();
+
+            var vm = NewFactor(NoeSanad.Foroosh, anbar, null, sefaresh.Factor.ID);
+            Assert.Equal(0m, vm.Mandeh);
+            Assert.True(vm.DirectTasvieh(false, false));
+
+            Reload();
+            var stored = ForooshgahContext.FactorForoosh.Single(f => f.ID == vm.Factor.ID);
+            Assert.Equal(0m, stored.Mandeh);
+            Assert.Equal(6000m, stored.MablaghTasvieh);
+        }
+
+        [Fact]
         public void InvoiceWithoutRowsIsRefusedAndNothingIsStored()
         {
             var vm = NewFactor(NoeSanad.Foroosh, Stored(new Anbar { Onvan = "khali" }), null);

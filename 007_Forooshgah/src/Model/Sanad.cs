@@ -400,12 +400,14 @@ namespace Forooshgah
     public class Sefaresh : SanadKala
     {
         public Sefaresh() => NoeSanad = Forooshgah.NoeSanad.Sefaresh;
-        /// <summary>The sale invoice made from this order.</summary>
+        /// <summary>The sale invoice made from this order, carrying what was paid on it.</summary>
         public FactorForoosh Factor()
         {
             var factor = Copy<FactorForoosh>(Forooshgah.NoeSanad.Foroosh, r => new RadifSanadKala());
             factor.ShomarehSefareshMarja = ID;
             factor.ShomarehSanadMarja = 0;
+            factor.MablaghTasvieh = MablaghTasvieh;
+            factor.UpdateTotals();
             return factor;
         }
     }
