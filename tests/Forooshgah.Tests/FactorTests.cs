@@ -120,6 +120,15 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void PercentageDiscountIsGivenToARowAddedAfterIt()
+        {
+            var vm = NewFactor(NoeSanad.Foroosh, Stored(new Anbar { Onvan = "takhfif" }), null);
+            vm.JamTakhfifDarsadi = 10;
+            vm.AddKala(NewKala("panir-f", 500), 2);
+            Assert.Equal(900m, vm.Factor.SarJam);
+        }
+
+        [Fact]
         public void InvoiceWithoutRowsIsRefusedAndNothingIsStored()
         {
             var vm = NewFactor(NoeSanad.Foroosh, Stored(new Anbar { Onvan = "khali" }), null);

@@ -175,7 +175,9 @@ namespace Forooshgah.ViewModel.KharidForoosh
                     Kala = kala,
                     Vahed = kala.Vahed,
                     Meghdar = meghdar,
-                    BahayeVahed = Factor is FactorKharid || Factor is OdatKharid ? kala.Gheymat : kala.GheymatForoosh
+                    BahayeVahed = Factor is FactorKharid || Factor is OdatKharid ? kala.Gheymat : kala.GheymatForoosh,
+                    NoeTakhfif = _jamTakhfifDarsadi == 0 ? (NoeTakhfif?)null : NoeTakhfif.Darsadi,
+                    TakhfifDarsadi = _jamTakhfifDarsadi
                 });
             UpdateTotals();
         }
