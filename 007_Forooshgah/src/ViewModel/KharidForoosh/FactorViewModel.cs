@@ -59,7 +59,8 @@ namespace Forooshgah.ViewModel.KharidForoosh
             PrintCommand = new FrooshgahRelayCommand(obj => _service.PrintFactor(true));
             SendSMSCommand = new FrooshgahRelayCommand(obj => _service.SendSMS());
             DeleteFactorCommand = new FrooshgahRelayCommand<RadifSanadKala>(DeleteRadifAction);
-            KalaSearchViewModel = new KalaSearchViewModel(ActiveViewModel.Factor, Factor.AnbarID ?? 0, kala => kala.Faal, false);
+            var forooshi = _noeSanad == NoeSanad.Foroosh || _noeSanad == NoeSanad.Sefaresh;
+            KalaSearchViewModel = new KalaSearchViewModel(ActiveViewModel.Factor, Factor.AnbarID ?? 0, kala => kala.Faal && (!forooshi || kala.GhabelForoosh), false);
             KalaSearchViewModel.KalaSelected += kala => AddKala(kala);
             _instance = this;
         }
