@@ -45,6 +45,7 @@ namespace Forooshgah.Tests
             var anbar = Stored(new Anbar { Onvan = "anbar-t" });
             var kala = NewKala("pich-t", 100);
             Buy(anbar, Stored(new TarafHesabBirooni { Nam = "t" }), kala, 4, 80);
+            Buy(Stored(new Anbar { Onvan = "anbar-t2" }), Stored(new TarafHesabBirooni { Nam = "t2" }), kala, 7, 80);
 
             var vm = new TadileMojoodiViewModel(new Asnad { NoeSanad = NoeSanad.TadilMojoodi });
             vm.SelectedAnbar = anbar;
@@ -56,6 +57,7 @@ namespace Forooshgah.Tests
 
             Reload();
             Assert.Equal(6m, Mojoodi(anbar, kala));
+            Assert.Equal(13m, ForooshgahContext.Kala.Single(k => k.ID == kala.ID).Mojoodi);
         }
 
         [Fact]

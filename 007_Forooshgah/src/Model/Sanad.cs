@@ -296,7 +296,7 @@ namespace Forooshgah
 
         protected virtual void MoveStock(RadifSanadKala r, int zarib) => MoveStock(Anbar, r.Kala, zarib * r.Meghdar);
 
-        /// <summary>Adds the amount to the good's stock in the warehouse and in total; gives the session's copy of the good.</summary>
+        /// <summary>Adds the amount to the good's stock in the warehouse; its total becomes the sum of its warehouses. Gives the session's copy of the good.</summary>
         public static Kala MoveStock(Anbar anbar, Kala kala, decimal meghdar)
         {
             if (kala == null) return null;
@@ -311,7 +311,8 @@ namespace Forooshgah
                     mojoodi.Mojoodi += meghdar;
                     s.SaveOrUpdate(mojoodi);
                 }
-                kala.Mojoodi = k.Mojoodi += meghdar;
+                kala.Mojoodi = k.Mojoodi = mojoodi == null ? k.Mojoodi + meghdar : mojoodi.Mojoodi
+                    + s.Query<MojoodiAnbar>().Where(m => m.Kala.ID == k.ID && m.Anbar.ID != anbar.ID).ToList().Sum(m => m.Mojoodi);
             }
             s.SaveOrUpdate(k);
             return k;
