@@ -41,5 +41,20 @@ namespace Forooshgah.Tests
             Assert.Equal(VazeyatTasvieh.Tasvieh, ForooshgahContext.FactorForoosh.Single(f => f.ID == aval.ID).VazeyatTasvieh);
             Assert.Single(new ViewModel.DaryaftPardakht.TasviehHesabViewModel(moshtari).SanadList);
         }
+
+        [Fact]
+        public void SettlementOfASupplierPaysItsPurchaseInvoice()
+        {
+            var taminKonandeh = Stored(new TarafHesabBirooni { Nam = "tasvieh-t" });
+            Buy(Stored(new Anbar { Onvan = "tasvieh-t" }), taminKonandeh, NewKala("tasvieh-t", 100), 7, 80);
+
+            var screen = new ViewModel.DaryaftPardakht.TasviehHesabDaryaftPardakhtViewModel(true, new ViewModel.DaryaftPardakht.TasviehHesabViewModel(taminKonandeh).CreateSanadTasvieh());
+            Assert.Equal(560m, screen.KolMablaghGhabelDaryaftPardakht);
+            ((ViewModel.Common.PaymentListViewModel)screen.PaymentListViewModel).RadifSanadDaryaftPardakhtList.Add(new Naghdi { Mablagh = 560 });
+            screen.SaveTasvihHesabDaryaftPardakhtAction(null);
+            Reload();
+            Assert.Empty(new ViewModel.DaryaftPardakht.TasviehHesabViewModel(taminKonandeh).SanadList);
+            Assert.Equal(0m, ForooshgahContext.TarafHesab.Single(t => t.ID == taminKonandeh.ID).Mandeh);
+        }
     }
 }

@@ -193,8 +193,10 @@ namespace Forooshgah
         static int Zarib(SanadKala f) => f is FactorKharid || f is BargashtAzForoosh ? -1 : 1;
 
         /// <summary>What the party must pay (positive) or be paid (negative) for the chosen rows.</summary>
-        [Transient] public decimal MablaghDastoorDaryaftPardakht => Radifha.Sum(r => Zarib(r.Factor) * r.MablaghTasviehAinFactor);
-        [Transient] public bool ShouldCreateDaryaft => MablaghDastoorDaryaftPardakht >= 0;
+        decimal Jam() => Radifha.Sum(r => Zarib(r.Factor) * r.MablaghTasviehAinFactor);
+        /// <summary>The amount to receive or pay; ShouldCreateDaryaft tells which.</summary>
+        [Transient] public decimal MablaghDastoorDaryaftPardakht => Math.Abs(Jam());
+        [Transient] public bool ShouldCreateDaryaft => Jam() >= 0;
 
         public SanadDaryaftPardakht Daryaft() => Create(new Daryaft());
         public SanadDaryaftPardakht Pardakht() => Create(new Pardakht());
@@ -229,7 +231,7 @@ namespace Forooshgah
             }
             if (TarafMoghabel != null)
             {
-                TarafMoghabel.Mandeh -= MablaghDastoorDaryaftPardakht;
+                TarafMoghabel.Mandeh -= Jam();
                 TarafMoghabel.Save();
             }
             Confirm();
