@@ -40,6 +40,21 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void SuspendedWarehouseDocumentIsFiledUnderTheCurrentYear()
+        {
+            NewKala("pich-taligh", 100);
+            var noe = Stored(new NoeSanadAnbar { Onvan = "taligh", Code = "taligh", Zarib = -1 });
+            var vm = new SanadAnbarViewModel(0, noe);
+            vm.Factor.Anbar = Stored(new Anbar { Onvan = "anbar-taligh" });
+            vm.KalaSearchViewModel.SearchText = "pich-taligh";
+            vm.TalighSanadAnbarAction(null);
+
+            // The list (WPF types, not loadable here) shows the current financial year's documents.
+            using (var asnad = ForooshgahContext.DisposableAsnadAnbar)
+                Assert.Equal(PublicFunctions.DorehMaliJari.ID, asnad.Single(a => a.ID == vm.Factor.ID).DorehMaliID);
+        }
+
+        [Fact]
         public void StockAdjustmentOnItsScreenSetsTheWarehouseStockToTheNewAmount()
         {
             var anbar = Stored(new Anbar { Onvan = "anbar-t" });

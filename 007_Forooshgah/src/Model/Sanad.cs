@@ -76,6 +76,7 @@ namespace Forooshgah
         protected override void BeforeStore()
         {
             if (Tarikh == null) Tarikh = DateTime.Now;
+            if (DorehMali == null) DorehMali = ForooshgahContext.DorehMaliJari;
             OnvanNoeSanad = (State == EntityState.Canceled ? "ابطال " : "") + NoeSanad;
         }
 
