@@ -91,6 +91,7 @@ namespace Forooshgah.ViewModel
                 var kartKhanListCacheCount = settingViewModel.LoadKartKhanList();
                 if (kartKhanListCacheCount == 0)
                     settingViewModel.SaveKartKhanList();
+                settingViewModel.ConnectRadinScale();
 
                 if (_mainWindowViewModel == null)
                     _mainWindowViewModel = new MainWindowViewModel();

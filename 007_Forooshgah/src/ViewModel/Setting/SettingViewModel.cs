@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Forooshgah.Helper;
 using Forooshgah.UIModel;
+using Forooshgah.ViewModel.Common;
 using Mercury.Framework;
 
 namespace Forooshgah.ViewModel.Setting
@@ -32,6 +33,7 @@ namespace Forooshgah.ViewModel.Setting
                 AllowedAnbarsSetting = s.GetUserSettings<AllowedAnbarsSetting>(User);
             }
             SaveCommand = new FrooshgahRelayCommand(obj => Save());
+            RadinScaleSetting.PropertyChanged += (s, e) => _radinScaleChanged = true;
         }
 
         public override bool HasPermission => PermissionHandler.HasPermission(Permissions.Setting);
@@ -54,6 +56,8 @@ namespace Forooshgah.ViewModel.Setting
 
         Parameters[] SharedSettings => new Parameters[] { GeneralSettings, FactorForooshSettings, BarcodeSetting, BarcodeVazniSettings, DonyayePardazeshKharidEtebariSetting };
         Parameters[] UserSettings => new Parameters[] { PrintSettings, CustomerLcdSettings, BarcodeReaderSettings, MahakScaleSetting, DibalScaleSetting, RadinScaleSetting, AnbarSetting, AllowedAnbarsSetting };
+
+        bool _radinScaleChanged;
 
         List<KartKhan> _kartKhanList = new List<KartKhan>();
         /// <summary>The logged-in user's card readers.</summary>
@@ -106,7 +110,33 @@ namespace Forooshgah.ViewModel.Setting
                 sh.Session.Flush();
             }
             SaveKartKhanList();
+            if (_radinScaleChanged)
+            {
+                // The links made with the earlier setting are dropped as at exit, so the scale connects anew.
+                if (RadinScaleSingelton.GetInstance.radinScale != null)
+                {
+                    Arvin.Net.NetworkSettings.IsRunning = false;
+                    RadinScaleSingelton.GetInstance.radinScale.Dispose();
+                }
+                RadinScaleSingelton.GetInstance.disposeSerial();
+                _radinScaleChanged = false;
+                ConnectRadinScale();
+            }
             return true;
+        }
+
+        /// <summary>
+        /// Connects the Radin scale the settings name: on the network (the MKII link when IsMKII),
+        /// else on the serial port when one is set.
+        /// </summary>
+        public void ConnectRadinScale()
+        {
+            if (RadinScaleSetting.Network && RadinScaleSetting.IsMKII)
+                RadinScaleMKII.GetInstance.Connect();
+            else if (RadinScaleSetting.Network)
+                RadinScaleSingelton.GetInstance.WifiConnect();
+            else if (!string.IsNullOrEmpty(RadinScaleSetting.ComPort))
+                RadinScaleSingelton.GetInstance.SerialConnect();
         }
     }
 }
