@@ -1,5 +1,6 @@
 // Stand-in for MKII.Net (SDK of the Radin MKII network scale): keeps the workstations added by
-// address and the PLUs sent to them; no scale is reached and no invoice ever arrives.
+// address and the PLUs sent to them; no scale is reached, and an invoice arrives only when a test
+// raises one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +51,10 @@ namespace MKII.Net
             Plus.Add(plu);
             return CommandResult.OK;
         }
+
+        /// <summary>Raises InvoiceReceived as the scale does when it sends a receipt.</summary>
+        public void RaiseInvoice(params InvoiceDetail[] details) =>
+            InvoiceReceived?.Invoke(this, new InvoiceHeader(), details);
     }
 
     public class Plu

@@ -70,6 +70,18 @@ namespace Forooshgah.Tests
             return factor;
         }
 
+        /// <summary>Names an MKII Radin scale on this machine in the user's settings; saving them connects it.</summary>
+        public static MKII.Net.Workstation RadinScale()
+        {
+            var vm = new ViewModel.Setting.SettingViewModel();
+            vm.RadinScaleSetting.Network = true;
+            vm.RadinScaleSetting.IsMKII = true;
+            vm.RadinScaleSetting.ServerIP = "127.0.0.1";
+            vm.RadinScaleSetting.PortNumber = 5002;
+            Assert.True(vm.Save());
+            return MKII.Net.NetworkManager.GetScaleByIndex(0);
+        }
+
         public static decimal Mojoodi(Anbar anbar, Kala kala) =>
             ForooshgahContext.MojoodijAnbar.Where(m => m.Anbar.ID == anbar.ID && m.Kala.ID == kala.ID).Select(m => m.Mojoodi).ToList().FirstOrDefault();
     }

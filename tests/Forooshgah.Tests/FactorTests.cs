@@ -129,6 +129,21 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void ReceiptTheScaleSendsAddsItsGoodsToTheInvoiceShownUntilItsScreenIsGone()
+        {
+            var scale = RadinScale();
+            var panir = Stored(new Kala { Onvan = "panir-t", Code = 9101, GheymatForoosh = 400 });
+            var vm = NewFactor(NoeSanad.Foroosh, Stored(new Anbar { Onvan = "tarazo" }), null);
+
+            scale.RaiseInvoice(new MKII.Net.InvoiceDetail { PluId = 9101, Amount = 1.5m });
+            var radif = Assert.Single(vm.RadifSanadKalaList);
+            Assert.Equal((panir.ID, 1.5m, 600m), (radif.Kala.ID, radif.Meghdar, vm.Factor.SarJam));
+            vm.Disposing();
+            scale.RaiseInvoice(new MKII.Net.InvoiceDetail { PluId = 9101, Amount = 1.5m });
+            Assert.Equal(1.5m, vm.TedadAghlam);
+        }
+
+        [Fact]
         public void InvoiceWithoutRowsIsRefusedAndNothingIsStored()
         {
             var vm = NewFactor(NoeSanad.Foroosh, Stored(new Anbar { Onvan = "khali" }), null);

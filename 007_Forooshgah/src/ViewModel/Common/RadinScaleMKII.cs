@@ -26,6 +26,8 @@ namespace Forooshgah.ViewModel.Common
     public event Action<int> WeightReceived = delegate { };
     private Workstation ws;
     private int Scale_WorkstationNo = 0;
+    // The context of the thread that connects (the UI thread), to which receipts are handed.
+    private SynchronizationContext uiContext;
     
     private static RadinScaleMKII instance;
 
@@ -50,6 +52,7 @@ namespace Forooshgah.ViewModel.Common
     public void Connect(string ip = null, int  port = 0)
     {
       Scale_WorkstationNo = 0;
+      uiContext = SynchronizationContext.Current;
       // With no ip given, the address and port come from the saved user settings.
       if (ip == null)
       {
@@ -119,7 +122,7 @@ namespace Forooshgah.ViewModel.Common
     void ws_InvoiceReceived(Workstation ws, InvoiceHeader header, IList<InvoiceDetail> details)
     {
       // KalaSelected handlers run on the UI thread.
-      Application.Current.Dispatcher.Invoke((Action)(() =>
+      uiContext.Send(_ =>
       {
         foreach (var item in details)
         {
@@ -127,7 +130,7 @@ namespace Forooshgah.ViewModel.Common
           if (Kala != null)
             KalaSelected(Kala, item.Amount);
         }
-      }));
+      }, null);
     }
 
     public void SaveRadinSettingNetwork()

@@ -62,6 +62,8 @@ namespace Forooshgah.ViewModel.KharidForoosh
             var forooshi = _noeSanad == NoeSanad.Foroosh || _noeSanad == NoeSanad.Sefaresh;
             KalaSearchViewModel = new KalaSearchViewModel(ActiveViewModel.Factor, Factor.AnbarID ?? 0, kala => kala.Faal && (!forooshi || kala.GhabelForoosh), false);
             KalaSearchViewModel.KalaSelected += kala => AddKala(kala);
+            RadinScaleSingelton.GetInstance.KalaSelected += OnScaleKalaSelected;
+            RadinScaleMKII.GetInstance.KalaSelected += OnScaleKalaSelected;
             _instance = this;
         }
 
@@ -324,6 +326,20 @@ namespace Forooshgah.ViewModel.KharidForoosh
                 WindowDialogService.CloseCustomerDisplayForm();
             }
             return true;
+        }
+
+        /// <summary>A receipt the Radin scale sends: its goods and amounts come onto the invoice shown.</summary>
+        void OnScaleKalaSelected(Kala kala, decimal meghdar)
+        {
+            if (_instance == this)
+                AddKala(kala, meghdar);
+        }
+
+        /// <summary>The screen is gone: the scales' receipts no longer come to it.</summary>
+        public override void Disposing()
+        {
+            RadinScaleSingelton.GetInstance.KalaSelected -= OnScaleKalaSelected;
+            RadinScaleMKII.GetInstance.KalaSelected -= OnScaleKalaSelected;
         }
     }
 }
