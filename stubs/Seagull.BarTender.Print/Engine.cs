@@ -1,5 +1,6 @@
 // Stand-in for Seagull BarTender's print SDK (label format documents printed by the BarTender
 // engine): opens a format file and keeps its print setup; printing sends nothing to a printer.
+// The formats opened and how often each was printed are kept, so a test can read them back.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -33,11 +34,15 @@ namespace Seagull.BarTender.Print
 
     public class Documents
     {
+        public static List<LabelFormatDocument> Opened { get; } = new List<LabelFormatDocument>();
+
         public LabelFormatDocument Open(string fileName)
         {
             if (!File.Exists(fileName))
                 throw new System.Runtime.InteropServices.COMException("File not found: " + fileName);
-            return new LabelFormatDocument(fileName);
+            var document = new LabelFormatDocument(fileName);
+            Opened.Add(document);
+            return document;
         }
     }
 
@@ -50,9 +55,11 @@ namespace Seagull.BarTender.Print
 
         public string FileName { get; }
         public PrintSetup PrintSetup { get; } = new PrintSetup();
+        public int Printed { get; private set; }
 
         public Result Print(string printJobName, int waitForCompletionTimeout, out Messages messages)
         {
+            Printed++;
             messages = new Messages();
             return Result.Success;
         }

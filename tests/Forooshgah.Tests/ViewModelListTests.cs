@@ -1,9 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Forooshgah.ViewModel.BaseTable;
 using Forooshgah.ViewModel.KharidForoosh;
 using Mercury.Framework;
+using Seagull.BarTender.Print;
 using Xunit;
 using static Forooshgah.Tests.DataFixture;
 
@@ -106,6 +110,42 @@ namespace Forooshgah.Tests
             Reload();
             var stored = ForooshgahContext.Kala.Single(k => k.Onvan == "glist-n");
             Assert.Equal((true, 7m, stored.ID), (stored.Khedmat, stored.GheymatForoosh, form.CurrentItem.ID));
+        }
+
+        [Fact]
+        public void GoodsChosenInTheListAreSentToTheScaleWithTheirPriceAndMemorySlot()
+        {
+            var scale = RadinScale();
+            Stored(new Kala { Onvan = "tarazo-k", Code = 9201, GheymatForoosh = 1200, ShomarehHafezehTarazo = 12 });
+            var vm = new KalaListViewModel(false, 0);
+            vm.Loading();
+            vm.SearchText = "tarazo-k";
+            vm.SendToScaleCommand.Execute(vm.Items);
+            var plu = scale.Plus.Single(p => p.Id == 9201);
+            Assert.Equal(("tarazo-k", 1200, 12), (plu.Name, plu.UnitPrice, plu.Memory));
+        }
+
+        [Fact]
+        public void LabelsOfGoodsChosenInTheListArePrintedInTheChosenFormatOnThePrinterWithTheirCopies()
+        {
+            Directory.CreateDirectory("LabelPrinterTemplates");
+            File.WriteAllText(Path.Combine("LabelPrinterTemplates", "gheymat.btw"), "");
+            Stored(new VahedSenfi { Nam = "forooshgah" });
+            Stored(new Kala { Onvan = "barcode-k", Barcode = "62612345", GheymatForoosh = 900 });
+            var vm = new KalaListViewModel(false, 0);
+            vm.Loading();
+            vm.SearchText = "barcode-k";
+
+            var dialog = vm.PrintBarcode((IList)vm.Items);
+            dialog.SelectedFormat = Assert.Single(dialog.FormatList);
+            // BarTender opens the chosen format in the background.
+            Assert.True(SpinWait.SpinUntil(() => Documents.Opened.Count > 0, 5000));
+            dialog.SelectedPrinter = "label-1";
+            dialog.Copies = 3;
+            dialog.PrintCommand.Execute(null);
+            var format = Documents.Opened.Last();
+            Assert.Equal(("gheymat.btw", 1, "label-1", 3), (Path.GetFileName(format.FileName), format.Printed, format.PrintSetup.PrinterName, format.PrintSetup.IdenticalCopiesOfLabel));
+            Assert.Contains(",62612345,barcode-k,900", File.ReadAllText(@"C:\BarcodeTemplate\POSItemInformationForLabelPrint.txt"));
         }
     }
 }

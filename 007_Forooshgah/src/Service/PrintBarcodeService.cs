@@ -53,7 +53,7 @@ namespace Forooshgah.Service
 
         }
 
-        private List<string> GetPrinters()
+        public List<string> GetPrinters()
         {
             List<string> printers = new List<string>();
             foreach (Printer printer in new Printers())
@@ -88,7 +88,7 @@ namespace Forooshgah.Service
                 // Turns a full path into a display name, e.g. "LabelPrinterTemplates\Shelf.btw"
                 // becomes "Shelf". Replace acts anywhere in the string, not just at the start or
                 // end.
-                TestList[i] = TestList[i].Replace(templatePath, "").Replace(".btw", "").Replace("\\", "");
+                TestList[i] = TestList[i].Replace(templatePath, "").Replace(".btw", "").Replace(Path.DirectorySeparatorChar.ToString(), "");
             }
             return TestList.ToList();
         }

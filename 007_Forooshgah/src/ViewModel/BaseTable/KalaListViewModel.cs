@@ -1,12 +1,18 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Resources;
 using Forooshgah.Helper;
 using Forooshgah.Resources;
+using Forooshgah.Service;
 using Forooshgah.UIModel;
+using Forooshgah.ViewModel.Common;
 using Forooshgah.ViewModel.Core;
 using Forooshgah.ViewModel.Core.Behaviors;
+using Forooshgah.ViewModel.Dialog;
 using Mercury.Framework;
 using NHibernate.Linq;
 
@@ -25,13 +31,22 @@ namespace Forooshgah.ViewModel.BaseTable
     {
         readonly bool _khedmat;
         readonly int _goroohKalaId;
+        PrintBarcodeService _printBarcodeService;
 
         public KalaListViewModel(bool khedmat, int goroohKalaId)
             : base(new KalaListRepository())
         {
             _khedmat = khedmat;
             _goroohKalaId = goroohKalaId;
+            SendToScaleCommand = new FrooshgahRelayCommand(rows => SendToScale((IList)rows));
+            PrintBarcodeCommand = new FrooshgahRelayCommand(rows => new WindowDialogService().ShowDialog("چاپ بارکد", PrintBarcode((IList)rows), true));
         }
+
+        /// <summary>Sends the goods of the rows chosen in the list to the scale.</summary>
+        public FrooshgahRelayCommand SendToScaleCommand { get; }
+
+        /// <summary>Prints the barcode labels of the goods of the rows chosen in the list.</summary>
+        public FrooshgahRelayCommand PrintBarcodeCommand { get; }
 
         public override bool HasPermission => PermissionHandler.HasPermission(Permissions.Kala);
 
@@ -58,6 +73,37 @@ namespace Forooshgah.ViewModel.BaseTable
             CurrentItem = item;
             Edit();
         }
+
+        /// <summary>The goods of the rows chosen in the list.</summary>
+        static List<Kala> Kalaha(IList rows)
+        {
+            var ids = rows.Cast<KalaList>().Select(r => r.ID).ToList();
+            return ForooshgahContext.Kala.Where(k => ids.Contains(k.ID)).ToList();
+        }
+
+        /// <summary>
+        /// Sends the goods (title, sale price, memory slot) to the network Radin scale the user's
+        /// settings name; false when none is set or the scale refuses one.
+        /// </summary>
+        public bool SendToScale(IList rows)
+        {
+            RadinScaleSetting setting;
+            using (var sh = new SessionHandler())
+                setting = sh.Session.GetUserSettings<RadinScaleSetting>();
+            var kalaha = new ObservableCollection<Kala>(Kalaha(rows));
+            var sent = setting.Network && (setting.IsMKII
+                ? RadinScaleMKII.GetInstance.SendKalasToScale(kalaha)
+                : RadinScaleSingelton.GetInstance.SendKalasToScale(kalaha));
+            if (sent)
+                PersianRadWindow.Message("کالاها به ترازو ارسال شد");
+            else
+                PersianRadWindow.Error("کالاها به ترازو ارسال نشد");
+            return sent;
+        }
+
+        /// <summary>The label print dialog of the goods; BarTender's engine starts when it is first asked for.</summary>
+        public PrintBarcodeViewModel PrintBarcode(IList rows) =>
+            new PrintBarcodeViewModel(_printBarcodeService ?? (_printBarcodeService = new PrintBarcodeService()), Kalaha(rows));
 
         public override ResourceManager ResourceManager => BaseTableLocalization.ResourceManager;
 

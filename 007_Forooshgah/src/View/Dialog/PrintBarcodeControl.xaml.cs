@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Forooshgah.View.Dialog
+{
+    public partial class PrintBarcodeControl : UserControl
+    {
+        public PrintBarcodeControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
