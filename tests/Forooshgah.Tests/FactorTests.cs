@@ -1,4 +1,5 @@
 using System.Linq;
+using Forooshgah.Helper;
 using Forooshgah.ViewModel.KharidForoosh;
 using Mercury.Framework;
 using Xunit;
@@ -57,6 +58,19 @@ namespace Forooshgah.Tests
             Assert.Equal(2250m, daryaft.MablaghNaghd);
             Assert.Equal(1000m, daryaft.MablaghKart);
             Assert.Equal(-3m, Mojoodi(anbar, chay));
+        }
+
+        [Fact]
+        public void SaleWithNoWarehouseOrPartyGivenTakesTheFirstRunsDefaultWarehouseAndMiscellaneousParty()
+        {
+            var kala = NewKala("motefaregheh-f", 400);
+            var vm = new FactorViewModel(new Asnad { SanadID = 0, NoeSanad = NoeSanad.Foroosh });
+            vm.AddKala(kala, 2);
+            Assert.True(vm.DirectTasvieh(false, false));
+
+            Reload();
+            Assert.True(ForooshgahContext.FactorForoosh.Single(f => f.ID == vm.Factor.ID).TarafMoghabel.IsMotefaregheh);
+            Assert.Equal(-2m, Mojoodi(PublicFunctions.GetDefaultAnbar(), kala));
         }
 
         [Fact]

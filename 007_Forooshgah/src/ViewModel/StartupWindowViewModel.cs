@@ -8,9 +8,10 @@ using NHibernate.Linq;
 namespace Forooshgah.ViewModel
 {
     /// <summary>
-    /// First run: makes the first active financial year (this Persian year unless changed) and,
-    /// on a database without users, the first user to log in with, in a role holding every
-    /// permission.
+    /// First run: makes the first active financial year (this Persian year unless changed), the
+    /// rows the screens read (warehouse document types, the store, a warehouse, the miscellaneous
+    /// party, a unit) and, on a database without users, the first user to log in with, in a role
+    /// holding every permission.
     /// </summary>
     class StartupWindowViewModel : ViewModel
     {
@@ -55,6 +56,15 @@ namespace Forooshgah.ViewModel
                                  ("kasrianbargardani", "کسری انبارگردانی", -1), ("eftetahiyehanbar", "افتتاحیه انبار", 1), ("havalehenteghal", "حواله انتقال", 0),
                                  ("amani", "خرید امانی", 1), ("daryaftamani", "دریافت امانی", 1) })
                         new NoeSanadAnbar { Code = code, Onvan = onvan, Zarib = zarib }.Save();
+                // The plainest rows the screens read: the store itself (branch 1), the default warehouse, the miscellaneous party, one unit.
+                if (!ForooshgahContext.VahedSenfi.Any())
+                    new VahedSenfi { Nam = "فروشگاه" }.Save();
+                if (!ForooshgahContext.Anbar.Any())
+                    new Anbar { Onvan = "انبار اصلی", Code = 1 }.Save();
+                if (!ForooshgahContext.TarafHesabBirooni.Any(t => t.IsMotefaregheh))
+                    new TarafHesabBirooni { Nam = "متفرقه", IsMotefaregheh = true }.Save();
+                if (!ForooshgahContext.VahedKala.Any())
+                    new VahedKala { Onvan = "عدد" }.Save();
                 if (hasUser)
                     return;
                 var role = new SMERole { Name = "مدیر" };
