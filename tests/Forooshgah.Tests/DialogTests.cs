@@ -10,12 +10,15 @@ namespace Forooshgah.Tests
     public class DialogTests : IClassFixture<DataFixture>
     {
         [Fact]
-        public void QuickGoodsEntrySavesTheScannedGoodWithItsUnitAndSalePriceForEveryPriceAndCloses()
+        public void QuickGoodsEntryRefusesAGoodWithoutATitleThenSavesItWithItsUnitAndSalePriceForEveryPriceAndCloses()
         {
             Stored(new VahedKala { Onvan = "adad" });
             var vm = new KalaQuickDialogViewModel("6260001000017", true);
             var closed = false;
             vm.RequestCloseDialog += (s, e) => closed = true;
+            vm.SaveCommand.Execute(null);
+            Assert.False(closed);
+            Assert.Equal(0, vm.CurrentKala.ID);
             vm.CurrentKala.Onvan = "shir";
             vm.CurrentKala.GheymatForoosh = 500;
 

@@ -70,9 +70,11 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
-        public void PartyOpenedFromACallIsSavedWithTheCallersNumberAndFoundInTheList()
+        public void PartyOpenedFromACallIsRefusedWithoutANameThenSavedWithTheCallersNumberAndFoundInTheList()
         {
             var vm = new TarafHesabViewModel(0, "09120000001") { IsDialog = true };
+            vm.SaveAndClose();
+            Assert.Equal(0, vm.CurrentItem.ID);
             vm.CurrentItem.Nam = "Ali";
             vm.CurrentItem.NamKhanevadegi = "Tehrani";
             vm.SaveAndClose();

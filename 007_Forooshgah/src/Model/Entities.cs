@@ -80,6 +80,11 @@ namespace Forooshgah
         public int ShomarehHafezehTarazo { get; set; }
         public string ShenasehMaliati { get; set; }
         [Transient] public string Shenaseh => ShenasehMaliati ?? "";
+
+        protected override void OnValidate()
+        {
+            if (string.IsNullOrWhiteSpace(Onvan)) SetPropertyError(nameof(Onvan), "عنوان کالا مشخص نشده است");
+        }
     }
 
     public class Anbar : EntityObject
@@ -247,6 +252,11 @@ namespace Forooshgah
         /// <summary>Balance: what the party owes (positive) or is owed.</summary>
         public decimal Mandeh { get; set; }
         [Transient] public string PartialTitle => (Nam + " " + NamKhanevadegi).Trim();
+
+        protected override void OnValidate()
+        {
+            if (string.IsNullOrWhiteSpace(Nam)) SetPropertyError(nameof(Nam), "نام طرف حساب مشخص نشده است");
+        }
     }
 
     public class TarafHesabBirooni : TarafHesab
