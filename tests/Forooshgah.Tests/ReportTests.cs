@@ -47,6 +47,14 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void ProfitLossScreenOpensForItsMenuEntryOnItsFigures()
+        {
+            var vm = new SoodZyanJameForooshgahViewModel();
+            Assert.True(vm.HasPermission);
+            Assert.NotNull(vm.SoodZyanDataReport);
+        }
+
+        [Fact]
         public void CommissionReportOfAStoreWithoutBranchesCountsASaleUnderItsCashier()
         {
             App.ShobehJari = 0;

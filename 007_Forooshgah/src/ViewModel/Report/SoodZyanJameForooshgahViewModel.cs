@@ -223,7 +223,7 @@ namespace Forooshgah.ViewModel.Report
         #endregion
 
         #region View Model
-        public override bool HasPermission { get; }
+        public override bool HasPermission { get; } = true;
         #endregion
     }
 }
