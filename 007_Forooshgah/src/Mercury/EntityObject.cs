@@ -10,8 +10,10 @@ namespace Mercury.Framework
     public enum EntityState
     {
         New = 0,
-        Saved = 1,
+        /// <summary>Stored and not confirmed: a suspended (Taligh) document.</summary>
         Chap = 1,
+        /// <summary>A stored document as the screens name it: confirmed (the tax portal sends sales in this state).</summary>
+        Saved = 3,
         Confirmed = 3,
         Tasvieh = 3,
         Closed = 4,
@@ -114,7 +116,7 @@ namespace Mercury.Framework
         /// <summary>Stores the entity (and what it cascades to) in the ambient session.</summary>
         public virtual void Save()
         {
-            if (State == EntityState.New) State = EntityState.Saved;
+            if (State == EntityState.New) State = EntityState.Chap;
             Store();
         }
 

@@ -177,7 +177,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
             DateTime fromDate = from.Date, toDate = to.Date.AddDays(1);
 
             var query = ForooshgahContext.Asnad.Where(sanad => noeSanadList.Contains(sanad.NoeSanad) && (sanad.DorehMaliID == dorehMaliId || sanad.DorehMaliID == null) &&
-                ((sanad.State == EntityState.Saved && taligh) ||
+                ((sanad.State == EntityState.Chap && taligh) ||
                  (sanad.State == EntityState.Ebtal && ebtal) ||
                  (sanad.State == EntityState.Confirmed && sanad.VazeyatTasvieh == VazeyatTasvieh.Tasvieh && tasvieh) ||
                  (sanad.State == EntityState.Confirmed && sanad.VazeyatTasvieh != VazeyatTasvieh.Tasvieh && tasviehNashodeh)));
@@ -279,7 +279,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
                 PersianRadWindow.NoRowSelectedError();
                 return;
             }
-            if (factor.State != EntityState.Saved)
+            if (factor.State != EntityState.Chap)
             {
                 PersianRadWindow.Error("فقط فاکتور تعلیق شده قابل حذف است");
                 return;
