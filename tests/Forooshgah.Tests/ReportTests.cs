@@ -55,6 +55,27 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void TaxPortalListsAConfirmedSaleAsNotSentAndSendingItStopsAtGoodsWithoutATaxCode()
+        {
+            // The store's row 1 and any branch a test stored: read unordered, the first row may be either.
+            foreach (var vahedSenfi in ForooshgahContext.VahedSenfi.ToList())
+            {
+                vahedSenfi.TaxTissToken = "tiss";
+                vahedSenfi.Save();
+            }
+            var factor = Sell(Stored(new Anbar { Onvan = "moadian" }), Stored(new ShakhsHaghighi { Nam = "moadian" }), false, (NewKala("moadian-k", 100), 1));
+            UnitOfWork.Run(() => factor.Confirm());
+
+            var vm = new SamanehMoadianViewModel();
+            vm.Loading();
+            vm.SelectedSanadList.Add(Assert.Single(vm.NotSentSanadList, s => s.SanadID == factor.ID));
+            vm.SendSelectedFactorsCommand.Execute(null);
+
+            Reload();
+            Assert.Equal("کالاها فاقد شناسه مالیاتی هستند!", ForooshgahContext.FactorForoosh.Single(f => f.ID == factor.ID).TaxErrorMessage);
+        }
+
+        [Fact]
         public void CommissionReportOfAStoreWithoutBranchesCountsASaleUnderItsCashier()
         {
             App.ShobehJari = 0;

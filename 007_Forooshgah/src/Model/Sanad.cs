@@ -97,6 +97,7 @@ namespace Forooshgah
                     .Max(s => (int?)s.ShomarehSanad) ?? 0) + 1;
             }
             IsClosed = true;
+            TaxSendStatus = TaxSendStatus ?? false;
         }
 
         /// <summary>What the document adds to its party's balance (positive: the party owes more).</summary>
