@@ -74,6 +74,7 @@ namespace Forooshgah.Tests
         public static MKII.Net.Workstation RadinScale()
         {
             var vm = new ViewModel.Setting.SettingViewModel();
+            vm.LoadKartKhanList();
             vm.RadinScaleSetting.Network = true;
             vm.RadinScaleSetting.IsMKII = true;
             vm.RadinScaleSetting.ServerIP = "127.0.0.1";

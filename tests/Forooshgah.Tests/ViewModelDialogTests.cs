@@ -62,7 +62,9 @@ namespace Forooshgah.Tests
         [Fact]
         public void SettingsAreSavedAndReadBackTheUsersOwnOnlyForThatUser()
         {
+            // As the menu entry opens the screen.
             var vm = new SettingViewModel();
+            vm.LoadKartKhanList();
             vm.GeneralSettings.DefaultMenu = "FactorList";
             vm.PrintSettings.ReportPrinter = "HP-1";
             vm.PrintSettings.TedadPrintReport = 2;
