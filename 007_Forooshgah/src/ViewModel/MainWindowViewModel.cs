@@ -807,14 +807,7 @@ namespace Forooshgah.ViewModel
                     }
                     App.MahakScale.Dispose();
                 }
-                if (Common.RadinScaleSingelton.GetInstance.radinScale != null)
-                {
-                    // The running flag is cleared before this scale is disposed.
-                    Arvin.Net.NetworkSettings.IsRunning = false;
-                    Common.RadinScaleSingelton.GetInstance.radinScale.Dispose();
-                }
-                if (Common.RadinScaleSingelton.GetInstance.serialPort != null)
-                    Common.RadinScaleSingelton.GetInstance.disposeSerial();
+                Common.RadinScaleSingelton.GetInstance.Disconnect();
             }
             else
             {

@@ -239,6 +239,18 @@ namespace Forooshgah.ViewModel.Common
         serialPort.Dispose();
     }
 
+    /// <summary>Drops the network and serial links, as at exit.</summary>
+    public void Disconnect()
+    {
+      if (radinScale != null)
+      {
+        // The running flag is cleared before this scale is disposed.
+        NetworkSettings.IsRunning = false;
+        radinScale.Dispose();
+      }
+      disposeSerial();
+    }
+
     /// <summary>
     /// Stores network mode with the current IP, port and IsMKII. A failed validation is reported
     /// through SaveError.

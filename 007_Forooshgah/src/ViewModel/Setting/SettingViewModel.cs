@@ -112,13 +112,8 @@ namespace Forooshgah.ViewModel.Setting
             SaveKartKhanList();
             if (_radinScaleChanged)
             {
-                // The links made with the earlier setting are dropped as at exit, so the scale connects anew.
-                if (RadinScaleSingelton.GetInstance.radinScale != null)
-                {
-                    Arvin.Net.NetworkSettings.IsRunning = false;
-                    RadinScaleSingelton.GetInstance.radinScale.Dispose();
-                }
-                RadinScaleSingelton.GetInstance.disposeSerial();
+                // The links made with the earlier setting are dropped, so the scale connects anew.
+                RadinScaleSingelton.GetInstance.Disconnect();
                 _radinScaleChanged = false;
                 ConnectRadinScale();
             }
