@@ -35,14 +35,15 @@ namespace Commons.Foundation
                 psi.UseShellExecute = false;
                 psi.WorkingDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                 Process process = Process.Start(psi);
+                process.BeginErrorReadLine();
+                string output = process.StandardOutput.ReadToEnd();
                 // Blocks until the process exits. A nonzero exit code is turned into an exception
                 // carrying its standard output, and the catch below only writes it to debug
                 // output.
                 process.WaitForExit();
                 if (process.ExitCode != 0)
                 {
-                    string reason = process.StandardOutput.ReadToEnd();
-                    throw new ApplicationException(reason);
+                    throw new ApplicationException(output);
                 }
             }
             catch (Exception aex)
