@@ -24,6 +24,7 @@ namespace Commons.Foundation
         static List<List<string>> _propertyScopes;
 
         static List<string> rootPropertyScope = new List<string>();
+        static readonly object sharedLock = new object();
         [ThreadStatic]
         public static string CurrentThreadName;
         public static List<string> KeptProperties
@@ -108,10 +109,13 @@ namespace Commons.Foundation
             else
             {
                 Properties[key] = value;
-                AllProperties[GetKeyName(key)] = value;
+                lock (sharedLock)
+                {
+                    AllProperties[GetKeyName(key)] = value;
 
-                if (!currentScope.Contains(key))
-                    currentScope.Add(key);
+                    if (!currentScope.Contains(key))
+                        currentScope.Add(key);
+                }
             }
             if (PropertySet != null)
                 PropertySet(key, value);
@@ -182,9 +186,12 @@ namespace Commons.Foundation
         {
             // The global key is rebuilt from the current thread name, so the removal must happen
             // on the thread that set it.
-            currentScope.Remove(key);
-            Properties.Remove(key);
-            AllProperties.Remove(GetKeyName(key));
+            lock (sharedLock)
+            {
+                currentScope.Remove(key);
+                Properties.Remove(key);
+                AllProperties.Remove(GetKeyName(key));
+            }
         }
 
         /// <summary>
@@ -193,9 +200,12 @@ namespace Commons.Foundation
         public static void Reset()
         {
             Properties.Clear();
-            AllProperties.Clear();
-            propertyScopes.Clear();
-            rootPropertyScope.Clear();
+            lock (sharedLock)
+            {
+                AllProperties.Clear();
+                propertyScopes.Clear();
+                rootPropertyScope.Clear();
+            }
             Break = null;
             breaked = false;
         }
@@ -215,6 +225,7 @@ namespace Commons.Foundation
 
             foreach (string key in KeptProperties)
                 Properties.Remove(key);
+            KeptProperties.Clear();
 
             propertyScopes.Add(scope);
         }
@@ -236,7 +247,8 @@ namespace Commons.Foundation
                 if (remove)
                 {
                     Properties.Remove(key);
-                    AllProperties.Remove(GetKeyName(key));
+                    lock (sharedLock)
+                        AllProperties.Remove(GetKeyName(key));
                 }
                 else
                     KeptProperties.Add(key);
