@@ -401,7 +401,7 @@ namespace Commons.Foundation
         {
             var e = rows.GetEnumerator();
             // Moves to element 0 so that oldIndex 0 matches the enumerator's current position.
-            e.MoveNext();
+            bool hasFirst = e.MoveNext();
             int oldIndex = 0;
             foreach (var index in indices)
             {
@@ -418,6 +418,10 @@ namespace Commons.Foundation
                     {
                         throw new IndexOutOfRangeException(string.Format("Index '{0}' out of range", index));
                     }
+                }
+                if (!hasFirst)
+                {
+                    throw new IndexOutOfRangeException(string.Format("Index '{0}' out of range", index));
                 }
                 yield return e.Current;
                 oldIndex = index;
