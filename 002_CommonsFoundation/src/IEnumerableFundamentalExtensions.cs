@@ -17,17 +17,25 @@ namespace Commons.Foundation{
 		}
 		
 		/// <summary>
-		/// Finds the first element equal to the match, so equal duplicates report the earlier
-		/// position; when nothing matches, it searches for default(T) instead.
+		/// Finds the position of the first element matching the predicate;
+		/// when nothing matches, it returns -1.
 		/// </summary>
 		public static int IndexOf<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate){
-			var item = source.FirstOrDefault(predicate);
-			return source.IndexOf(item);
+			int i=0;
+			foreach (var elem in source){
+				if (predicate(elem)) return i;
+				i++;
+			}
+			return -1;
 		}
 
 		public static int LastIndexOf<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate){
-			var item = source.LastOrDefault(predicate);
-			return source.IndexOf(item);
+			int i=0, last=-1;
+			foreach (var elem in source){
+				if (predicate(elem)) last=i;
+				i++;
+			}
+			return last;
 		}
 
 		public static List<T> AsSorted<T>(this IEnumerable<T> list){
