@@ -32,7 +32,14 @@ namespace Commons.Foundation
 				if (loggerType == null)
 				{
 					// Look in the other assembly
-					loggerType = Assembly.Load("Commons.Logging").GetType("x0661ecc8f1748c73.x8454976fb285ad13");
+					try
+					{
+						loggerType = Assembly.Load("Commons.Logging").GetType("x0661ecc8f1748c73.x8454976fb285ad13");
+					}
+					catch (Exception)
+					{
+						loggerType = null;
+					}
 				}
 			}
 			else if (File.Exists("Commons.Logging.dll"))
