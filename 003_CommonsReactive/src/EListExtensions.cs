@@ -404,8 +404,12 @@ namespace Commons.Reactive
                 target.Add((TResult)o);
             };
 
-            // Removes without the predicate; Remove is a no-op when the item was never added.
-            source.ObjectRemoved += (o,list) => target.Remove((TResult)o);
+            // Removes only items that pass the predicate; Remove is a no-op when the item was never added.
+            source.ObjectRemoved += (o,list) =>
+            {
+                if (predicate(o))
+                target.Remove((TResult)o);
+            };
 
             return target;
         }
