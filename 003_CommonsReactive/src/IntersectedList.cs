@@ -23,7 +23,11 @@ namespace Commons.Reactive
                             this.Add(obj);
                     };
 
-            secondRemoveAction += obj => base.Remove(obj);
+            secondRemoveAction += obj =>
+                    {
+                        if (!secondLists.Any(list => list.Contains(obj)))
+                            base.Remove(obj);
+                    };
         }
 
 
