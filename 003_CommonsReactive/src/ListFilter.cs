@@ -38,7 +38,7 @@ namespace Commons.Reactive {
           }
         } else if (e.ListChangedType == ListChangedType.ItemDeleted) {
           var createdFieldValue = (T)Source.RecentlyRemovedObject;
-          Target.Remove(createdFieldValue);
+          Target.Remove(Convert(createdFieldValue));
         } else if (e.ListChangedType == ListChangedType.ItemChanged) {
           var obj = this.Source[e.NewIndex];
           // if the source object is currently being inserted, the change event shouldn't be handled
@@ -46,11 +46,12 @@ namespace Commons.Reactive {
             return;
           T c = (T)obj;
           if (predicate(obj)) {
-            if (!Target.Contains(c))
+            if (!Target.Contains(Convert(c)))
               InsertItem(Source, Target, c, predicate);
           } else {
-            if (Target.Contains(c))
-              Target.Remove(c);
+            var converted = Convert(c);
+            if (Target.Contains(converted))
+              Target.Remove(converted);
           }
         }
       });
@@ -102,12 +103,12 @@ namespace Commons.Reactive {
     public void Update() {
       foreach (T item in this.Source) {
         var p = predicate(item);
-        var c = Target.Contains(item);
+        var c = Target.Contains(Convert(item));
         LoopPreventor.Check(Source, Target, null, () => {
           if (p && !c) {
             InsertItem(Source, Target, (T)item, o => true);
           } else if (!p && c) {
-            Target.Remove(item);
+            Target.Remove(Convert(item));
           }
         });
       }
