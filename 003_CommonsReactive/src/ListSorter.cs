@@ -41,7 +41,7 @@ namespace Commons.Reactive {
           Add(c, key);
         } else if (e.ListChangedType == ListChangedType.ItemDeleted) {
           var createdFieldValue = (TSource)source.RecentlyRemovedObject;
-          var key = compiledKeySelector(createdFieldValue);
+          var key = keys[createdFieldValue];
           Remove(createdFieldValue, key);
         } else if (e.ListChangedType == ListChangedType.ItemChanged) {
           // Re-sorting on change needs a simple member key selector whose property name matches
@@ -79,8 +79,8 @@ namespace Commons.Reactive {
         keys.Add(c, key);
         sortedKeys.AddItem(key, c);
       }
-      // In descending mode the key order is reversed here while initial filling, in addition to
-      // the sorted list's own mode.
+      // In descending mode the key order is reversed here while initial filling, as the sorted
+      // list keeps its keys ascending in both modes.
       foreach (var key in !descending ? sortedKeys.Keys : sortedKeys.Keys.Reverse())
         target.AddRange(sortedKeys[key]);
       source.ListChanged += Source_ListChanged;
