@@ -66,8 +66,9 @@ namespace Commons.Reflection
                 assemblyName = assemblyName.Substring(0, assemblyName.IndexOf(","));
 
             // Returning null lets the runtime fall back to generating serializer code instead of
-            // failing on a missing serializer assembly.
-            if (assemblyName.Contains(".XmlSerializers"))
+            // failing on a missing serializer assembly, and to the neutral resources when a
+            // satellite resource assembly is missing.
+            if (assemblyName.Contains(".XmlSerializers") || assemblyName.EndsWith(".resources", StringComparison.OrdinalIgnoreCase))
                 return null;
 
             foreach (string fileName in Assemblies)
