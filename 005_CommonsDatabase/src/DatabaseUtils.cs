@@ -105,6 +105,8 @@ namespace Commons.Database
 
         public object RunCommand(string commandText, Func<IDbCommand, object> commandAction, IDbTransaction transaction = null, Action<IDbCommand> customizeCommand = null)
         {
+            if (transaction != null)
+                return transaction.Connection.RunCommand(commandText, commandAction, transaction, customizeCommand);
             return RunInConnection(connection => connection.RunCommand(commandText, commandAction, transaction, customizeCommand));
         }
 
