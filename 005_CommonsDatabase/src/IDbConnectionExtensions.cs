@@ -53,10 +53,12 @@ namespace Commons.Database
 
         public static IEnumerable<IDataReader> ExecuteReaderLazy(this IDbConnection connection, string commandText)
         {
-            IDataReader reader = ExecuteReader(connection, commandText);
-            while (reader.Read())
+            using (IDataReader reader = ExecuteReader(connection, commandText))
             {
-                yield return reader;
+                while (reader.Read())
+                {
+                    yield return reader;
+                }
             }
         }
 
@@ -161,6 +163,7 @@ namespace Commons.Database
                                                  }
                                                  lines.Add(string.Join(delimiter, data.ToArray()));
                                              }
+                                             reader.Close();
                                              return null;
                                          });
             return lines;
