@@ -18,13 +18,12 @@ namespace Forooshgah.CustomControl
         private const string PART_MaximizeButton = "MaximizeButton";
         private const string PART_CloseButton = "CloseButton";
         /// <summary>
-        /// Static, so every CustomWindow shares it. Each window that initializes replaces it, and
-        /// OnClosed unhooks whichever source it holds at that moment.
+        /// Each window keeps its own source, and OnClosed unhooks it.
         /// </summary>
-        private static HwndSource s_source;
+        private HwndSource _source;
         /// <summary>
-        /// Static like s_source. A press on any maximized window's title bar arms it, and any
-        /// release clears it.
+        /// Static, so every CustomWindow shares it. A press on any maximized window's title bar
+        /// arms it, and any release clears it.
         /// </summary>
         private static bool s_restoreIfMove;
 
@@ -60,19 +59,20 @@ namespace Forooshgah.CustomControl
 
             // The window handle exists only from this point on, which is why the hook is added
             // here and not in the constructor.
-            s_source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
-            if (s_source != null)
+            _source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
+            if (_source != null)
             {
-                s_source.AddHook(HwndHandler);
+                _source.AddHook(HwndHandler);
             }
         }
 
         protected override void OnClosed(EventArgs e)
         {
-            if (s_source != null)
+            if (_source != null)
             {
-                s_source.RemoveHook(HwndHandler);
+                _source.RemoveHook(HwndHandler);
             }
+            base.OnClosed(e);
         }
 
 
