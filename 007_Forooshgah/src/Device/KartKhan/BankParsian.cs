@@ -20,6 +20,7 @@ namespace Forooshgah.Device.KartKhan
         /// the request has been written.
         /// </summary>
         private static readonly object s_kk = new object();
+        private bool _requestSent;
 
         public BankParsian(string portName)
         {
@@ -54,7 +55,7 @@ namespace Forooshgah.Device.KartKhan
 
             try
             {
-                if (_com != null)
+                if (_com != null && !_com.IsOpen)
                 {
                     _com.Open();
                     var th = new Thread(checkRcv) { IsBackground = true };
@@ -80,9 +81,10 @@ namespace Forooshgah.Device.KartKhan
                 _com.ReadTimeout = 120000;
                 _com.Write(sShifre, 0, sShifre.Length);
                 // The pulse comes only after Write, so the reader starts reading once the request
-                // is on the wire. A pulse with no thread waiting is lost.
+                // is on the wire. A flag records the request, so a reader not yet waiting still sees it.
                 lock (s_kk)
                 {
+                    _requestSent = true;
                     Monitor.PulseAll(s_kk);
                 }
             }
@@ -107,7 +109,9 @@ namespace Forooshgah.Device.KartKhan
             {
                 lock (s_kk)
                 {
-                    Monitor.Wait(s_kk);
+                    while (!_requestSent)
+                        Monitor.Wait(s_kk);
+                    _requestSent = false;
                 }
                 var count = new byte[4];
                 var rcvData = new byte[500];
