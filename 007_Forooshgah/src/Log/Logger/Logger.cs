@@ -65,9 +65,9 @@ namespace Forooshgah.Log.Logger
         private string AppendLogIdToMessage(string message, string logID)
         {
 
-            // A null logID makes the whole message the literal "100000" and drops the text.
+            // A null logID puts the literal "100000" in place of the ID, before the text.
             if (logID == null)
-                return "100000";
+                return "100000 " + message;
             else
             {
                 return logID + " " + message;
