@@ -89,7 +89,7 @@ namespace Forooshgah.Reports.ReportManager
 
             var customPageSetting =new  PdfPageSettings(PdfPageOrientation.Portrait);
 
-            customPageSetting.Size = new System.Drawing.SizeF(3.15f, 11.69f);
+            customPageSetting.Size = new System.Drawing.SizeF(3.15f * 72f, 11.69f * 72f);
 
 
 
