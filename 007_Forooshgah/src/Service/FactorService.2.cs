@@ -302,7 +302,7 @@ namespace Forooshgah.Service
             report["MandehHesabTarafHesab"] = mandehHesabTarafHesab;
             report.Dictionary.Variables["MandehHesabTarafHesab"].Value = mandehHesabTarafHesab.ToString();
             report["PreMandehHesabTarafHesab"] = mandehHesabTarafHesab - iFactorSanad.Mandeh;
-            report.Dictionary.Variables["PreMandehHesabTarafHesab"].Value = mandehEtebar.ToString();
+            report.Dictionary.Variables["PreMandehHesabTarafHesab"].Value = (mandehHesabTarafHesab - iFactorSanad.Mandeh).ToString();
 
             return report;
         }
