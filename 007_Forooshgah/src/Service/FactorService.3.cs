@@ -205,7 +205,7 @@ namespace Forooshgah.Service
             // branch row.
             var leftImageSource = Application.GetResourceStream(new Uri(@"Icons\saipaB.jpg", UriKind.Relative));
             var rightImageSource = Application.GetResourceStream(new Uri(@"Icons\iranKhodroA.jpg", UriKind.Relative));
-            var forooshgah = ForooshgahContext.VahedSenfi.Where(x => x.ID == factor.ShobehID).Select(
+            var forooshgah = ForooshgahContext.VahedSenfi.Where(x => x.ID == (factor != null ? factor.ShobehID : App.ShobehJari)).Select(
                 v =>
             new
             {
