@@ -451,6 +451,11 @@ namespace Forooshgah.Service
                 var myWorksheet = p.Workbook.Worksheets.FirstOrDefault(sheet => sheet.Name == "Factor");
                 if (myWorksheet == null && p.Workbook.Worksheets.Count == 1)
                     myWorksheet = p.Workbook.Worksheets.First();
+                if (myWorksheet == null)
+                {
+                    PersianRadWindow.Error("صفحه Factor در فایل اکسل یافت نشد");
+                    return false;
+                }
 
 
                 DataTable tbl = new DataTable();
@@ -517,6 +522,7 @@ namespace Forooshgah.Service
                                          monitorSanad.AllErrors + Environment.NewLine;
 
                         monitorSanad = null;
+                        pishShomarehFactorAsli = 0;
                     }
 
                     int monitorShomarehFactorAsli2 = 0;
