@@ -78,11 +78,9 @@ namespace Forooshgah.Service
                 case 1:
                     if (!String.IsNullOrEmpty(colValue))
                     {
-                        // A literal "0" is rejected here instead of being parsed.
-                        if (colValue == "0")
+                        // A value that does not parse, or parses to 0, is rejected.
+                        if (!int.TryParse(colValue, out shomarehFactorAsli) || shomarehFactorAsli == 0)
                             message += "شماره اصلی فاکتور اشتباه است" + Environment.NewLine;
-                        else
-                            int.TryParse(colValue, out shomarehFactorAsli);
                     }
                     else
                         message += "شماره اصلی فاکتور اجباری است" + Environment.NewLine;
