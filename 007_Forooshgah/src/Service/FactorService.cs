@@ -38,7 +38,10 @@ namespace Forooshgah.Service
         {
             get
             {
-                var moshtarian = ForooshgahContext.MoshtarianEtebari(DateTime.Now, DateTime.Now, Factor.TarafMoghabel.ID, -1).ToList();
+                if (Factor.TarafMoghabel != null)
+                {
+                    var moshtarian = ForooshgahContext.MoshtarianEtebari(DateTime.Now, DateTime.Now, Factor.TarafMoghabel.ID, -1).ToList();
+                }
 
                 return Factor.TarafMoghabel?.BedehiEtebari ?? 0;
             }
@@ -297,7 +300,7 @@ namespace Forooshgah.Service
             }
 
             // Only new documents get the default warehouse. Loaded ones keep their stored one.
-            if (_factorId == 0)
+            if (_factorId == 0 && Factor != null)
             {
                 Factor.Anbar = PublicFunctions.GetDefaultAnbar();
             }
