@@ -43,8 +43,9 @@ namespace Forooshgah.Service
             {
                 engine = new Engine(true);
             }
-            catch (PrintEngineException)
+            catch (PrintEngineException ex)
             {
+                PersianRadWindow.Error(ex.Message, null);
                 return;
             }
 
@@ -127,11 +128,10 @@ namespace Forooshgah.Service
             lock (engine)
             {
 
-                // When both are supported, copies is applied as identical copies and as serialized
-                // labels.
+                // When both are supported, copies is applied as identical copies only.
                 if (format.PrintSetup.SupportsIdenticalCopies)
                     format.PrintSetup.IdenticalCopiesOfLabel = copies;
-                if (format.PrintSetup.SupportsSerializedLabels)
+                else if (format.PrintSetup.SupportsSerializedLabels)
                     format.PrintSetup.NumberOfSerializedLabels = copies;
 
                 format.PrintSetup.PrinterName = printer;
@@ -171,6 +171,7 @@ namespace Forooshgah.Service
                     // On a failed open, format is cleared rather than left pointing at the closed
                     // document.
                     format = null;
+                    e.Result = errormessage;
                 }
 
             }
@@ -178,6 +179,8 @@ namespace Forooshgah.Service
 
         private void formatLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error == null && e.Result != null)
+                PersianRadWindow.Error((string)e.Result, null);
         }
 
         private delegate void DelegateShowMessageBox(string message);
