@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using System.Windows.Input;
 using Forooshgah.ViewModel;
 using Telerik.Windows.Controls.GridView;
 
@@ -21,10 +22,13 @@ namespace Forooshgah.View.BaseTable
             if (row == null) return;
             // The item is read from the row when it is clicked, so the selection is whatever the
             // row shows at that moment.
-            row.MouseDoubleClick += (s, _) =>
-            {
-                (DataContext as ViewModel.ViewModel)?.Execute("Select", ((GridViewRow) s).DataContext);
-            };
+            row.MouseDoubleClick -= Row_OnMouseDoubleClick;
+            row.MouseDoubleClick += Row_OnMouseDoubleClick;
+        }
+
+        private void Row_OnMouseDoubleClick(object s, MouseButtonEventArgs e)
+        {
+            (DataContext as ViewModel.ViewModel)?.Execute("Select", ((GridViewRow) s).DataContext);
         }
     }
 }
