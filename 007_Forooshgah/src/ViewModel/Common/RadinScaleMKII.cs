@@ -65,6 +65,10 @@ namespace Forooshgah.ViewModel.Common
       }
       else
       {
+        using (var session = new SessionHandler())
+        {
+          CurrentRadinScaleSettings = session.Session.GetUserSettings<RadinScaleSetting>();
+        }
         IP = ip;
         Port = port;
       }
@@ -105,7 +109,10 @@ namespace Forooshgah.ViewModel.Common
           break;        
         case 1:
           radinConnected = false;
-          PersianRadWindow.Message("ارتباط با ترازوی رادین قطع شد");
+          Application.Current.Dispatcher.Invoke((Action)(() =>
+          {
+            PersianRadWindow.Message("ارتباط با ترازوی رادین قطع شد");
+          }));
           break;
       }
     }
