@@ -321,7 +321,10 @@ namespace Forooshgah.ViewModel.Common
         obPlu.memory = kala.ShomarehHafezehTarazo;
 
         if (radinScale.SendPLUSingle(obPlu) != Arvin.Net.CommandResult.OK)
+        {
+          radinScale.StartReadingInvoice();
           return false;
+        }
         else
                     System.Threading.Thread.Sleep(400);
       }
