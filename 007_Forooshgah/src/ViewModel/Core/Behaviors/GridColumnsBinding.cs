@@ -47,6 +47,12 @@ namespace Forooshgah.ViewModel.Core.Behaviors
       set { SetValue(ResourceManagerProperty, value); }
     }
 
+    protected override void OnChanged()
+    {
+      base.OnChanged();
+      OnAttached();
+    }
+
     /// <summary>
     /// Runs only from the property-change callbacks. Once columns exist, later runs only resize
     /// them and never rebuild them from Columns.
@@ -54,7 +60,9 @@ namespace Forooshgah.ViewModel.Core.Behaviors
     private void OnAttached()
     {
       var grid = AssociatedObject;
-      
+      if (grid == null)
+        return;
+
       var columns = grid.Columns;
       if (columns.Count>0)
       {
