@@ -785,8 +785,10 @@ namespace Forooshgah.ViewModel.KharidForoosh
                 return;
             }
 
-            // The queryable is replaced on every refresh. Closing and Disposing dispose whichever
-            // one is current.
+            // The queryable is replaced on every refresh, and the previous one is disposed here.
+            // Closing and Disposing dispose the current one.
+            _disposableAsnadAnbar?.Dispose();
+            var toDateEnd = _toDate.Date.AddDays(1);
             _disposableAsnadAnbar =  ForooshgahContext.DisposableAsnadAnbar;
             var sanadList = _disposableAsnadAnbar.Where(sanad =>
                     (SelectedAnbarMabda.ID == -1 || sanad.AnbarID == SelectedAnbarMabda.ID) &&
@@ -810,7 +812,7 @@ namespace Forooshgah.ViewModel.KharidForoosh
                                                      sanad.DorehMaliID == dorehMaliJari.ID ||
                                                      SearchTimeType == FactorListViewModel.SearchTimeTypeEnum.Between &&
                                                      sanad.Tarikh >= _fromDate &&
-                                                     sanad.Tarikh <= _toDate) &&
+                                                     sanad.Tarikh < toDateEnd) &&
                             (sanad.TarikhShamsi == searchText || sanad.ShomarehSanad.ToString().Contains(searchText)) &&
                             sanad.DorehMaliID == dorehMaliJari.ID);
 
