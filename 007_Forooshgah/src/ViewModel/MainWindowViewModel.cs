@@ -313,10 +313,11 @@ namespace Forooshgah.ViewModel
                 customer = null;
             var lastTabId = 0;
 
-            // Both lookups expect at least one FactorViewModel tab to be open, since Find returns
-            // null otherwise. A different TabId afterwards means a new invoice tab was opened, and
-            // only then is the call taken off the list.
-            var theId = ContentTabItems.ToList().Find(item2 => item2.Content.GetType() == typeof(FactorViewModel)).TabId;
+            // The first lookup gives null when no FactorViewModel tab is open yet. The second
+            // expects one to be open by then, since Find returns null otherwise. A different TabId
+            // afterwards means a new invoice tab was opened, and only then is the call taken off
+            // the list.
+            var theId = ContentTabItems.ToList().Find(item2 => item2.Content.GetType() == typeof(FactorViewModel))?.TabId;
             Messenger.Default.Send(
            new NavigationMessage()
            {
