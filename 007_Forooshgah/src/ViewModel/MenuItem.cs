@@ -33,7 +33,7 @@ namespace Forooshgah.ViewModel
         {
             get
             {
-                return (HasPermission || (Submenu != null && !Submenu.HasPermission));
+                return (HasPermission || (Submenu != null && Submenu.HasPermission));
             }
         }
     }
