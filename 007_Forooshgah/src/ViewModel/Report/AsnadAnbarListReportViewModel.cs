@@ -34,7 +34,7 @@ namespace Forooshgah.ViewModel.Report
             get => PermissionHandler.HasPermission(Permissions.AsnadAnbarListReport);
         }
 
-        private List<AsnadAnbarReport> _AsnadAnbarReportList;
+        private List<AsnadAnbarReport> _AsnadAnbarReportList = new List<AsnadAnbarReport>();
         public string selectedReport { get; set; }
         private string reportName = "Forooshgah.Reports.AsnadAnbarListReport.mrt";
 
@@ -175,11 +175,11 @@ namespace Forooshgah.ViewModel.Report
 
             var dorehMali = ForooshgahContext.DorehMali.FirstOrDefault(d => d.ID ==
                                                                                     ForooshgahContext.DorehMaliUserSettings.DorehMaliJari);
-            var minDate = dorehMali.TarikhShoro.Value;
+            var minDate = dorehMali?.TarikhShoro;
 
             // A FromDate before the current fiscal period's start is raised to that start.
-            if (FromDate < minDate)
-                FromDate = minDate;
+            if (minDate.HasValue && FromDate < minDate.Value)
+                FromDate = minDate.Value;
 
             // The query always gets a string, never null.
             if (string.IsNullOrEmpty(KalaName))
@@ -257,10 +257,8 @@ namespace Forooshgah.ViewModel.Report
                 report["AnbarId"] = SelectedAnbar == null ? -1 : SelectedAnbar.ID;
                 report["AnbarOnvan"] = (SelectedAnbar == null ? "همه موارد" : SelectedAnbar.Onvan);
                 report["TarikhShamsi"] = new Arash.PersianDate(DateTime.Now).ToDateString();
-                // Reading .Value needs a current fiscal period. Without one the exception lands in
-                // the catch below.
-                report["ShoroDorehMali"] = startDorehMali.Value.ToString("d", CultureInfo.InvariantCulture);
-                report["PayanDorehMali"] = endDorehMali.Value.ToString("d", CultureInfo.InvariantCulture);
+                report["ShoroDorehMali"] = startDorehMali.HasValue ? startDorehMali.Value.ToString("d", CultureInfo.InvariantCulture) : "";
+                report["PayanDorehMali"] = endDorehMali.HasValue ? endDorehMali.Value.ToString("d", CultureInfo.InvariantCulture) : "";
                 // Type ID 2 gets an extra trailing word in the title. Other types use the type
                 // title alone.
                 if (SelectedNoeSanadAnbar.ID == 2)
@@ -302,7 +300,6 @@ namespace Forooshgah.ViewModel.Report
                 }
                 else
                 {
-                    report.Compile();
                     report.Render();
 
                     StiOptions.Viewer.Windows.ShowOpenButton = false;
