@@ -51,10 +51,11 @@ namespace Forooshgah.ViewModel.Report
             if (_selectedTarafMoghabel != null)
             {
                 // An App.ShobehJari of -1 means no fixed current branch, so the branch picked on
-                // screen is used. Otherwise the user's branch choice is ignored.
+                // screen is used, or -1 (all branches) when none is picked. Otherwise the user's
+                // branch choice is ignored.
                 SanadHa = ForooshgahContext.SanadHa(_selectedTarafMoghabel.ID, App.ShobehJari != -1
                                                                                 ? App.ShobehJari
-                                                                                : SelectedShobeh.ID);
+                                                                                : SelectedShobeh != null ? SelectedShobeh.ID : -1);
             }
         }
 
