@@ -122,11 +122,21 @@ namespace Forooshgah.ViewModel.Report
             // The grid is cleared before the background query so stale rows are not shown while it
             // runs.
             ResultList = new List<Kala>();
-            await System.Threading.Tasks.Task.Run(() => SearchForooshNarafteHaReportAsync());
-            // Raised again after the await, back on the calling context, once the background
-            // thread has assigned the list.
-            RaisePropertyChanged(() => ResultList);
-            IsBusy = false;
+            try
+            {
+                await System.Threading.Tasks.Task.Run(() => SearchForooshNarafteHaReportAsync());
+                // Raised again after the await, back on the calling context, once the background
+                // thread has assigned the list.
+                RaisePropertyChanged(() => ResultList);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.Handle(ex);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
         private void SearchForooshNarafteHaReportAsync(object obj = null)
         {
@@ -341,8 +351,8 @@ namespace Forooshgah.ViewModel.Report
                 stimulReport["AnbarOnvan"] = SelectedAnbar == null ? "همه موارد" : SelectedAnbar.Onvan;
 
                 stimulReport["TarikhShamsi"] = new PersianDate(DateTime.Now).ToDateString();
-                stimulReport["ShoroDorehMali"] = shoroDorehMali.Value.ToString("d", CultureInfo.InvariantCulture);
-                stimulReport["PayanDorehMali"] = payanDorehMali.Value.ToString("d", CultureInfo.InvariantCulture);
+                stimulReport["ShoroDorehMali"] = shoroDorehMali.HasValue ? shoroDorehMali.Value.ToString("d", CultureInfo.InvariantCulture) : "";
+                stimulReport["PayanDorehMali"] = payanDorehMali.HasValue ? payanDorehMali.Value.ToString("d", CultureInfo.InvariantCulture) : "";
 
                 PrintSettings printSettings;
                 using (var session
@@ -358,7 +368,6 @@ namespace Forooshgah.ViewModel.Report
                     return;
                 }
 
-                stimulReport.Compile();
                 stimulReport.Render();
                 StiOptions.Viewer.Windows.ShowOpenButton = false;
                 // Printing from the viewer is routed through the handler below so the app's own
