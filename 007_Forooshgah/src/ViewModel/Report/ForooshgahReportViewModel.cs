@@ -535,6 +535,8 @@ namespace Forooshgah.ViewModel.Report
             BusyContent = "در حال پردازش اطلاعات";
             IsBusy = true;
 
+            try
+            {
             switch (ReportType)
             {
                 case 1:
@@ -607,7 +609,11 @@ namespace Forooshgah.ViewModel.Report
                 default:
                     break;
             }
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         /// <summary>
@@ -861,7 +867,6 @@ namespace Forooshgah.ViewModel.Report
                     report.ShowWithWpf(Application.Current.MainWindow);
                     return;
                 }
-                report.Compile();
                 // The report is rendered before it is handed to PrintViewModel with the printer
                 // and copy count from the user's settings.
                 report.Render();
