@@ -211,8 +211,18 @@ namespace Forooshgah.ViewModel.Report
         {
             IsBusy = true;
             // The query runs on a worker thread, and IsBusy stays true while it runs.
-            await Task.Run(() => HazinehDaramadReportAsync());
-            IsBusy = false;
+            try
+            {
+                await Task.Run(() => HazinehDaramadReportAsync());
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.Handle(ex);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         private void HazinehDaramadReportAsync()
@@ -233,8 +243,10 @@ namespace Forooshgah.ViewModel.Report
                 query = query.Where(sanad => (!(sanad.TarafAval == null) && sanad.TarafAval.ID == SelectedTarafHesab.ID) || (!(sanad.TarafMoghabel == null) && sanad.TarafMoghabel.ID == SelectedTarafHesab.ID));
             }
             // Both date bounds are inclusive and are read from the fields, so a period set by
-            // GetReportDatePeriod applies. Vouchers with no Tarikh are always excluded.
-            query = query.Where(sanad => _noeEnteghalList.Contains((NoeSanad)sanad.NoeSanad) && sanad.Tarikh!=null&& (((DateTime)sanad.Tarikh) >= _fromDate && ((DateTime)sanad.Tarikh) <= _toDate));
+            // GetReportDatePeriod applies; the end date takes its whole day. Vouchers with no Tarikh
+            // are always excluded.
+            var toDateEnd = _toDate.Date.AddDays(1);
+            query = query.Where(sanad => _noeEnteghalList.Contains((NoeSanad)sanad.NoeSanad) && sanad.Tarikh!=null&& (((DateTime)sanad.Tarikh) >= _fromDate && ((DateTime)sanad.Tarikh) < toDateEnd));
             // Anyone who is not a supervisor sees only the vouchers they recorded as cashier.
             if (!ForooshgahContext.LoggedInSandooghdar.IsSarparast)
             {
@@ -323,7 +335,7 @@ namespace Forooshgah.ViewModel.Report
                      y.ShomarehSanad,
                      y.NoeSanad.ToString().GetLocalizedString(y.NoeSanad.GetType()),
                      y.TarikhShamsi,
-                     y.TarafMoghabel.ToString(),
+                     y.TarafMoghabel == null ? string.Empty : y.TarafMoghabel.ToString(),
                      y.Hazineh,
                      y.Daramad,
                      y.NoeDaryaftPardakht.Onvan,
