@@ -230,6 +230,9 @@ namespace Forooshgah.ViewModel.Report
             MainGridIsVisible = true;
             DetailGridIsVisible = false;
             BorderIsVisible = false;
+            DetailFactorGridIsVisible = false;
+            DetailDaryaftPardakhtGridIsVisible = false;
+            ReturnToDetailListButtonIsVisible = false;
         }
 
         /// <summary>
@@ -540,13 +543,23 @@ namespace Forooshgah.ViewModel.Report
         private async void SearchOnMoroorGardeshMaliTarafHesabAction(object obj = null)
         {
             IsBusy = true;
-            await Task.Run(() =>
+            try
             {
-                SearchAsync();
-            });
+                await Task.Run(() =>
+                {
+                    SearchAsync();
+                });
 
-            ReturnToMainListAction(null);
-            IsBusy = false;
+                ReturnToMainListAction(null);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.Handle(ex);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }
