@@ -285,11 +285,13 @@ namespace Forooshgah.ViewModel.Report
                 }
                 catch (ApplicationException ex)
                 {
+                    IsBusy = false;
                     PersianRadWindow.Error(ex.Message, null);
                     LogManager.Instance.LogError(new LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TarafHesabListViewModel), MethodBase.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
                 }
                 catch (Exception ex)
                 {
+                    IsBusy = false;
                     PersianRadWindow.Error("مشکلی در ایجاد فایل اکسل به وجود آمده است", null);
                     // The exception window is turned off only while Handle runs, so the user sees
                     // just the message above. It is switched back on straight afterwards.
@@ -491,7 +493,10 @@ namespace Forooshgah.ViewModel.Report
                     }
                     catch (ValidationException valex)
                     {
-                        PersianRadWindow.Error(valex.Message, null);
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            PersianRadWindow.Error(valex.Message, null);
+                        }));
                         LogManager.Instance.LogError(new LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TasviehHesabDaryaftPardakhtViewModel), MethodBase.GetCurrentMethod().Name, valex.Message, valex.StackTrace));
                         return;
                     }
