@@ -203,6 +203,8 @@ namespace Forooshgah.ViewModel.Report
 
         private void PrintSoodZyanAction(object obj)
         {           
+            if (SoodZyanDataReport == null)
+                return;
             PrintService printService = new PrintService();
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             // Keys are ReportVariables enum names and must match the SoodZyan template's variable
