@@ -252,11 +252,13 @@ namespace Forooshgah.ViewModel.Report
                 }
                 catch (ApplicationException ex)
                 {
+                    IsBusy = false;
                     PersianRadWindow.Error(ex.Message);
                     LogManager.Instance.LogError(new LogData(LogEnumManger.Instance.ExceptionLogIDCreator(LogExceptionID.ID_TasviehBeTafkikKalaReportViewModel), MethodInfo.GetCurrentMethod().Name, ex.Message, ex.StackTrace));
                 }
                 catch (Exception exc1)
                 {
+                    IsBusy = false;
                     PersianRadWindow.Error("مشکلی در ایجاد فایل اکسل به وجود آمده است");
                     // The exception window is turned off only while this error is handled, then
                     // turned back on.
@@ -371,8 +373,8 @@ namespace Forooshgah.ViewModel.Report
 
                 if (item is TasviehFactorTarafHesabReport)
                 {
-                    // The view model object is passed as the DataTemplate's DataType.
-                    return new DataTemplate(viewModel);
+                    // Settlement report rows use the factor template.
+                    return FactorDataTemplate;
                 }
             }
 
