@@ -80,6 +80,7 @@ namespace Forooshgah.ViewModel.Report
             PrintFactorCommand = new FrooshgahRelayCommand(PrintFactorMoroorGardeshMaliTarafHesabAction);
             PrintDetailCommand = new FrooshgahRelayCommand(PrintDetailMoroorGardeshMaliTarafHesabAction);
             ShowDetailCommand = new FrooshgahRelayCommand(ShowDetailAction);
+            ShowSanadDetailCommand = new FrooshgahRelayCommand(ShowSanadDetailAction);
             ReturnToMainListCommand = new FrooshgahRelayCommand(ReturnToMainListAction);
             MainWindowViewModel.DoreMaliSelected += SelectDoreMaliAction;
 
@@ -394,7 +395,7 @@ namespace Forooshgah.ViewModel.Report
                     report["AzTarikh"] = fromDate;
                     report["TaTarikh"] = toDate;
                     report["DorehMaliJariId"] = ForooshgahContext.DorehMaliUserSettings.DorehMaliJari;
-                    report["TarafHesabID"] = (obj as KholasehMoroorGardeshMaliTarafHesab).TarafHesabID;
+                    report["TarafHesabID"] = obj is ListTasviehFactorTarafHesab ? ((ListTasviehFactorTarafHesab)obj).TarafHesabID : (obj as KholasehMoroorGardeshMaliTarafHesab).TarafHesabID;
                     // The branch id comes from App.ShobehJari unless it is -1. After that it comes
                     // from the selected branch, and it is -1 when neither is set. The same rule is
                     // used for the list, the details and both prints.
@@ -606,12 +607,14 @@ namespace Forooshgah.ViewModel.Report
                 }
                 catch (ApplicationException exp)
                 {
+                    IsBusy = false;
                     PersianRadWindow.Error(exp.Message);
                     Forooshgah.Log.Logger.LogManager.Instance.LogError(new Forooshgah.Log.Logger.LogData(Forooshgah.Common.LogEnumManger.Instance.ExceptionLogIDCreator(Forooshgah.Common.LogExceptionID.ID_TasviehFactorTarafHesabListReprotViewModel),
                         System.Reflection.MethodBase.GetCurrentMethod().Name, exp.Message, exp.StackTrace));
                 }
                 catch (Exception exp)
                 {
+                    IsBusy = false;
                     PersianRadWindow.Error("مشکلی در ایجاد فایل اکسل به وجود آمده است");
                     ExceptionHandler.ShowExceptionWindow = false;
                     ExceptionHandler.Handle(exp);
