@@ -63,7 +63,7 @@ namespace PosManager
 				}
 				if (isLanConnection)
 				{
-					_PcPosFactory.SetLan(ip.ToString());
+					_PcPosFactory.SetLan(ip.ToString(), lanPort);
 				}
 				else//Serial
 				{

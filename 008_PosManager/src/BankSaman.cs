@@ -31,9 +31,6 @@ namespace PosManager
             get { return true; }
         }
 
-        /// <summary>
-        /// The LAN port is stored but never passed on, because SetLan receives only the IP text.
-        /// </summary>
         public BankSaman(IPAddress ip, int port, int timeout)
         {
             this.ip = ip;
@@ -69,7 +66,7 @@ namespace PosManager
                 _PcPosFactory.CardSwiped += new SSPCardSwipedDelegate(_PcPosFactory_CardSwiped);
                 _PcPosFactory.PosResultReceived += new SSPPosResultReceivedDelegate(_PcPosFactory_PosResultReceived);
                 if (isLanConnection)
-                    _PcPosFactory.SetLan(ip.ToString());
+                    _PcPosFactory.SetLan(ip.ToString(), lanPort);
                 else
                     _PcPosFactory.SetCom(portName);
 

@@ -76,7 +76,7 @@ namespace SSP1126.PcPos.BaseClasses
         public event SSPPosResultReceivedDelegate PosResultReceived;
         public event SSPCardSwipedDelegate CardSwiped;
 
-        public void SetLan(string ip) { lanIp = ip; }
+        public void SetLan(string ip, int port) { lanIp = ip; }
         public void SetCom(string portName) { lanIp = null; }
         public void Initialization(ResponseLanguage language, int timeout, AsyncType asyncType) { this.language = language; }
         public TransactionType GetTransactionType() { return TransactionType.Purchase; }
