@@ -39,6 +39,7 @@ namespace PosManager
 		{
 			PortName = portName;
 			isLanConnection = false;
+			BaudRate = 115200;
 			pos = new PCPos();
 		}
 
