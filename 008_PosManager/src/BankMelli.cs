@@ -82,6 +82,9 @@ namespace PosManager
 			{
 				try
 				{
+					// The fresh Response must exist before the sale starts, because the callback
+					// writes into this same field.
+					response = new Response();
 					// Runs the clear steps again for every sale, so amount, card, bill, order and
 					// sale data from a previous sale are never carried over.
 					CreatePcPosObject();
@@ -106,15 +109,17 @@ namespace PosManager
 						PcPos.ComPortName = portName;
 						PcPos.ConnectionType = PcPosConnectionType.Com;
 					}
-					// The fresh Response must exist before the sale starts, because the callback
-					// writes into this same field.
-					response = new Response();
 					PcPos.AsyncSaleTransaction();
 				}
 				catch (Exception ex)
 				{
-					// When this fails, the message is stored but no ResponseEvent is raised.
+					// When this fails, the message is stored and reported through ResponseEvent.
+					response.Success = false;
 					response.ErrorDescription = ex.Message;
+					if (ResponseEvent != null)
+					{
+						ResponseEvent(PosType.BankMelli, response);
+					}
 				}
 			}
 		}
