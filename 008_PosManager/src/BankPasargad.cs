@@ -127,9 +127,11 @@ namespace PosManager
                 if (e.recievedData.ReferenceNumber != "")
                 {
                     r.Success = true;
-                    // int.Parse throws if the terminal's amount text is empty or not numeric. That
-                    // exception would also skip the teardown and the event below.
-                    r.Amount = int.Parse(e.recievedData.Amount);
+                    // If the terminal's amount text is empty or not numeric, Amount keeps its
+                    // default value so the teardown and the event below still run.
+                    decimal parsedAmount;
+                    if (decimal.TryParse(e.recievedData.Amount, out parsedAmount))
+                        r.Amount = parsedAmount;
                     // The terminal supplies only the leading card digits, and the twelve asterisks
                     // pad it out to a masked card number.
                     r.CardNumber = e.recievedData.CardNumber + "************";
