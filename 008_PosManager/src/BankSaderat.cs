@@ -119,9 +119,11 @@ namespace PosManager
                 if (e.recievedData.ReferenceNumber != "")
                 {
                     r.Success = true;
-                    // This throws on a non-numeric amount. The exception would skip Finish, Close
-                    // and the event below.
-                    r.Amount = int.Parse(e.recievedData.Amount);
+                    // A non-numeric amount leaves Amount unset, so Finish, Close and the event below
+                    // still run.
+                    decimal receivedAmount;
+                    if (decimal.TryParse(e.recievedData.Amount, out receivedAmount))
+                        r.Amount = receivedAmount;
                     // Only the leading digits come from the terminal. The twelve asterisks mask
                     // the remainder of the number.
                     r.CardNumber = e.recievedData.CardNumber + "************";
