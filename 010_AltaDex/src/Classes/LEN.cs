@@ -35,8 +35,8 @@ namespace AltaDex.Classes
         {
             Data = new byte[2];
 
-            Data[0] = (byte)(L - (L / 256) * 256);
-            Data[1] = (byte)(L / 256);
+            Data[0] = (byte)(L & 0xFF);
+            Data[1] = (byte)((L >> 8) & 0xFF);
         }
 
         public byte[] Serialize()
