@@ -76,6 +76,21 @@ namespace Forooshgah.Tests
         }
 
         [Fact]
+        public void PartyDocumentsOfAUserWithoutAFixedBranchListTheConfirmedSaleWhenNoBranchIsPicked()
+        {
+            App.ShobehJari = -1;
+            var taraf = Stored(new ShakhsHaghighi { Nam = "asnad-taraf" });
+            var factor = Sell(Stored(new Anbar { Onvan = "asnad-taraf" }), taraf, false, (NewKala("asnad-taraf-k", 300), 1));
+            UnitOfWork.Run(() => factor.Confirm());
+
+            var vm = new AsnadTarafHesabViewModel { SelectedTarafMoghabel = taraf };
+            vm.SearchCommand.Execute(null);
+            App.ShobehJari = 0;
+
+            Assert.Equal(factor.ID, vm.SanadHa.Single().SanadID);
+        }
+
+        [Fact]
         public void CommissionReportOfAStoreWithoutBranchesCountsASaleUnderItsCashier()
         {
             App.ShobehJari = 0;
