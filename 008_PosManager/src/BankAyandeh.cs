@@ -92,9 +92,8 @@ namespace PosManager
 			if (posResult.ResponseCode == "00")
 			{
 				response.Success = true;
-				// PaidAmount must be whole-number text that fits in int; it is then widened to
-				// decimal.
-				response.Amount = (decimal)int.Parse(posResult.PaidAmount);
+				// PaidAmount must be numeric text.
+				response.Amount = decimal.Parse(posResult.PaidAmount);
 				response.CardNumber = posResult.CardNumberMask;
 				response.DateTime = posResult.TxnDate;
 				response.ReferenseNumber = posResult.RRN;

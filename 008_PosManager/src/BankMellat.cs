@@ -111,9 +111,8 @@ namespace PosManager
 				if (res.ReturnCode == 100)
 				{
 					response.Success = true;
-					// TotalAmount must fit in Int32; a value above 2,147,483,647 throws
-					// OverflowException.
-					response.Amount = Int32.Parse(res.TotalAmount);
+					// TotalAmount must be numeric text.
+					response.Amount = decimal.Parse(res.TotalAmount);
 					// Twelve asterisks are appended to the PAN the terminal returns, producing the
 					// masked card number.
 					response.CardNumber = res.PAN + "************";

@@ -130,9 +130,9 @@ namespace PosManager
 			{
 				// Both "0" and "00" count as success.
 				response.Success = (e.ResponseCode == "0" || e.ResponseCode == "00");
-				int amount;
-				// A non-integer amount leaves Amount at its default value.
-				if (Int32.TryParse(e.Amount, out amount))
+				decimal amount;
+				// A non-numeric amount leaves Amount at its default value.
+				if (decimal.TryParse(e.Amount, out amount))
 				{
 					response.Amount = amount;
 				}

@@ -345,8 +345,8 @@ namespace PosManager
 						response.TerminalNumber = data;
 						break;
 					case "AM":
-						// AM must be integer text that fits in int.
-						response.Amount = int.Parse(data);
+						// AM must be numeric text.
+						response.Amount = decimal.Parse(data);
 						break;
 					case "PN":
 						response.CardNumber = data;

@@ -66,9 +66,9 @@ namespace PosManager
                     // Approval needs SDK success, reason code "00" and a non-empty RRN. All three
                     // are required.
                     response.Success = purchaseResult.Success && purchaseResult.TransactionInfo.ReasonCode == "00" && purchaseResult.TransactionInfo.RRN != "";
-                    // int.Parse throws on a non-numeric amount; the façade then answers with the
+                    // decimal.Parse throws on a non-numeric amount; the façade then answers with the
                     // error.
-                    response.Amount = int.Parse(purchaseResult.TransactionInfo.Amount);
+                    response.Amount = decimal.Parse(purchaseResult.TransactionInfo.Amount);
                     response.CardNumber = purchaseResult.TransactionInfo.PAN;
                     response.DateTime = purchaseResult.TransactionInfo.TransactionDateTime;
                     response.ReferenseNumber = purchaseResult.TransactionInfo.RRN;

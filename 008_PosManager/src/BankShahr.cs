@@ -83,7 +83,7 @@ namespace PosManager
                 {
                     // Success needs both the SDK flag and a terminal response code of "00".
                     response.Success = purchaseResult.Success && purchaseResult.TransactionInfo.ResponseCode == "00";
-                    response.Amount = int.Parse(purchaseResult.TransactionInfo.Amount);
+                    response.Amount = decimal.Parse(purchaseResult.TransactionInfo.Amount);
                     response.CardNumber = purchaseResult.TransactionInfo.PAN;
                     // DateTime must hold at least 14 digits, in the form yyyyMMddHHmmss. For
                     // example 14020115093012 becomes "1402/01/15 09:30:12". Shorter text throws.
