@@ -129,6 +129,20 @@ namespace PosManager.Tests
         }
 
         [Fact]
+        public void MelliAnswersWithTheErrorWhenTheSaleCannotStart()
+        {
+            var manager = new PosManager();
+            manager.ResponseEvent += (type, response) => answers.Add(Tuple.Create(type, response));
+            manager.SetupBankMelliPos(null, 1024, 60000);
+
+            var answer = Buy(PosType.BankMelli, null, 1000, manager);
+
+            Assert.Equal(PosType.BankMelli, answer.Item1);
+            Assert.False(answer.Item2.Success);
+            Assert.NotEmpty(answer.Item2.ErrorDescription);
+        }
+
+        [Fact]
         public void ParsianCancelsOnlyOverLan()
         {
             var manager = new PosManager();
