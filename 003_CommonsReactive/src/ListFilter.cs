@@ -31,14 +31,14 @@ namespace Commons.Reactive {
     private void ListChangedHandler(object sender, ListChangedEventArgs e) {
       LoopPreventor.Check(Source, Target, null, () => {
         if (e.ListChangedType == ListChangedType.ItemAdded) {
-          var equipmentObj = this.Source[e.NewIndex];
-          if (predicate(equipmentObj)) {
-            T c = (T)equipmentObj;
+          var addedObj = this.Source[e.NewIndex];
+          if (predicate(addedObj)) {
+            T c = (T)addedObj;
             InsertItem(Source, Target, c, predicate);
           }
         } else if (e.ListChangedType == ListChangedType.ItemDeleted) {
-          var createdFieldValue = (T)Source.RecentlyRemovedObject;
-          Target.Remove(Convert(createdFieldValue));
+          var removedItem = (T)Source.RecentlyRemovedObject;
+          Target.Remove(Convert(removedItem));
         } else if (e.ListChangedType == ListChangedType.ItemChanged) {
           var obj = this.Source[e.NewIndex];
           // if the source object is currently being inserted, the change event shouldn't be handled

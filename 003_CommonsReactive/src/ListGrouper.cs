@@ -48,18 +48,18 @@ namespace Commons.Reactive {
           var c = (TSource)Source[e.NewIndex];
           Add(c);
         } else if (e.ListChangedType == ListChangedType.ItemDeleted) {
-          var createdFieldValue = (TSource)Source.RecentlyRemovedObject;
-          var key = compiledKeySelector(createdFieldValue);
-          Remove(createdFieldValue, key);
+          var removedItem = (TSource)Source.RecentlyRemovedObject;
+          var key = compiledKeySelector(removedItem);
+          Remove(removedItem, key);
         } else if (e.ListChangedType == ListChangedType.ItemChanged) {
-          var createdFieldValue = (TSource)Source[e.NewIndex];
-          var oldKey = keys[createdFieldValue];
-          var key = compiledKeySelector(createdFieldValue);
+          var changedItem = (TSource)Source[e.NewIndex];
+          var oldKey = keys[changedItem];
+          var key = compiledKeySelector(changedItem);
           // Only a key change moves the item; other property changes leave the groups untouched.
           if (!Object.Equals(oldKey, key)) {
-            Remove(createdFieldValue, oldKey);
-            AddItem(createdFieldValue, key);
-            keys[createdFieldValue] = key;
+            Remove(changedItem, oldKey);
+            AddItem(changedItem, key);
+            keys[changedItem] = key;
           }
         }
       });

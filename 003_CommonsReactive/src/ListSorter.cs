@@ -40,9 +40,9 @@ namespace Commons.Reactive {
           var key = compiledKeySelector(c);
           Add(c, key);
         } else if (e.ListChangedType == ListChangedType.ItemDeleted) {
-          var createdFieldValue = (TSource)source.RecentlyRemovedObject;
-          var key = keys[createdFieldValue];
-          Remove(createdFieldValue, key);
+          var removedItem = (TSource)source.RecentlyRemovedObject;
+          var key = keys[removedItem];
+          Remove(removedItem, key);
         } else if (e.ListChangedType == ListChangedType.ItemChanged) {
           // Re-sorting on change needs a simple member key selector whose property name matches
           // the changed property; any other selector ignores changes.

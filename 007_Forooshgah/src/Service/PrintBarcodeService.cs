@@ -82,16 +82,16 @@ namespace Forooshgah.Service
 
             browsingFormats = Directory.GetFiles(templatePath, "*.btw").ToList();
 
-            string[] TestList = new string[browsingFormats.Count];
-            browsingFormats.CopyTo(TestList);
-            for (int i = 0; i < TestList.Length; i++)
+            string[] formatNames = new string[browsingFormats.Count];
+            browsingFormats.CopyTo(formatNames);
+            for (int i = 0; i < formatNames.Length; i++)
             {
                 // Turns a full path into a display name, e.g. "LabelPrinterTemplates\Shelf.btw"
                 // becomes "Shelf". Replace acts anywhere in the string, not just at the start or
                 // end.
-                TestList[i] = TestList[i].Replace(templatePath, "").Replace(".btw", "").Replace(Path.DirectorySeparatorChar.ToString(), "");
+                formatNames[i] = formatNames[i].Replace(templatePath, "").Replace(".btw", "").Replace(Path.DirectorySeparatorChar.ToString(), "");
             }
-            return TestList.ToList();
+            return formatNames.ToList();
         }
 
         public void SelectFormat(string formatName)

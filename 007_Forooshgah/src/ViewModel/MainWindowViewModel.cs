@@ -297,8 +297,8 @@ namespace Forooshgah.ViewModel
         private void NewFactorAction(object obj)
         {
 
-            var mohi = (ReceivedCall)obj;
-            var callerID = mohi.Phone;
+            var call = (ReceivedCall)obj;
+            var callerID = call.Phone;
             if (callerID.StartsWith("98") || callerID.Count() > 8)
             {
                 callerID = callerID.Substring(2); //remove 98
@@ -328,14 +328,14 @@ namespace Forooshgah.ViewModel
             lastTabId = ContentTabItems.ToList().Find(item2 => item2.Content.GetType() == typeof(FactorViewModel)).TabId;
             if (theId != lastTabId)
             {
-                ReceivedCalls.Remove(mohi);
+                ReceivedCalls.Remove(call);
                 HasCall = ReceivedCalls.Count() > 0;
             }
 
         }
         private void NewTarafHesabAction(object obj)
         {
-            var mohi = (ReceivedCall)obj;
+            var call = (ReceivedCall)obj;
             var callerID = ((ReceivedCall)obj).Phone;
             // Open TarafHesabViewModel with NoeHesabTafsili.Moshtari
             TarafHesabViewModel dialogViewModel = new TarafHesabViewModel(0, callerID)
@@ -352,7 +352,7 @@ namespace Forooshgah.ViewModel
             var name = dialogViewModel.CurrentItem is ShakhsHaghighi ? ((ShakhsHaghighi)dialogViewModel.CurrentItem).Nam + " " + ((ShakhsHaghighi)dialogViewModel.CurrentItem).NamKhanevadegi : ((TarafHesab)dialogViewModel.CurrentItem).Nam;
             // Every pending call whose number contains this one gets the new name. Names over 10
             // characters are cut: "Abcdefghijkl" shows as "... Abcdefghij".
-            var calls = ReceivedCalls.Where(r => r.Phone.Contains(mohi.Phone)).ToList();
+            var calls = ReceivedCalls.Where(r => r.Phone.Contains(call.Phone)).ToList();
             foreach (var item in calls)
             {
                 var index = ReceivedCalls.IndexOf(item);

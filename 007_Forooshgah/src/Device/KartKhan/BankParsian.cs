@@ -51,7 +51,7 @@ namespace Forooshgah.Device.KartKhan
             // The frame is the character count of the BTLV text, zero-padded to four digits,
             // followed by the text, encoded in code page 1256. For example, 87 characters give the
             // prefix "0087".
-            var sShifre = Encoding.GetEncoding(1256).GetBytes(sh.ToString().Length.ToString().PadLeft(4, '0') + sh.ToString());
+            var frame = Encoding.GetEncoding(1256).GetBytes(sh.ToString().Length.ToString().PadLeft(4, '0') + sh.ToString());
 
             try
             {
@@ -74,12 +74,12 @@ namespace Forooshgah.Device.KartKhan
 
             try
             {
-                sShifre = Encoding.GetEncoding(1256).GetBytes(sh.ToString().Length.ToString().PadLeft(4, '0') + sh.ToString());
+                frame = Encoding.GetEncoding(1256).GetBytes(sh.ToString().Length.ToString().PadLeft(4, '0') + sh.ToString());
                 _com.DiscardInBuffer();
                 _com.DiscardOutBuffer();
                 // Reads block for up to 120000 ms.
                 _com.ReadTimeout = 120000;
-                _com.Write(sShifre, 0, sShifre.Length);
+                _com.Write(frame, 0, frame.Length);
                 // The pulse comes only after Write, so the reader starts reading once the request
                 // is on the wire. A flag records the request, so a reader not yet waiting still sees it.
                 lock (s_kk)
