@@ -120,6 +120,10 @@ public class ExceptionsSettingsDiagnosticsTests
         Assert.Equal("User=admin;Factor=8", Diagnostics.GetString());
         Diagnostics.StartScope();
         Assert.Equal("User=admin", Diagnostics.GetString());
+        Diagnostics.Set("Factor", "9");
+        Diagnostics.StartScope();
+        Assert.Equal("User=admin;Factor=9", Diagnostics.GetString());
+        Diagnostics.EndScope();
         Diagnostics.EndScope();
         Assert.Throws<ApplicationException>(() => Diagnostics.EndScope());
         Diagnostics.Reset();

@@ -34,6 +34,13 @@ public class ExtensionsAndProcessTests
     }
 
     [Fact]
+    public void IndexOfWithPredicateGivesMinusOneWithoutMatchAndLastIndexOfGivesTheLastMatch()
+    {
+        Assert.Equal(-1, new[] { 0, 5 }.IndexOf(x => x > 10));
+        Assert.Equal(2, new[] { 7, 3, 7 }.LastIndexOf(x => x == 7));
+    }
+
+    [Fact]
     public void DictionaryZipVisitsEveryKeyOfBothSides()
     {
         var seen = new List<string>();
