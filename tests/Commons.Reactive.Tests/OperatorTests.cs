@@ -63,6 +63,17 @@ namespace Commons.Reactive.Tests
         }
 
         [Fact]
+        public void OfType_of_an_untyped_EList_ignores_removing_an_item_of_another_type()
+        {
+            var source = new List<object> { 1, "a", 2 }.ToEList();
+            var ints = ((EList)source).OfType<int>();
+
+            source.Remove("a");
+
+            Assert.Equal(new[] { 1, 2 }, ints);
+        }
+
+        [Fact]
         public void Select_follows_adds_and_removes()
         {
             var source = List(1, 2);
@@ -107,6 +118,20 @@ namespace Commons.Reactive.Tests
         }
 
         [Fact]
+        public void OrderBy_removes_an_item_under_its_remembered_key_when_key_changes_are_not_followed()
+        {
+            var b = new Item("b", 2);
+            var source = new List<Item> { new Item("a", 1), b, new Item("c", 3) }.ToEList();
+            var sorted = source.OrderBy(i => i.V + 0);
+
+            b.V = 5;
+            source.Remove(b);
+            source.Add(new Item("d", 2));
+
+            Assert.Equal(new[] { "a1", "d2", "c3" }, sorted.Select(i => i.ToString()));
+        }
+
+        [Fact]
         public void Union_holds_each_item_of_its_sources_once()
         {
             var a = List(1, 2);
@@ -131,6 +156,19 @@ namespace Commons.Reactive.Tests
             b.Remove(2);
 
             Assert.Equal(new[] { 3, 4 }, both);
+        }
+
+        [Fact]
+        public void Intersect_keeps_an_item_while_another_intersect_list_still_holds_it()
+        {
+            var a = List(1, 2);
+            var b = List(1, 2);
+            var both = (IntersectedList<int>)(a & b);
+            both.AddIntersect(List(2));
+
+            b.Remove(2);
+
+            Assert.Equal(new[] { 1, 2 }, both);
         }
 
         [Fact]
