@@ -73,7 +73,10 @@ public class DatabaseTests
             var rows = new List<string>();
             connection.ExecuteReaderOnEachRow("SELECT 'a' UNION ALL SELECT 'b'", reader => rows.Add(reader.GetString(0)));
             connection.ExecuteReaderOnEachRow("SELECT 1; SELECT 'c'", reader => rows.Add(reader.GetString(0)), 1);
-            Assert.Equal(new[] { "a", "b", "c" }, rows);
+            foreach (var reader in connection.ExecuteReaderLazy("SELECT 'd'"))
+                rows.Add(reader.GetString(0));
+            Assert.Equal(new[] { "a", "b", "c", "d" }, rows);
+            Assert.Equal(1, connection.RunCommand("SELECT 1"));
         }
     }
 
@@ -82,16 +85,16 @@ public class DatabaseTests
     [Fact]
     public void ExportWritesHeaderAndDelimitedRowsWithEmptyNullAndBitBooleans()
     {
-        // A helper leaves its reader open, so each export gets its own connection.
+        // Each export closes its reader, so one connection serves them all.
         var file = Path.GetTempFileName();
         using (var connection = Open())
+        {
             connection.SaveDataToFile(Rows, file, delimiter: ";", orderColumn: "id", ignoreField: c => c == "note");
-        Assert.Equal(new[] { "id;name;ok", "1;a;1", "2;EMPTY;0", "3;;" }, File.ReadAllLines(file));
-        using (var connection = Open())
+            Assert.Equal(new[] { "id;name;ok", "1;a;1", "2;EMPTY;0", "3;;" }, File.ReadAllLines(file));
             Assert.Equal(new[] { "note", "x", "line1line2", "" }, connection.GetDelimitedData("SELECT note FROM " + Rows + " ORDER BY id"));
-        using (var connection = Open())
             connection.SaveDataToFileWithQuery("SELECT name FROM " + Rows + " WHERE id = 1", file, firstRow: false, encoding: Encoding.Unicode);
-        Assert.Equal("a" + Environment.NewLine, File.ReadAllText(file, Encoding.Unicode));
+            Assert.Equal("a" + Environment.NewLine, File.ReadAllText(file, Encoding.Unicode));
+        }
         File.Delete(file);
     }
 }
