@@ -37,10 +37,12 @@ namespace AltaDex.Tests
             Assert.Equal(new byte[] { 0, 0 }, reply.GetTLVs(new TAG(TagUtility.ResponseCode))[0].V.Data);
         }
 
-        [Fact]
-        public void AdditionalDataWithTwoByteLengthSurvivesRoundTrip()
+        [Theory]
+        [InlineData(300)]
+        [InlineData(40000)]
+        public void AdditionalDataWithTwoByteLengthSurvivesRoundTrip(int length)
         {
-            string text = new string('x', 300);
+            string text = new string('x', length);
             byte[] request = new TLVManager().ADDAdditionalData(text).Serialize();
 
             var parsed = new TLVManager().Parse(request);
