@@ -53,22 +53,18 @@ namespace Forooshgah.ViewModel.Common
     {
       Scale_WorkstationNo = 0;
       uiContext = SynchronizationContext.Current;
+      using (var session = new SessionHandler())
+      {
+        CurrentRadinScaleSettings = session.Session.GetUserSettings<RadinScaleSetting>();
+      }
       // With no ip given, the address and port come from the saved user settings.
       if (ip == null)
       {
-        using (var session = new SessionHandler())
-        {
-          CurrentRadinScaleSettings = session.Session.GetUserSettings<RadinScaleSetting>();
-          IP = CurrentRadinScaleSettings.ServerIP;
-          Port = CurrentRadinScaleSettings.PortNumber;
-        }
+        IP = CurrentRadinScaleSettings.ServerIP;
+        Port = CurrentRadinScaleSettings.PortNumber;
       }
       else
       {
-        using (var session = new SessionHandler())
-        {
-          CurrentRadinScaleSettings = session.Session.GetUserSettings<RadinScaleSetting>();
-        }
         IP = ip;
         Port = port;
       }
