@@ -23,7 +23,7 @@ namespace Forooshgah.ViewModel.Core.Behaviors
         typeof(ColumnData[]),
         typeof(GridColumnsBinding),
         new PropertyMetadata(
-          (d, e) => ((GridColumnsBinding)d).OnAttached()));
+          (d, e) => ((GridColumnsBinding)d).SetUpColumns()));
 
 
     public static readonly DependencyProperty ResourceManagerProperty =
@@ -32,7 +32,7 @@ namespace Forooshgah.ViewModel.Core.Behaviors
         typeof(ResourceManager),
         typeof(GridColumnsBinding),
         new PropertyMetadata(
-          (d, e) => ((GridColumnsBinding)d).OnAttached()));
+          (d, e) => ((GridColumnsBinding)d).SetUpColumns()));
 
 
     public ColumnData[] Columns
@@ -47,17 +47,18 @@ namespace Forooshgah.ViewModel.Core.Behaviors
       set { SetValue(ResourceManagerProperty, value); }
     }
 
-    protected override void OnChanged()
+    protected override void OnAttached()
     {
-      base.OnChanged();
-      OnAttached();
+      base.OnAttached();
+      SetUpColumns();
     }
 
     /// <summary>
-    /// Runs only from the property-change callbacks. Once columns exist, later runs only resize
-    /// them and never rebuild them from Columns.
+    /// Runs when the behavior is attached and from the property-change callbacks; before it is
+    /// attached there is no grid yet. Once columns exist, later runs only resize them and never
+    /// rebuild them from Columns.
     /// </summary>
-    private void OnAttached()
+    private void SetUpColumns()
     {
       var grid = AssociatedObject;
       if (grid == null)
