@@ -12,10 +12,10 @@ namespace Commons.Foundation
         /// <see cref="https://stackoverflow.com/questions/4679840/lambda-expression-to-return-a-permutation-in-c-sharp"/>
         public static IEnumerable<List<T>> Permuate<T>(this IEnumerable<T> a, Action<T, T> action = null)
         {
-            // Items are paired by object reference after boxing, so an item is never paired with
-            // the same instance. For reference items [x, y] the result is (x,y) and (y,x), but not
-            // (x,x).
-            var permutations = a.Permuate(a, (aItem, bItem) => (object)aItem != (object)bItem);
+            // Reference items are paired by object reference, so an item is never paired with the
+            // same instance. For reference items [x, y] the result is (x,y) and (y,x), but not
+            // (x,x). Value items, which have no instance of their own, are compared by value.
+            var permutations = a.Permuate(a, (aItem, bItem) => typeof(T).IsValueType ? !aItem.Equals(bItem) : (object)aItem != (object)bItem);
             if (action != null)
                 permutations.ForEach(list => action(list[0], list[1]));
             return permutations;

@@ -41,6 +41,12 @@ public class ExtensionsAndProcessTests
     }
 
     [Fact]
+    public void PermuatePairsEachItemWithEveryOtherButNotWithItself()
+    {
+        Assert.Equal(new[] { "1-2", "2-1" }, new[] { 1, 2 }.Permuate().Select(p => p[0] + "-" + p[1]));
+    }
+
+    [Fact]
     public void DictionaryZipVisitsEveryKeyOfBothSides()
     {
         var seen = new List<string>();
