@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading;
 using Forooshgah.ViewModel.Report;
 using Mercury.Framework;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static Forooshgah.Tests.DataFixture;
 
@@ -73,6 +74,39 @@ namespace Forooshgah.Tests
 
             Reload();
             Assert.Equal("کالاها فاقد شناسه مالیاتی هستند!", ForooshgahContext.FactorForoosh.Single(f => f.ID == factor.ID).TaxErrorMessage);
+        }
+
+        [Fact]
+        public void TaxPortalSendOfAStoreWithoutBranchesStopsAtItsMissingEconomicCode()
+        {
+            App.ShobehJari = 0;
+            foreach (var vahedSenfi in ForooshgahContext.VahedSenfi.ToList())
+            {
+                vahedSenfi.TaxTissToken = "tiss";
+                vahedSenfi.CodeEghtesadiJadid = null;
+                vahedSenfi.Save();
+            }
+            var kala = Stored(new Kala { Onvan = "moadian-code", GheymatForoosh = 100, ShenasehMaliati = "2720000000001" });
+            var factor = Sell(Stored(new Anbar { Onvan = "moadian-code" }), Stored(new ShakhsHaghighi { Nam = "moadian-code" }), false, (kala, 1));
+            UnitOfWork.Run(() => factor.Confirm());
+
+            var vm = new SamanehMoadianViewModel();
+            vm.Loading();
+            vm.SelectedSanadList.Add(Assert.Single(vm.NotSentSanadList, s => s.SanadID == factor.ID));
+            vm.SendSelectedFactorsCommand.Execute(null);
+
+            Assert.Equal(0, vm.ProgressMaxValue);
+        }
+
+        [Fact]
+        public void TaxPortalInvoiceKeepsAGoodsNameWithQuotesAndABackslashInItsField()
+        {
+            var kala = Stored(new Kala { Onvan = "chay \"dobel\" 1\\2", GheymatForoosh = 100, ShenasehMaliati = "2720000000002" });
+            var factor = Sell(Stored(new Anbar { Onvan = "moadian-json" }), Stored(new ShakhsHaghighi { Nam = "moadian-json" }), false, (kala, 1));
+            UnitOfWork.Run(() => factor.Confirm());
+
+            foreach (var json in new[] { new Service.FactorService(factor.ID).ProvideJsonData(1, null), new SamanehMoadianViewModel().ProvideJsonData(factor, 1, null) })
+                Assert.Equal(kala.Onvan, (string)JObject.Parse(json)["body"][0]["sstt"]);
         }
 
         [Fact]

@@ -148,9 +148,9 @@ namespace Forooshgah.Service
         {
             // A new Guid is made on every call, so each send carries a fresh request id.
             var income = Guid.NewGuid();
-            // irTaxId becomes the bare JSON literal null when missing, and a quoted string
-            // otherwise.
-            var dataIrTaxId = irTaxId == null ? "null" : "\"" + irTaxId + "\"";
+            // irTaxId becomes the bare JSON literal null when missing, and a quoted, escaped
+            // string otherwise.
+            var dataIrTaxId = irTaxId == null ? "null" : JsonConvert.ToString(irTaxId);
             string body = "\"body\": [";
             var items = Factor.Radifha.ToList();
             int irtavieh = 0;
@@ -162,7 +162,7 @@ namespace Forooshgah.Service
                 // truncates toward zero, so every amount loses any fraction, e.g. 2000.9 becomes
                 // 2000. The last row closes with "}" and the others with "},", and an empty
                 // Radifha gives "body": [].
-                body += @"{""sstid"":""" + item.Kala.ShenasehMaliati + @""",""sstt"":""" + item.Kala.Onvan + @""",""am"": " + (int)item.Meghdar + @",""mu"":null,""nw"": null,""fee"":" + (int)item.BahayeVahed + @",""cfee"": null,""cut"": null,""exr"": null,""ssrv"": null,""sscv"": null,""prdis"": null,""dis"": " + (int)item.Takhfif + @",""adis"": null,""vra"":" + (int)(item.DarsadMaliat * 100) + @",""vam"":" + (int)item.Maliat + @",""odt"":""عوارض"",""odr"": " + (int)(item.DarsadAvarez * 100) + @",""odam"":" + (int)item.Avarez + @",""olt"": null,""olr"": null,""olam"": null,""consfee"": null,""spro"": null,""bros"": null,""tcpbs"": null,""cop"": null,""vop"": null,""bsrn"": null,""tsstam"":" + (int)item.BahayeKolBaEzafatVaKosoor + @",""pspd"": null" + (i == items.Count - 1 ? "}" : "},");
+                body += @"{""sstid"":" + JsonConvert.ToString(item.Kala.ShenasehMaliati) + @",""sstt"":" + JsonConvert.ToString(item.Kala.Onvan) + @",""am"": " + (int)item.Meghdar + @",""mu"":null,""nw"": null,""fee"":" + (int)item.BahayeVahed + @",""cfee"": null,""cut"": null,""exr"": null,""ssrv"": null,""sscv"": null,""prdis"": null,""dis"": " + (int)item.Takhfif + @",""adis"": null,""vra"":" + (int)(item.DarsadMaliat * 100) + @",""vam"":" + (int)item.Maliat + @",""odt"":""عوارض"",""odr"": " + (int)(item.DarsadAvarez * 100) + @",""odam"":" + (int)item.Avarez + @",""olt"": null,""olr"": null,""olam"": null,""consfee"": null,""spro"": null,""bros"": null,""tcpbs"": null,""cop"": null,""vop"": null,""bsrn"": null,""tsstam"":" + (int)item.BahayeKolBaEzafatVaKosoor + @",""pspd"": null" + (i == items.Count - 1 ? "}" : "},");
             }
             body = body + @"],";
 
@@ -170,7 +170,7 @@ namespace Forooshgah.Service
             // of the row totals. Otherwise inno is the ID and tbill is SarJam minus KhordehPool
             // (12000 - 900 = 11100). The '/' characters in ConfirmDateString become '-' for
             // indatim.
-            string header = @"""header"": {""taxid"":null,""indatim"":""" + (Factor as EntityObject).ConfirmDateString.Replace("/", "-") + @""",""indati2m"": null,""inty"":2,""inno"":" + (ins == 3 ? 100000 + (Factor as SanadKala).ID : (Factor as SanadKala).ID) + @",""irtaxid"":" + dataIrTaxId + @",""inp"": 1,""ins"":" + ins + @",""tins"":""" + ForooshgahContext.VahedSenfi.FirstOrDefault().CodeEghtesadiJadid + @""",""tinb"":null,""tob"": null,""sbc"": null,""bid"": null,""bpc"": null,""bbc"": null,""bpn"": null,""ft"": null,""scln"": null,""scc"": null,""crn"": null,""cdcn"": null,""cdcd"": null,""billid"": null,""tprdis"":null,""tdis"":" + (int)(Factor as SanadKala).MablaghTakhfif + @",""tadis"": null,""tvam"": " + (int)Factor.JamMaliat + @",""todam"": " + (int)Factor.JamAvarez + @",""tbill"": " + (ins == 3 ? irtavieh : (int)(Factor.SarJam - Factor.KhordehPool)) + @",""tonw"": null,""torv"": null,""tocv"": null,""setm"": null,""cap"": null,""insp"": null,""tvop"": null,""tax17"": null},";
+            string header = @"""header"": {""taxid"":null,""indatim"":""" + (Factor as EntityObject).ConfirmDateString.Replace("/", "-") + @""",""indati2m"": null,""inty"":2,""inno"":" + (ins == 3 ? 100000 + (Factor as SanadKala).ID : (Factor as SanadKala).ID) + @",""irtaxid"":" + dataIrTaxId + @",""inp"": 1,""ins"":" + ins + @",""tins"":" + JsonConvert.ToString((ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid) + @",""tinb"":null,""tob"": null,""sbc"": null,""bid"": null,""bpc"": null,""bbc"": null,""bpn"": null,""ft"": null,""scln"": null,""scc"": null,""crn"": null,""cdcn"": null,""cdcd"": null,""billid"": null,""tprdis"":null,""tdis"":" + (int)(Factor as SanadKala).MablaghTakhfif + @",""tadis"": null,""tvam"": " + (int)Factor.JamMaliat + @",""todam"": " + (int)Factor.JamAvarez + @",""tbill"": " + (ins == 3 ? irtavieh : (int)(Factor.SarJam - Factor.KhordehPool)) + @",""tonw"": null,""torv"": null,""tocv"": null,""setm"": null,""cap"": null,""insp"": null,""tvop"": null,""tax17"": null},";
 
             string payments = @"""payments"": [{""invoice"": null,""iinn"": null,""acn"": null,""trmn"": null,""pmt"": null,""trn"": null,""pcn"": null,""pid"": null,""pdt"": null,""pv"": null}]";
 
@@ -277,7 +277,7 @@ namespace Forooshgah.Service
             }
 
             // With branches enabled the token comes from the current branch's VahedSenfi,
-            // otherwise from the first one. orgId below always comes from the current branch.
+            // otherwise from the first one. orgId and the invoice's tins come from the same one.
             tissToken = ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(x => x.ID == App.ShobehJari).FirstOrDefault().TaxTissToken : ForooshgahContext.VahedSenfi.FirstOrDefault().TaxTissToken;
             if (string.IsNullOrEmpty(tissToken))
             {
@@ -296,7 +296,7 @@ namespace Forooshgah.Service
                 return;
             }
 
-            var orgId = ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari).FirstOrDefault().CodeEghtesadiJadid;
+            var orgId = (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid;
             // An economic code of "0" is treated the same as no code.
             if (string.IsNullOrEmpty(orgId) || orgId == "0")
             {
@@ -445,7 +445,7 @@ namespace Forooshgah.Service
             using (HttpClient client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tissToken);
-                client.DefaultRequestHeaders.Add("X-OrgId", ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari).FirstOrDefault().CodeEghtesadiJadid);
+                client.DefaultRequestHeaders.Add("X-OrgId", (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid);
                 // referenceId is placed between brackets as given, without added quotes.
                 HttpContent postData = new StringContent("[" + referenceId + "]", Encoding.UTF8, "application/json");
 

@@ -275,7 +275,7 @@ namespace Forooshgah.ViewModel.Report
 
             // The economic code is sent as the X-OrgId header in GetFactorStatus, so an empty
             // value stops the run here.
-            if(string.IsNullOrEmpty(ForooshgahContext.VahedSenfi.Where(v=>v.ID == App.ShobehJari).FirstOrDefault().CodeEghtesadiJadid))
+            if(string.IsNullOrEmpty((ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid))
             {
                 Forooshgah.Helper.PersianRadWindow.Error("لطفا کد اقتصادی فروشگاه را در تنظیمات وارد کنید.");
                 return;
@@ -402,7 +402,7 @@ namespace Forooshgah.ViewModel.Report
             using (var client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tissToken);
-                client.DefaultRequestHeaders.Add("X-OrgId", ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari).FirstOrDefault().CodeEghtesadiJadid);
+                client.DefaultRequestHeaders.Add("X-OrgId", (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid);
                 // The service expects a JSON array of reference numbers, here with exactly one
                 // element.
                 string body = "[\"" + referenceNumber + " \"]";
@@ -655,7 +655,7 @@ namespace Forooshgah.ViewModel.Report
         public string ProvideJsonData(IFactor Factor, int ins, string irTaxId)
         {
             var myGuid = Guid.NewGuid();
-            string irTaxIdstring = irTaxId == null ? "null" : ("\"" + irTaxId + "\"");
+            string irTaxIdstring = irTaxId == null ? "null" : JsonConvert.ToString(irTaxId);
             string bodyString = "\"body\": [";
             var radifha = ((SanadKala)Factor).Radifha.ToList();
             int jamKol = 0;
@@ -668,13 +668,13 @@ namespace Forooshgah.ViewModel.Report
                 // Rates are sent as whole percents, so 0.1 becomes 10. Every amount is cut to int.
                 // The last line closes with "}" and the others with "},". No lines gives "body":
                 // [].
-                bodyString += "{\"sstid\":\"" + t.Kala.ShenasehMaliati + "\",\"sstt\":\"" + t.Kala.Onvan + "\",\"am\": " + (int)t.Meghdar + ",\"mu\":null,\"nw\": null,\"fee\":" + (int)t.BahayeVahed + ",\"cfee\": null,\"cut\": null,\"exr\": null,\"ssrv\": null,\"sscv\": null,\"prdis\": null,\"dis\": " + (int)t.Takhfif + ",\"adis\": null,\"vra\":" + (int)(t.DarsadMaliat * 100) + ",\"vam\":" + (int)t.Maliat + ",\"odt\":\"عوارض\",\"odr\": " + (int)(t.DarsadAvarez * 100) + ",\"odam\":" + (int)t.Avarez + ",\"olt\": null,\"olr\": null,\"olam\": null,\"consfee\": null,\"spro\": null,\"bros\": null,\"tcpbs\": null,\"cop\": null,\"vop\": null,\"bsrn\": null,\"tsstam\":" + (int)t.BahayeKolBaEzafatVaKosoor + ",\"pspd\": null" + (i == radifha.Count - 1 ? "}" : "},");
+                bodyString += "{\"sstid\":" + JsonConvert.ToString(t.Kala.ShenasehMaliati) + ",\"sstt\":" + JsonConvert.ToString(t.Kala.Onvan) + ",\"am\": " + (int)t.Meghdar + ",\"mu\":null,\"nw\": null,\"fee\":" + (int)t.BahayeVahed + ",\"cfee\": null,\"cut\": null,\"exr\": null,\"ssrv\": null,\"sscv\": null,\"prdis\": null,\"dis\": " + (int)t.Takhfif + ",\"adis\": null,\"vra\":" + (int)(t.DarsadMaliat * 100) + ",\"vam\":" + (int)t.Maliat + ",\"odt\":\"عوارض\",\"odr\": " + (int)(t.DarsadAvarez * 100) + ",\"odam\":" + (int)t.Avarez + ",\"olt\": null,\"olr\": null,\"olam\": null,\"consfee\": null,\"spro\": null,\"bros\": null,\"tcpbs\": null,\"cop\": null,\"vop\": null,\"bsrn\": null,\"tsstam\":" + (int)t.BahayeKolBaEzafatVaKosoor + ",\"pspd\": null" + (i == radifha.Count - 1 ? "}" : "},");
             }
             bodyString += "],";
             // A cancellation gets its own invoice number, the ID plus 100000 (ID 42 sends 100042),
             // so it differs from the original sale's number. Its tbill is the line total sum,
             // while other types send SarJam minus KhordehPool.
-            var headerString1 = "\"header\": {\"taxid\":null,\"indatim\":\"" + ((EntityObject)Factor).ConfirmDateString.Replace("/", "-") + "\",\"indati2m\": null,\"inty\":2,\"inno\":" + (ins == 3 ? (100000 + ((SanadKala)Factor).ID) : (((SanadKala)Factor).ID)) + ",\"irtaxid\":" + irTaxIdstring + ",\"inp\": 1,\"ins\":" + ins + ",\"tins\":\"" + ForooshgahContext.VahedSenfi.FirstOrDefault().CodeEghtesadiJadid + "\",\"tinb\":null,\"tob\": null,\"sbc\": null,\"bid\": null,\"bpc\": null,\"bbc\": null,\"bpn\": null,\"ft\": null,\"scln\": null,\"scc\": null,\"crn\": null,\"cdcn\": null,\"cdcd\": null,\"billid\": null,\"tprdis\":null,\"tdis\":" + ((int)((SanadKala)Factor).MablaghTakhfif) + ",\"tadis\": null,\"tvam\": " + (int)Factor.JamMaliat + ",\"todam\": " + (int)Factor.JamAvarez + ",\"tbill\": " + (ins == 3 ? jamKol : (int)(Factor.SarJam - Factor.KhordehPool)) + ",\"tonw\": null,\"torv\": null,\"tocv\": null,\"setm\": null,\"cap\": null,\"insp\": null,\"tvop\": null,\"tax17\": null},";
+            var headerString1 = "\"header\": {\"taxid\":null,\"indatim\":\"" + ((EntityObject)Factor).ConfirmDateString.Replace("/", "-") + "\",\"indati2m\": null,\"inty\":2,\"inno\":" + (ins == 3 ? (100000 + ((SanadKala)Factor).ID) : (((SanadKala)Factor).ID)) + ",\"irtaxid\":" + irTaxIdstring + ",\"inp\": 1,\"ins\":" + ins + ",\"tins\":" + JsonConvert.ToString((ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid) + ",\"tinb\":null,\"tob\": null,\"sbc\": null,\"bid\": null,\"bpc\": null,\"bbc\": null,\"bpn\": null,\"ft\": null,\"scln\": null,\"scc\": null,\"crn\": null,\"cdcn\": null,\"cdcd\": null,\"billid\": null,\"tprdis\":null,\"tdis\":" + ((int)((SanadKala)Factor).MablaghTakhfif) + ",\"tadis\": null,\"tvam\": " + (int)Factor.JamMaliat + ",\"todam\": " + (int)Factor.JamAvarez + ",\"tbill\": " + (ins == 3 ? jamKol : (int)(Factor.SarJam - Factor.KhordehPool)) + ",\"tonw\": null,\"torv\": null,\"tocv\": null,\"setm\": null,\"cap\": null,\"insp\": null,\"tvop\": null,\"tax17\": null},";
             var headerString2 = "\"payments\": [{\"invoice\": null,\"iinn\": null,\"acn\": null,\"trmn\": null,\"pmt\": null,\"trn\": null,\"pcn\": null,\"pid\": null,\"pdt\": null,\"pv\": null}]";
 
             return "{\"id\": \"" + myGuid + "\",\"retry\": true,\"autofill\": true,\"encrypted\": true," 
@@ -688,7 +688,7 @@ namespace Forooshgah.ViewModel.Report
         /// </summary>
         public async void PostFactorToSamanehMovdian(List<AsnadTax> factorList)
         {
-            var codeEghtesadiFroshgah = ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari).FirstOrDefault().CodeEghtesadiJadid;
+            var codeEghtesadiFroshgah = (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid;
             // "0" is treated like an empty economic code.
             if (string.IsNullOrEmpty(codeEghtesadiFroshgah) || codeEghtesadiFroshgah == "0")
             {
