@@ -90,6 +90,7 @@ namespace Forooshgah.Tests
             Assert.Equal(3150m, stored.SarJam);
             Assert.Equal(5m, Mojoodi(anbar, berenj));
             Assert.IsType<Pardakht>(ForooshgahContext.SanadDaryaftPardakht.Single(d => d.Factor.ID == stored.ID));
+            Assert.IsType<Pardakht>(Assert.Single(new Service.FactorService(stored.ID).SanadDaryaftPardakhtList));
         }
 
         [Fact]

@@ -317,7 +317,7 @@ namespace Forooshgah.Service
                 if (_sanadDaryaftPardakhtList == null)
                 {
                     var asnadIds = ForooshgahContext.AsnadDaryaftPardakhtForFactor.Where(asnad => asnad.FactorID == _factorId)
-                                                     .Where(asnad => asnad.NoeSanad == (int)NoeSanad.DaryaftAtSanadForosh || asnad.NoeSanad == (int)NoeSanad.DaryaftAtSanadForosh)
+                                                     .Where(asnad => asnad.NoeSanad == (int)NoeSanad.DaryaftAtSanadForosh || asnad.NoeSanad == (int)NoeSanad.PardakhtAtSanadKharid)
                                                      .Select(asnad => asnad.ID).ToList();
                     // An empty list is returned directly when there are no IDs, instead of loading
                     // with an empty ID list.
