@@ -1,6 +1,7 @@
 namespace Forooshgah.CustomControl
 {
     using System;
+    using System.Globalization;
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Windows;
@@ -57,10 +58,9 @@ namespace Forooshgah.CustomControl
             }
             catch (Exception)
             {
-                // This repeats the same parse, so a whole part that is empty or not numeric throws
-                // out of the handler.
-                var price = Convert.ToDouble(Text.Split('.')[0]);
-                Text = Math.Round(price, 0).ToString();
+                // A whole part that is empty or not numeric is left as it is.
+                if (double.TryParse(Text.Split('.')[0], out var price))
+                    Text = Math.Round(price, 0).ToString();
             }
         }
         protected override void OnLostFocus(RoutedEventArgs e)
@@ -69,9 +69,10 @@ namespace Forooshgah.CustomControl
             {
                 if (App.RialToToman != null && App.RialToToman.Value)
                 {
-                    // Adding a digit makes the amount ten times larger, e.g. "1250" becomes
-                    // "12500". It runs before base, so LostFocus listeners see the new text.
-                    Text += "0";
+                    // The amount becomes ten times larger, e.g. "1250" becomes "12500" and "12.5"
+                    // becomes "125.0"; text that is no number gets a zero appended. It runs before
+                    // base, so LostFocus listeners see the new text.
+                    Text = decimal.TryParse(Text, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var toman) ? (toman * 10).ToString(CultureInfo.InvariantCulture) : Text + "0";
                 }
             }
             catch (Exception)
