@@ -134,6 +134,7 @@ namespace Forooshgah.Tests
             File.WriteAllText(Path.Combine("LabelPrinterTemplates", "gheymat.btw"), "");
             Stored(new VahedSenfi { Nam = "forooshgah" });
             Stored(new Kala { Onvan = "barcode-k", Barcode = "62612345", GheymatForoosh = 900 });
+            Stored(new Kala { Onvan = "barcode-k, 500g", Barcode = "62612346", GheymatForoosh = 1900 });
             var vm = new KalaListViewModel(false, 0);
             vm.Loading();
             vm.SearchText = "barcode-k";
@@ -148,6 +149,7 @@ namespace Forooshgah.Tests
             var format = Documents.Opened.Last();
             Assert.Equal(("gheymat.btw", 1, "label-1", 3), (Path.GetFileName(format.FileName), format.Printed, format.PrintSetup.PrinterName, format.PrintSetup.IdenticalCopiesOfLabel));
             Assert.Contains(",62612345,barcode-k,900", File.ReadAllText(@"C:\BarcodeTemplate\POSItemInformationForLabelPrint.txt"));
+            Assert.Contains(",62612346,\"barcode-k, 500g\",1900", File.ReadAllText(@"C:\BarcodeTemplate\POSItemInformationForLabelPrint.txt"));
         }
     }
 }

@@ -117,7 +117,7 @@ namespace Forooshgah.Service
                 // One CSV row per product, after the header row. The price is cast to int, so
                 // 12500.75 prints as 12500. An empty list writes only the header.
                 dataToBeSource +=
-                    vahedSenfi.Nam + "," + kala.Barcode + "," + kala.Onvan + "," + (int)kala.GheymatForoosh + Environment.NewLine;
+                    CsvField(vahedSenfi.Nam) + "," + CsvField(kala.Barcode) + "," + CsvField(kala.Onvan) + "," + (int)kala.GheymatForoosh + Environment.NewLine;
             }
 
 
@@ -150,6 +150,13 @@ namespace Forooshgah.Service
                     PersianRadWindow.Error("خطا در پرینت :" + messagesBuilder, null);
             }
         }
+
+        /// <summary>
+        /// A field holding a comma, a quote or a line break is quoted, with its quotes doubled, so
+        /// it stays one column.
+        /// </summary>
+        private static string CsvField(string value) =>
+            value != null && value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value;
 
         private void formatLoader_DoWork(object sender, DoWorkEventArgs e)
         {
