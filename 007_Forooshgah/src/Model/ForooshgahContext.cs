@@ -40,6 +40,8 @@ namespace Forooshgah
         public static IQueryable<RadifAnbarGardani> RadifAnbarGardani => Q<RadifAnbarGardani>();
         public static IQueryable<NoeSanadAnbar> NoeSanadAnbar => Q<NoeSanadAnbar>();
         public static IQueryable<VahedSenfi> VahedSenfi => Q<VahedSenfi>();
+        /// <summary>The current unit: the user's branch with branches on, otherwise the first unit.</summary>
+        public static VahedSenfi VahedSenfiJari => (Helper.ConfigHelper.GetShobeh() ? VahedSenfi.Where(v => v.ID == App.ShobehJari) : VahedSenfi).FirstOrDefault();
         public static IQueryable<DorehMali> DorehMali => Q<DorehMali>();
         public static IQueryable<DorehMali> DorehMaliFaal => Q<DorehMali>().Where(d => d.Faal);
         public static IQueryable<TarafHesab> TarafHesab => Q<TarafHesab>();

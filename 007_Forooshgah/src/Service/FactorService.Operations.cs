@@ -170,7 +170,7 @@ namespace Forooshgah.Service
             // of the row totals. Otherwise inno is the ID and tbill is SarJam minus KhordehPool
             // (12000 - 900 = 11100). The '/' characters in ConfirmDateString become '-' for
             // indatim.
-            string header = @"""header"": {""taxid"":null,""indatim"":""" + (Factor as EntityObject).ConfirmDateString.Replace("/", "-") + @""",""indati2m"": null,""inty"":2,""inno"":" + (ins == 3 ? 100000 + (Factor as SanadKala).ID : (Factor as SanadKala).ID) + @",""irtaxid"":" + dataIrTaxId + @",""inp"": 1,""ins"":" + ins + @",""tins"":" + JsonConvert.ToString((ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid) + @",""tinb"":null,""tob"": null,""sbc"": null,""bid"": null,""bpc"": null,""bbc"": null,""bpn"": null,""ft"": null,""scln"": null,""scc"": null,""crn"": null,""cdcn"": null,""cdcd"": null,""billid"": null,""tprdis"":null,""tdis"":" + (int)(Factor as SanadKala).MablaghTakhfif + @",""tadis"": null,""tvam"": " + (int)Factor.JamMaliat + @",""todam"": " + (int)Factor.JamAvarez + @",""tbill"": " + (ins == 3 ? irtavieh : (int)(Factor.SarJam - Factor.KhordehPool)) + @",""tonw"": null,""torv"": null,""tocv"": null,""setm"": null,""cap"": null,""insp"": null,""tvop"": null,""tax17"": null},";
+            string header = @"""header"": {""taxid"":null,""indatim"":""" + (Factor as EntityObject).ConfirmDateString.Replace("/", "-") + @""",""indati2m"": null,""inty"":2,""inno"":" + (ins == 3 ? 100000 + (Factor as SanadKala).ID : (Factor as SanadKala).ID) + @",""irtaxid"":" + dataIrTaxId + @",""inp"": 1,""ins"":" + ins + @",""tins"":" + JsonConvert.ToString(ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid) + @",""tinb"":null,""tob"": null,""sbc"": null,""bid"": null,""bpc"": null,""bbc"": null,""bpn"": null,""ft"": null,""scln"": null,""scc"": null,""crn"": null,""cdcn"": null,""cdcd"": null,""billid"": null,""tprdis"":null,""tdis"":" + (int)(Factor as SanadKala).MablaghTakhfif + @",""tadis"": null,""tvam"": " + (int)Factor.JamMaliat + @",""todam"": " + (int)Factor.JamAvarez + @",""tbill"": " + (ins == 3 ? irtavieh : (int)(Factor.SarJam - Factor.KhordehPool)) + @",""tonw"": null,""torv"": null,""tocv"": null,""setm"": null,""cap"": null,""insp"": null,""tvop"": null,""tax17"": null},";
 
             string payments = @"""payments"": [{""invoice"": null,""iinn"": null,""acn"": null,""trmn"": null,""pmt"": null,""trn"": null,""pcn"": null,""pid"": null,""pdt"": null,""pv"": null}]";
 
@@ -296,7 +296,7 @@ namespace Forooshgah.Service
                 return;
             }
 
-            var orgId = (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid;
+            var orgId = ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid;
             // An economic code of "0" is treated the same as no code.
             if (string.IsNullOrEmpty(orgId) || orgId == "0")
             {
@@ -445,7 +445,7 @@ namespace Forooshgah.Service
             using (HttpClient client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tissToken);
-                client.DefaultRequestHeaders.Add("X-OrgId", (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid);
+                client.DefaultRequestHeaders.Add("X-OrgId", ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid);
                 // referenceId is placed between brackets as given, without added quotes.
                 HttpContent postData = new StringContent("[" + referenceId + "]", Encoding.UTF8, "application/json");
 

@@ -275,7 +275,7 @@ namespace Forooshgah.ViewModel.Report
 
             // The economic code is sent as the X-OrgId header in GetFactorStatus, so an empty
             // value stops the run here.
-            if(string.IsNullOrEmpty((ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid))
+            if(string.IsNullOrEmpty(ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid))
             {
                 Forooshgah.Helper.PersianRadWindow.Error("لطفا کد اقتصادی فروشگاه را در تنظیمات وارد کنید.");
                 return;
@@ -402,7 +402,7 @@ namespace Forooshgah.ViewModel.Report
             using (var client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tissToken);
-                client.DefaultRequestHeaders.Add("X-OrgId", (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid);
+                client.DefaultRequestHeaders.Add("X-OrgId", ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid);
                 // The service expects a JSON array of reference numbers, here with exactly one
                 // element.
                 string body = "[\"" + referenceNumber + " \"]";
@@ -674,7 +674,7 @@ namespace Forooshgah.ViewModel.Report
             // A cancellation gets its own invoice number, the ID plus 100000 (ID 42 sends 100042),
             // so it differs from the original sale's number. Its tbill is the line total sum,
             // while other types send SarJam minus KhordehPool.
-            var headerString1 = "\"header\": {\"taxid\":null,\"indatim\":\"" + ((EntityObject)Factor).ConfirmDateString.Replace("/", "-") + "\",\"indati2m\": null,\"inty\":2,\"inno\":" + (ins == 3 ? (100000 + ((SanadKala)Factor).ID) : (((SanadKala)Factor).ID)) + ",\"irtaxid\":" + irTaxIdstring + ",\"inp\": 1,\"ins\":" + ins + ",\"tins\":" + JsonConvert.ToString((ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid) + ",\"tinb\":null,\"tob\": null,\"sbc\": null,\"bid\": null,\"bpc\": null,\"bbc\": null,\"bpn\": null,\"ft\": null,\"scln\": null,\"scc\": null,\"crn\": null,\"cdcn\": null,\"cdcd\": null,\"billid\": null,\"tprdis\":null,\"tdis\":" + ((int)((SanadKala)Factor).MablaghTakhfif) + ",\"tadis\": null,\"tvam\": " + (int)Factor.JamMaliat + ",\"todam\": " + (int)Factor.JamAvarez + ",\"tbill\": " + (ins == 3 ? jamKol : (int)(Factor.SarJam - Factor.KhordehPool)) + ",\"tonw\": null,\"torv\": null,\"tocv\": null,\"setm\": null,\"cap\": null,\"insp\": null,\"tvop\": null,\"tax17\": null},";
+            var headerString1 = "\"header\": {\"taxid\":null,\"indatim\":\"" + ((EntityObject)Factor).ConfirmDateString.Replace("/", "-") + "\",\"indati2m\": null,\"inty\":2,\"inno\":" + (ins == 3 ? (100000 + ((SanadKala)Factor).ID) : (((SanadKala)Factor).ID)) + ",\"irtaxid\":" + irTaxIdstring + ",\"inp\": 1,\"ins\":" + ins + ",\"tins\":" + JsonConvert.ToString(ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid) + ",\"tinb\":null,\"tob\": null,\"sbc\": null,\"bid\": null,\"bpc\": null,\"bbc\": null,\"bpn\": null,\"ft\": null,\"scln\": null,\"scc\": null,\"crn\": null,\"cdcn\": null,\"cdcd\": null,\"billid\": null,\"tprdis\":null,\"tdis\":" + ((int)((SanadKala)Factor).MablaghTakhfif) + ",\"tadis\": null,\"tvam\": " + (int)Factor.JamMaliat + ",\"todam\": " + (int)Factor.JamAvarez + ",\"tbill\": " + (ins == 3 ? jamKol : (int)(Factor.SarJam - Factor.KhordehPool)) + ",\"tonw\": null,\"torv\": null,\"tocv\": null,\"setm\": null,\"cap\": null,\"insp\": null,\"tvop\": null,\"tax17\": null},";
             var headerString2 = "\"payments\": [{\"invoice\": null,\"iinn\": null,\"acn\": null,\"trmn\": null,\"pmt\": null,\"trn\": null,\"pcn\": null,\"pid\": null,\"pdt\": null,\"pv\": null}]";
 
             return "{\"id\": \"" + myGuid + "\",\"retry\": true,\"autofill\": true,\"encrypted\": true," 
@@ -688,7 +688,7 @@ namespace Forooshgah.ViewModel.Report
         /// </summary>
         public async void PostFactorToSamanehMovdian(List<AsnadTax> factorList)
         {
-            var codeEghtesadiFroshgah = (ConfigHelper.GetShobeh() ? ForooshgahContext.VahedSenfi.Where(v => v.ID == App.ShobehJari) : ForooshgahContext.VahedSenfi).FirstOrDefault().CodeEghtesadiJadid;
+            var codeEghtesadiFroshgah = ForooshgahContext.VahedSenfiJari.CodeEghtesadiJadid;
             // "0" is treated like an empty economic code.
             if (string.IsNullOrEmpty(codeEghtesadiFroshgah) || codeEghtesadiFroshgah == "0")
             {
